@@ -1,15 +1,10 @@
 using Plugin.InAppBilling;
 using SkiaSharp;
-using DraneRex.Shared.Config.Settings;
 using DraneRex.Shared.GameConfig;
 using DraneRex.Shared.GameLoops;
 using DraneRex.Shared.GameObjects;
-using DraneRex.Shared.GameResources;
 using DraneRex.Shared.GFXGameEngine;
-using DraneRex.Shared.GFXNativeElements;
 using DraneRex.Shared.GFXSprites;
-using DraneRex.Shared.TextProcessing;
-using DraneRex.Shared.TouchHandling;
 using DraneRex.Shared.Config;
 using System;
 

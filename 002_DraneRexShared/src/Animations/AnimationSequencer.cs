@@ -1,7 +1,6 @@
 using Plugin.InAppBilling;
 using DraneRex.Shared.GameConfig;
 using DraneRex.Shared.GameObjects;
-using DraneRex.Shared.GameResources;
 using DraneRex.Shared.GFXGameEngine;
 using DraneRex.Shared.GFXSprites;
 using System;

@@ -1,11 +1,8 @@
 using DraneRex.Shared.Audio;
-using DraneRex.Shared.Buttons;
 using DraneRex.Shared.Config;
 using DraneRex.Shared.GameConfig;
 using DraneRex.Shared.GameObjects;
-using DraneRex.Shared.GameResources;
 using DraneRex.Shared.GFXGameEngine;
-using DraneRex.Shared.GFXNativeElements;
 using DraneRex.Shared.GFXSprites;
 using DraneRex.Shared.Interfaces;
 using DraneRex.Shared.ViewModels;

@@ -1,7 +1,6 @@
 using DraneRex.Shared.GameConfig;
 using DraneRex.Shared.GFXGameEngine;
 using DraneRex.Shared.GFXSprites;
-using DraneRex.Shared.Interfaces.ThisDevice;
 using DraneRex.Shared.ViewModels;
 
 namespace DraneRex.Shared.Animations

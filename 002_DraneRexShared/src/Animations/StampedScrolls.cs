@@ -4,7 +4,7 @@ using DraneRex.Shared.Audio;
 using DraneRex.Shared.GameConfig;
 using DraneRex.Shared.GFXGameEngine;
 using DraneRex.Shared.GFXSprites;
-using DraneRex.Shared.Interfaces.ThisDevice;
+using static DraneRex.Shared.Interfaces.ThisDevice;
 using DraneRex.Shared.ViewModels;
 
 namespace DraneRex.Shared.Animations

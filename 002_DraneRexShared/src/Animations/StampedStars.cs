@@ -7,8 +7,7 @@ using DraneRex.Shared.GameObjects;
 using DraneRex.Shared.GFXGameEngine;
 using DraneRex.Shared.GFXSprites;
 using DraneRex.Shared.Interfaces;
-using DraneRex.Shared.Interfaces.ThisDevice;
-using DraneRex.Shared.Utils;
+using static DraneRex.Shared.Interfaces.ThisDevice;
 
 namespace DraneRex.Shared.Animations
 {

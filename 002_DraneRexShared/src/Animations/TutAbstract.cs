@@ -218,7 +218,7 @@ namespace DraneRex.Shared.Animations {
 
 		public override void OnBackgroundTouched(SpriteTouchedEventType touchType) {
 			base.OnBackgroundTouched(touchType);
-			this.BackgroundRect.PaintProperties = (touchType == SpriteTouchedEventType.ON_DOWN)
+			this.BackgroundRect.PaintProperties = (touchType == SpriteTouchedEventType.TOUCH_DOWN)
 				? this.TouchedBgdPaintAttributes
 				: this.MainBgdPaintAttributes;
 		}

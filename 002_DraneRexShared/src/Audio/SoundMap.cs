@@ -106,8 +106,8 @@ namespace DraneRex.Shared.Audio
 
 
             Dictionary<SoundSet, List<SoundClip>> _SoundSets = new Dictionary<SoundSet, List<SoundClip>>();
-            // SHIA is the only set holding every clip in the map.
-            _SoundSets.Add(SoundSet.SHIA, new List<SoundClip> { SoundClip.CORRECT_HIT_1,
+            // ALL is the only set holding every clip in the map.
+            _SoundSets.Add(SoundSet.ALL, new List<SoundClip> { SoundClip.CORRECT_HIT_1,
                                                                   SoundClip.CORRECT_HIT_2,
                                                                   SoundClip.CORRECT_HIT_3,
                                                                   SoundClip.CORRECT_HIT_4,
@@ -131,9 +131,9 @@ namespace DraneRex.Shared.Audio
             });
 
 
-            // CLASSIC leaves out the two unit jingles but keeps the chapter, course and app
+            // APP leaves out the two unit jingles but keeps the chapter, course and app
             // jingles.
-            _SoundSets.Add(SoundSet.CLASSIC, new List<SoundClip> { SoundClip.CORRECT_HIT_1,
+            _SoundSets.Add(SoundSet.APP, new List<SoundClip> { SoundClip.CORRECT_HIT_1,
                                                                 SoundClip.CORRECT_HIT_2,
                                                                 SoundClip.CORRECT_HIT_3,
                                                                 SoundClip.CORRECT_HIT_4,
@@ -177,8 +177,8 @@ namespace DraneRex.Shared.Audio
             });
 
 
-            // LESSON keeps only the chapter jingle among the jingles.
-            _SoundSets.Add(SoundSet.LESSON, new List<SoundClip> { SoundClip.CORRECT_HIT_1,
+            // CHAPTER keeps only the chapter jingle among the jingles.
+            _SoundSets.Add(SoundSet.CHAPTER, new List<SoundClip> { SoundClip.CORRECT_HIT_1,
                                                                 SoundClip.CORRECT_HIT_2,
                                                                 SoundClip.CORRECT_HIT_3,
                                                                 SoundClip.CORRECT_HIT_4,
@@ -197,8 +197,8 @@ namespace DraneRex.Shared.Audio
                                                                 SoundClip.LEVEL_COMPLETE_TROPHY
             });
 
-            // EXAM keeps the unit jingles and none of the chapter, course or app jingles.
-            _SoundSets.Add(SoundSet.EXAM, new List<SoundClip> { SoundClip.CORRECT_HIT_1,
+            // UNIT keeps the unit jingles and none of the chapter, course or app jingles.
+            _SoundSets.Add(SoundSet.UNIT, new List<SoundClip> { SoundClip.CORRECT_HIT_1,
                                                                 SoundClip.CORRECT_HIT_2,
                                                                 SoundClip.CORRECT_HIT_3,
                                                                 SoundClip.CORRECT_HIT_4,

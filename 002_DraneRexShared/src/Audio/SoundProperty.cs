@@ -1,4 +1,3 @@
-using DraneRex.Shared.Audio.Sets;
 using DraneRex.Shared.Interfaces;
 
 namespace DraneRex.Shared.Audio

@@ -5,7 +5,6 @@ using Xamarin.Essentials;
 using DraneRex.Shared.ViewModels;
 using DraneRex.Shared.Models;
 using DraneRex.Shared.ContentData;
-using DraneRex.Shared.UI;
 
 using static DraneRex.Shared.Helpers.MathHelper;
 

@@ -61,6 +61,7 @@ namespace DraneRex.Shared.ContentData
     /// </summary>
     public enum ConversationLineType
     {
+        NONE,
         Q,
         A,
         S

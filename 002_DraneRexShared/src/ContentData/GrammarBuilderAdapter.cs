@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DraneRex.Shared.Extensions;
 using DraneRex.Shared.Helpers;
 
 namespace DraneRex.Shared.ContentData

@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using DraneRex.Shared.Config;
-using DraneRex.Shared.Extensions;
 using DraneRex.Shared.Helpers;
 
 namespace DraneRex.Shared.ContentData
@@ -463,7 +462,7 @@ namespace DraneRex.Shared.ContentData
         {
             // Strips the '*' false-option marker before tag cleanup.
             wordRaw = wordRaw.Replace("*", string.Empty);
-            wordRaw = ContentHelper.TagCleaner(wordRaw);
+            wordRaw = ContentHelper.TagCleaner(wordRaw, '<', '>');
             return ContentHelper.CleanWord(_StoreOrInsertCarriedWords(d, d2, wordRaw.ToString()));
         }
 

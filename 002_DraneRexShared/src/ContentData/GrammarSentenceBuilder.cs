@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using DraneRex.Shared.Config;
-using DraneRex.Shared.Extensions;
 using DraneRex.Shared.Models;
 
 namespace DraneRex.Shared.ContentData

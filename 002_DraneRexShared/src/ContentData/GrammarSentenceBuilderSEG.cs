@@ -84,10 +84,10 @@ namespace DraneRex.Shared.ContentData
             {
                 // The first line of a pair is the question for Q_A and QAQA, otherwise a plain
                 // sentence.
-                sentenceList.Add(new GrammarSentenceBuilderSEG(numberOfConversationLoops * NUM_OF_EXPECTED_CONVERSATIONS, conversationIndex * NUM_OF_EXPECTED_CONVERSATIONS, (unitData.TypeOfConversation == Conversation.Q_A || unitData.TypeOfConversation == Conversation.QAQA) ? ConversationLineType.Q : ConversationLineType.S, unitData.UnitId));
+                sentenceList.Add(new GrammarSentenceBuilderSEG(numberOfConversationLoops * NUM_OF_EXPECTED_CONVERSATIONS, conversationIndex * NUM_OF_EXPECTED_CONVERSATIONS, (unitData.TypeOfConversation == Conversation.QA || unitData.TypeOfConversation == Conversation.QAQA) ? ConversationLineType.Q : ConversationLineType.S, unitData.UnitId));
                 // The odd index (2n+1) is the second line of the pair: the answer for Q_A and
                 // QAQA, otherwise a plain sentence.
-                sentenceList.Add(new GrammarSentenceBuilderSEG(numberOfConversationLoops * NUM_OF_EXPECTED_CONVERSATIONS, (conversationIndex * NUM_OF_EXPECTED_CONVERSATIONS) + 1, (unitData.TypeOfConversation == Conversation.Q_A || unitData.TypeOfConversation == Conversation.QAQA) ? ConversationLineType.A : ConversationLineType.S, unitData.UnitId));
+                sentenceList.Add(new GrammarSentenceBuilderSEG(numberOfConversationLoops * NUM_OF_EXPECTED_CONVERSATIONS, (conversationIndex * NUM_OF_EXPECTED_CONVERSATIONS) + 1, (unitData.TypeOfConversation == Conversation.QA || unitData.TypeOfConversation == Conversation.QAQA) ? ConversationLineType.A : ConversationLineType.S, unitData.UnitId));
             }
         }
 

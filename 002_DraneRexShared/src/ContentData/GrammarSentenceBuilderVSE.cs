@@ -457,11 +457,11 @@ namespace DraneRex.Shared.ContentData
                 ConversationLineType zConversationLine;
                 if (conversationLoop == 0)
                 {
-                    zConversationLine = (unitData.TypeOfConversation == Conversation.Q_A || unitData.TypeOfConversation == Conversation.QAQA) ? ConversationLineType.Q : ConversationLineType.S;
+                    zConversationLine = (unitData.TypeOfConversation == Conversation.QA || unitData.TypeOfConversation == Conversation.QAQA) ? ConversationLineType.Q : ConversationLineType.S;
                 }
                 else
                 {
-                    zConversationLine = (unitData.TypeOfConversation == Conversation.Q_A || unitData.TypeOfConversation == Conversation.QAQA) ? ConversationLineType.A : ConversationLineType.S;
+                    zConversationLine = (unitData.TypeOfConversation == Conversation.QA || unitData.TypeOfConversation == Conversation.QAQA) ? ConversationLineType.A : ConversationLineType.S;
                 }
 
                 //Determine Sentence Type. n.b If Q, the type is constant between the Q &A sentences or set when q is created.

@@ -54,10 +54,9 @@ namespace DraneRex.Shared.GFXCanvasDrawing
         static DrawCommandInvisible drawCommandInvisible = new DrawCommandInvisible();
 
         /// <summary>
-        /// Shared bitmap cache for all buffers, keyed by value through UIDEqualityComparer. The int
-        /// stored next to each bitmap is not read in these files.
+        /// Shared bitmap cache for all buffers, keyed by value through UIDEqualityComparer.
         /// </summary>
-        public static System.Collections.Concurrent.ConcurrentDictionary<UID, ValueTuple<SKBitmap, int>> CachedBitmaps = new System.Collections.Concurrent.ConcurrentDictionary<UID, ValueTuple<SKBitmap, int>>(2, 32, new UIDEqualityComparer());
+        public static System.Collections.Concurrent.ConcurrentDictionary<UID, (SKBitmap bitmap, int cachePasses)> CachedBitmaps = new System.Collections.Concurrent.ConcurrentDictionary<UID, (SKBitmap bitmap, int cachePasses)>(2, 32, new UIDEqualityComparer());
         public DrawBuffer()
         {
             // The counter is not locked, so two buffers made on different threads at once could

@@ -1,8 +1,5 @@
-using DraneRex.Shared.GFXCSharpCommon.FastStructs;
 using DraneRex.Shared.GFXEngine;
-using DraneRex.Shared.GFXEngine.Rendering;
 using DraneRex.Shared.GFXGameEngine;
-using DraneRex.Shared.GFXRenderSystem.Rendering.Cache;
 using SkiaSharp;
 
 

@@ -8,7 +8,7 @@ namespace DraneRex.Shared.GFXSprites
         //hRequested indicates a desired full height only.  because of int conversion the returned scale is not exactly item w/h match
         public static void SetImageDimensionsFromRequestedDimension(string fileNameWithoutExtension, float wRequested, float hRequested, out float w, out float h, out float scale)
         {
-            IDeviceResourceHelper helper = ThisDevice.ResourceHelper;
+            IResourceHelper helper = ThisDevice.ResourceHelper;
             helper.GetBitmapDimensionsWithoutLoading(fileNameWithoutExtension, out float w1, out float h1);
 
             // The result fits inside both requested sizes and keeps the bitmap aspect. A 200x100

@@ -379,7 +379,7 @@ namespace DraneRex.Shared.GameConfig
         {
             switch (C.ColorMode)
             {
-                case CardColorMode.BATCH:
+                case CardColorMode.INDEXED:
                     // With ExtendedPalette the index wraps over all four batch colours (BatchIndex
                     // 5 gives index 1, the B fill); without it the modulus is 1, so every card
                     // takes GameObjectAFill. A negative BatchIndex gives a negative remainder and
@@ -408,7 +408,7 @@ namespace DraneRex.Shared.GameConfig
         {
             switch (C.ColorMode)
             {
-                case CardColorMode.BATCH:
+                case CardColorMode.INDEXED:
                     // The modulus uses GameObjectsFill.Count, not GameObjectsMask.Count, so this
                     // only stays in range while the two lists keep the same length.
                     return GameObjectsMask[C.BatchIndex % (C.ExtendedPalette ? GameObjectsFill.Count : 1)];

@@ -4,7 +4,6 @@ using DraneRex.Shared.GFXGameEngine;
 using DraneRex.Shared.Helpers;
 using DraneRex.Shared.Interfaces;
 using SkiaSharp;
-using DraneRex.Shared.GFXButtons;
 
 namespace DraneRex.Shared.GameConfig
 {

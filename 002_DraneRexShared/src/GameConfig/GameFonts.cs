@@ -1,4 +1,3 @@
-using DraneRex.Shared.GFXButtons;
 using DraneRex.Shared.GFXGameEngine;
 using DraneRex.Shared.Interfaces;
 using SkiaSharp;

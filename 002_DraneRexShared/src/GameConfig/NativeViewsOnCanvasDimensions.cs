@@ -4,7 +4,6 @@ using DraneRex.Shared.GFXGameEngine;
 using DraneRex.Shared.Helpers;
 using DraneRex.Shared.Interfaces;
 using SkiaSharp;
-using DraneRex.Shared.GFXButtons;
 using DraneRex.Shared.Config;
 
 namespace DraneRex.Shared.GameConfig

@@ -8,7 +8,6 @@ using DraneRex.Shared.GameConfig;
 using DraneRex.Shared.GameObjects;
 using DraneRex.Shared.GFXGameEngine;
 using DraneRex.Shared.GFXSprites;
-using DraneRex.Shared.GFXTextures;
 using DraneRex.Shared.Interfaces;
 using DraneRex.Shared.Models;
 using DraneRex.Shared.TextToSpeech;

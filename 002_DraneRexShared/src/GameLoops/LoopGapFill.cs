@@ -4,7 +4,6 @@ using DraneRex.Shared.GFXSprites;
 using DraneRex.Shared.TextToSpeech;
 using System;
 using DraneRex.Shared.Config;
-using Vector = DraneRex.Shared.GFXGameEngine.Vector;
 using DraneRex.Shared.ContentData;
 using DraneRex.Shared.GameObjects;
 using DraneRex.Shared.GameConfig;

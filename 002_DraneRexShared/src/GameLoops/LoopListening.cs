@@ -9,7 +9,6 @@ using DraneRex.Shared.Models;
 using DraneRex.Shared.TextToSpeech;
 using DraneRex.Shared.ViewModels;
 using System;
-using Vector = DraneRex.Shared.GFXGameEngine.Vector;
 
 namespace DraneRex.Shared.GameLoops
 {

@@ -6,7 +6,6 @@ using DraneRex.Shared.Config;
 using DraneRex.Shared.ContentData;
 using DraneRex.Shared.GameConfig;
 using DraneRex.Shared.Interfaces;
-using Vector = DraneRex.Shared.GFXGameEngine.Vector;
 using DraneRex.Shared.Audio;
 using DraneRex.Shared.Models;
 using DraneRex.Shared.TextToSpeech;

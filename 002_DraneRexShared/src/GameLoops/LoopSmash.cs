@@ -4,7 +4,6 @@ using System.Diagnostics;
 using DraneRex.Shared.ContentData;
 using DraneRex.Shared.GameConfig;
 using DraneRex.Shared.GameObjects;
-using DraneRex.Shared.GFXConfig;
 using DraneRex.Shared.GFXGameEngine;
 using DraneRex.Shared.GFXSprites;
 using DraneRex.Shared.Helpers;
@@ -708,7 +707,7 @@ namespace DraneRex.Shared.GameLoops {
 
         private void _PlayBounce() {
             // Alternates the left and right bounce sounds.
-            AudioSFXPlayer.PlayAudio(bounceCount == 0 ? SoundClip.RECYCLE_LEFT : SoundClip.RECYCLE_RIGHT);
+            AudioSFXPlayer.PlayAudio(bounceCount == 0 ? SoundClip.WALL_BOUNCE_1 : SoundClip.WALL_BOUNCE_2);
             bounceCount++;
             if (bounceCount > 1) bounceCount = 0;
         }

@@ -244,7 +244,6 @@ namespace DraneRex.Shared.GameLoops
                     }
                     break;
                 case SpriteTouchedEventType.TOUCH_UP:
-                case SpriteTouchedEventType.TOUCH_CLICK:
                 // Any event other than down or move is treated as a release.
                 default:
                     if (sprite.IsFocus)

@@ -1,4 +1,3 @@
-using F = DraneRex.Shared.Helpers.FunctionalUtils;
 using DraneRex.Shared.GFXCanvasDrawing;
 using DraneRex.Shared.GFXSprites;
 using DraneRex.Shared.GFXGameEngine;
@@ -190,7 +189,7 @@ namespace DraneRex.Shared.GameObjects
             {
                 // Text wider than the room is shrunk by reducing the font size in the shared
                 // paint; the card keeps its width. The early return skips the minimum-width step.
-                if (_boxType == GrammarWordBoxType.FITS_TEXT || _boxType == GrammarWordBoxType.BOUNDED_WIDTH)
+                if (_boxType == GrammarWordBoxType.FIXED_WIDTH || _boxType == GrammarWordBoxType.BOUNDED_WIDTH)
                 {
                     if (_textWidth > effectiveWidthWithInnerTextBounds)
                     {
@@ -216,9 +215,9 @@ namespace DraneRex.Shared.GameObjects
                     }
                 }
 
-                // FITS_TEXT keeps the width it was given; the other types take text width plus
+                // FIXED_WIDTH keeps the width it was given; the other types take text width plus
                 // padding.
-                if (_boxType != GrammarWordBoxType.FITS_TEXT)
+                if (_boxType != GrammarWordBoxType.FIXED_WIDTH)
                 {
                     _w = effectiveWidth;
                 }

@@ -32,7 +32,7 @@ namespace DraneRex.Shared.GameObjects
             {
                 foreach (ISprite child in Children)
                 {
-                    child?.AddTouchEventListener(DragAndDrop, listen: true);
+                    child?.AddTouchEventListener(DragAndDrop, true);
                 }
             }
         }
@@ -181,7 +181,7 @@ namespace DraneRex.Shared.GameObjects
             {
                 foreach (ISprite child in Children)
                 {
-                    child?.AddTouchEventListener(DragAndDrop, listen: false);
+                    child?.AddTouchEventListener(DragAndDrop, false);
                 }
             }
             base.Destroy();

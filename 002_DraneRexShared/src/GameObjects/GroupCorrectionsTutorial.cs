@@ -5,7 +5,6 @@ using DraneRex.Shared.GameConfig;
 using DraneRex.Shared.GFXGameEngine;
 using DraneRex.Shared.GFXSprites;
 using DraneRex.Shared.Helpers;
-using DraneRex.Shared.Logging.APP;
 using DraneRex.Shared.Models;
 
 namespace DraneRex.Shared.GameObjects

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DraneRex.Shared.ContentData;
 using DraneRex.Shared.GameConfig;
-using DraneRex.Shared.GFXCore.Blur;
 using DraneRex.Shared.GFXGameEngine;
 using DraneRex.Shared.GFXSprites;
 using DraneRex.Shared.Helpers;
@@ -176,7 +175,7 @@ namespace DraneRex.Shared.GameObjects
                 for (int i = 0; i < (currentQData.CountAllPhrases ); i++){
                     
                     if (IsOptionCard(currentQData, i)){
-                        CardColorMode cardColorMode = groupMode == ObjectUseMode.TUTORIAL ? CardColorMode.STANDARD_BLACK : CardColorMode.STANDARD_BLUE_WHITE;
+                        CardColorMode cardColorMode = groupMode == ObjectUseMode.TUTORIAL ? CardColorMode.TUT_CHOICE : CardColorMode.CHOICE;
                         SprArgs optargs = new SprArgs(){
                             X = 0,
                             Y = 0,

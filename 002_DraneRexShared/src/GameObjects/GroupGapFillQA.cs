@@ -1,6 +1,5 @@
 using DraneRex.Shared.ContentData;
 using DraneRex.Shared.GameConfig;
-using DraneRex.Shared.GFXCore.Blur;
 using DraneRex.Shared.GFXGameEngine;
 using DraneRex.Shared.GFXSprites;
 using DraneRex.Shared.Models;

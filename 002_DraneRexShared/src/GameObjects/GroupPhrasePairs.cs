@@ -64,7 +64,7 @@ namespace DraneRex.Shared.GameObjects
                     },
                     d.APhraseAsWritten,
                     d.APhraseAsPronounced,
-                    new CardConfiguration(IsTutorial ? CardColorMode.PURPLE_ALT_CHOICE : CardColorMode.IDLE_ANSWER)
+                    new CardConfiguration(IsTutorial ? CardColorMode.TUT_OBJECT : CardColorMode.UNFOCUSED)
                     {
                         BatchIndex = 0
                     },
@@ -89,7 +89,7 @@ namespace DraneRex.Shared.GameObjects
                     },
                     d.BPhraseAsWritten,
                     d.BPhraseAsPronounced,
-                    new CardConfiguration(IsTutorial ? CardColorMode.PURPLE_CHOICE : CardColorMode.IDLE),
+                    new CardConfiguration(IsTutorial ? CardColorMode.TUT_CHOICE : CardColorMode.CHOICE),
                     GrammarWordBoxType.FIXED_WIDTH,
                     d.MatchKey,
                     d.UniquePairKey
@@ -213,7 +213,7 @@ namespace DraneRex.Shared.GameObjects
                 },
                 visibleTextA,
                 visibleTextB,
-                new CardConfiguration(IsTutorial ? CardColorMode.PURPLE_ALT_CHOICE : CardColorMode.IDLE_ANSWER)
+                new CardConfiguration(IsTutorial ? CardColorMode.TUT_OBJECT : CardColorMode.UNFOCUSED)
                 {
                     BatchIndex = 0
                 },

@@ -9,7 +9,6 @@ using DraneRex.Shared.GFXGameEngine;
 using DraneRex.Shared.GFXSprites;
 using DraneRex.Shared.Helpers;
 using DraneRex.Shared.TextToSpeech;
-using DraneRex.Shared.Views;
 
 using SkiaSharp;
 
@@ -116,11 +115,11 @@ namespace DraneRex.Shared.GameObjects
 			for (int i = 0; i < this.qData.CountAllPhrases; i++)
 			{
 				// The card at CorrectOptionIndex and every distractor (index at or past
-				// CountCorrectPhrases) get the INCORRECT colour scheme; the rest are BLUE, each
+				// CountCorrectPhrases) get the INCORRECT colour scheme; the rest are CHOICE, each
 				// with a tutorial variant.
 				CardConfiguration cardConfiguration = new CardConfiguration(this.qData.CorrectOptionIndex == i || i >= this.qData.CountCorrectPhrases
-					? groupMode == ObjectUseMode.GAME ? CardColorMode.INCORRECT : CardColorMode.INCORRECT_TUTORIAL
-					: groupMode == ObjectUseMode.GAME ? CardColorMode.BLUE : CardColorMode.BLUE_TUTORIAL)
+					? groupMode == ObjectUseMode.GAME ? CardColorMode.INCORRECT : CardColorMode.TUT_OBJECT
+					: groupMode == ObjectUseMode.GAME ? CardColorMode.CHOICE : CardColorMode.TUT_CHOICE)
 				{ BatchIndex = this.groupIndex};
 
 				SprArgs sprArgs = new SprArgs()
@@ -486,7 +485,7 @@ namespace DraneRex.Shared.GameObjects
 		{
 			string textToSpeak = this.qData.SpokenTextValue;
 			// A line by Speaker A sets the second Speak argument to true.
-			int tempInt = this.qData.ConversationLine == Speaker.A ? 1 : 0;
+			int tempInt = this.qData.ConversationLine == ConversationLineType.A ? 1 : 0;
 			TextToSpeechPlayer.Speak(textToSpeak, tempInt == 1); // Opposite natlang to text displayed
 		}
 
@@ -494,10 +493,10 @@ namespace DraneRex.Shared.GameObjects
 		{
 			switch (e.EventType)
 			{
-				case SpriteTouchedEventType.TouchDown:
-				// TouchMove is handled like TouchDown, so the player can link cards by dragging
+				case SpriteTouchedEventType.TOUCH_DOWN:
+				// TOUCH_MOVED is handled like TOUCH_DOWN, so the player can link cards by dragging
 				// across them.
-				case SpriteTouchedEventType.TouchMove:
+				case SpriteTouchedEventType.TOUCH_MOVED:
 
 					Card cardPressed = (Card)card;
 					if (card.TouchHitTest(e))
@@ -538,7 +537,7 @@ namespace DraneRex.Shared.GameObjects
 								this._CalculateLineLink();
 								// speak word
 								string textToSpeak = cardPressed.SpokenTextValue;
-								int tempInt = this.qData.ConversationLine == Speaker.A ? 1 : 0;
+								int tempInt = this.qData.ConversationLine == ConversationLineType.A ? 1 : 0;
 								TextToSpeechPlayer.Speak(textToSpeak, tempInt == 1);
 							}
 						}

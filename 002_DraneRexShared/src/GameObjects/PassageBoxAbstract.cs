@@ -73,7 +73,7 @@ namespace DraneRex.Shared.GameObjects
 			get
 			{
 				// Lines with no conversation speaker count as questions.
-				if (QData.SentenceList[_currentQuestionIndex].ConversationLine == ConversationLine.NONE)
+				if (QData.SentenceList[_currentQuestionIndex].ConversationLine == ConversationLineType.NONE)
 				{
 					return true;
 				}
@@ -814,14 +814,6 @@ namespace DraneRex.Shared.GameObjects
 			for (int i = 0; i < numberOfMasksPerSentence[_currentQuestionIndex]; i++)
 			{
 				masksList[FirstMaskIndexByQuestionIndex(_currentQuestionIndex) + i].SetIncorrect();
-			}
-		}
-
-		private void ResetBoxAfterTimeOut(ISprite sender)
-		{
-			if (State != AnimationState.TIMEOUT_IMPRINT)
-			{
-				DrawBackground = false;
 			}
 		}
 

@@ -43,6 +43,10 @@ namespace DraneRex.Shared.GameObjects
 
 
 
+        public PassageBoxSetCorrect(CanvasProperties canvasProps, SprArgs args, CardConfiguration c, QuestionModelGrammar qData) : base(canvasProps, args, c, new QuestionModelGrammarBatch(new List<QuestionModelGrammar>() { qData }), new PassageBoxDimensionsConfig(canvasProps.Dims.CARD_TEXT_Y_MAIN, canvasProps.Dims.LINE_TEXT_GAP_MAIN, canvasProps.Dims.CARD_HEIGHT_TEXT_MAIN), true)
+        {
+        }
+
         /// <summary>
         /// Wraps the single question in a one-item batch so the batch-based base reset can be
         /// reused.

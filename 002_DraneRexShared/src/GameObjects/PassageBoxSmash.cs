@@ -68,6 +68,14 @@ namespace DraneRex.Shared.GameObjects
         }
 
 
+        public PassageBoxSmash(CanvasProperties canvasProps, SprArgs args, CardConfiguration cardConfiguration, QuestionModelGrammar qData, bool textInitiallyVisible, bool IsCurrentlyActive = true) : base(canvasProps, args, cardConfiguration, new QuestionModelGrammarBatch(new List<QuestionModelGrammar>() { qData }), new PassageBoxDimensionsConfig(canvasProps.Dims.CARD_TEXT_Y_MAIN, canvasProps.Dims.LINE_TEXT_GAP_MAIN, canvasProps.Dims.CARD_HEIGHT_TEXT_MAIN), IsCurrentlyActive)
+        {
+            if (!textInitiallyVisible)
+                SetTextsAndMasksVisible(textInitiallyVisible);
+
+            sentenceData = qData;
+        }
+
         public PassageBoxSmash Reset(CanvasProperties canvasProps, SprArgs args, CardConfiguration cardConfiguration, QuestionModelGrammar qData, bool textInitiallyVisible, bool IsCurrentlyActive = true)
         {
             // Word masks are unwrapped while the sentence is unanswered; SetCorrect turns wrapping

@@ -167,8 +167,8 @@ namespace DraneRex.Shared.GameObjects
         {
             return
                 IsVisible ?
-                    DrawBuffer.CreateDrawCommandRoundRect(drawBuffer: drawBuffer, spriteSource: this, roundRRect: roundRect, paint: PaintProperties)
-                : DrawBuffer.CreateDrawCommandNode(drawBuffer: drawBuffer, spriteSource: this);
+                    DrawBuffer.CreateDrawCommandRoundRect(drawBuffer, this, roundRect, PaintProperties)
+                : DrawBuffer.CreateDrawCommandNode(drawBuffer, this);
         }
 
         override public void Destroy()

@@ -7,7 +7,7 @@ namespace DraneRex.Shared.Helpers
     /// List helpers; every method except CopyFromListToList returns a new list and leaves its
     /// inputs unchanged.
     /// </summary>
-    public class TableHelper
+    public static class TableHelper
     {
         //new List<T> to  new List<T>..the returned new List<T> is constructed ONE-By-One as ITEMS added to List<T>
         public static List<T> MergeListsIntoNewList<T>(List<T> A, List<T> B)
@@ -25,7 +25,7 @@ namespace DraneRex.Shared.Helpers
         /// <summary>
         /// Appends into B and returns that same list; B is changed in place.
         /// </summary>
-        public static List<T> CopyFromListToList<T>(List<T> A, List<T> B)
+        public static List<T> CopyFromListToList<T>(this List<T> A, List<T> B)
         {
             for (int i = 0; i < A.Count; i++)
                 B.Add(A[i]);

@@ -3,7 +3,6 @@
 using DraneRex.Shared.Config;
 using DraneRex.Shared.ContentData;
 using DraneRex.Shared.Helpers;
-using DraneRex.Shared.Interfaces.ThisDevice;
 using DraneRex.Shared.ViewModels;
 using SQLite;
 

@@ -5,7 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using DraneRex.Shared.Config;
 using DraneRex.Shared.Interfaces;
-using DraneRex.Shared.Interfaces.ThisDevice;
+using static DraneRex.Shared.Interfaces.ThisDevice;
 using DraneRex.Shared.ViewModels;
 
 namespace DraneRex.Shared.TextToSpeech

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using DraneRex.Shared.ContentData;
-using DraneRex.Shared.Extensions;
 using DraneRex.Shared.Helpers;
 using DraneRex.Shared.Models;
 using DraneRex.Shared.TextToSpeech;

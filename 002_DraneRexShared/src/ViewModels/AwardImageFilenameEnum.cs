@@ -1,7 +1,6 @@
 using System;
 using Newtonsoft.Json;
 using DraneRex.Shared.ContentData;
-using DraneRex.Shared.Extensions;
 using DraneRex.Shared.Helpers;
 using DraneRex.Shared.Models;
 using DraneRex.Shared.TextToSpeech;

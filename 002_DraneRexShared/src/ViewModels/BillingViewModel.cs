@@ -1,7 +1,7 @@
 using Plugin.InAppBilling;
 using DraneRex.Shared.Config;
 using DraneRex.Shared.Helpers;
-using DraneRex.Shared.Interfaces.ThisDevice;
+using static DraneRex.Shared.Interfaces.ThisDevice;
 using DraneRex.Shared.Models;
 using System;
 using System.Collections.Generic;

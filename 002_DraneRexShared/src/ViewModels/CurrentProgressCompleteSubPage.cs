@@ -1,9 +1,7 @@
 using DraneRex.Shared.Config;
 using DraneRex.Shared.ContentData;
-using DraneRex.Shared.Extensions;
 using DraneRex.Shared.Helpers;
 using DraneRex.Shared.Interfaces;
-using DraneRex.Shared.Localisation;
 using DraneRex.Shared.Models;
 
 namespace DraneRex.Shared.ViewModels

@@ -569,7 +569,7 @@ namespace DraneRex.Shared.ViewModels
             lock (LogicFrameController.lockLogicForMultiThreads)
             {
                 // Returns an empty string when there is no loop or no tutorial id.
-                return GameState.CurrentGameLoop?.GetTutorialUnitId()?.ToString() ?? "";
+                return GameState.CurrentGameLoop?.GetTutorialUnitId().ToString() ?? "";
             }           
         }
 

@@ -6,8 +6,6 @@ using System.Threading.Tasks;
 using SkiaSharp;
 using DraneRex.Shared.Config;
 using DraneRex.Shared.ContentData;
-using DraneRex.Shared.Exceptions;
-using DraneRex.Shared.Exercises;
 using DraneRex.Shared.GameConfig;
 using DraneRex.Shared.GameLoops;
 using DraneRex.Shared.GFXGameEngine;

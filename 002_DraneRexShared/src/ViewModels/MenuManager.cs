@@ -390,7 +390,7 @@ namespace DraneRex.Shared.ViewModels
             // A purchase tagged "ALL", a build with a free billing type, or the debug switch each
             // mark the whole app as bought.
             if (_localPurchases.Where(p => p.Tag == "ALL").FirstOrDefault() != null ||
-                MainConfig.PaidType == Enums.BillingTypeEnum.Free || MainConfig.Debug.IsCompleteAppPurchasedDebug)
+                MainConfig.PaidType == PaidTypeEnum.PAID || MainConfig.Debug.IsCompleteAppPurchasedDebug)
             {
                 IsCompleteAppPurchased = true;
             }
@@ -987,7 +987,7 @@ namespace DraneRex.Shared.ViewModels
             // The button is hidden when the build has no in-app billing or when there is more than
             // one purchase. Otherwise it shows, since the default is true. The debug switch forces
             // it on.
-            if (MainConfig.PaidType == Enums.BillingTypeEnum.Free || _localPurchases.Count > 1) //Don't display if no IAP or IAP has purchases in store
+            if (MainConfig.PaidType == PaidTypeEnum.PAID || _localPurchases.Count > 1) //Don't display if no IAP or IAP has purchases in store
             {
                 result = false;
             } else if (IsInEEA || _localPurchases.Count == 1)

@@ -8,7 +8,6 @@ using SkiaSharp;
 using DraneRex.Shared.Animations;
 using DraneRex.Shared.Audio;
 using DraneRex.Shared.Config;
-using DraneRex.Shared.Database;
 using DraneRex.Shared.GameConfig;
 using DraneRex.Shared.GFXGameEngine;
 using DraneRex.Shared.Models;
@@ -290,7 +289,7 @@ namespace DraneRex.Shared.ViewModels
 				// [ Animation Sequencing ]-------
 				if (CurrentSubPage == CurrentProgressCompleteSubPage.UNIT_COMPLETE)
 				{
-					animationData.JingleSound = isHasTrophy ? SoundClip.JINGLE_LEVEL_COMPLETE_TROPHY : SoundClip.JINGLE_LEVEL_COMPLETE_STANDARD;
+					animationData.JingleSound = isHasTrophy ? SoundClip.JINGLE_UNIT_COMPLETE_WITH_TROPHY : SoundClip.JINGLE_UNIT_COMPLETE;
 					animationController = new LevelCompleteAnimationSequencer(tickAnimationConfig, animationData);
 					animationController.ON_ANIMATION_COMPLETE += OnUnitCompleteAnimationComplete;
 				}
