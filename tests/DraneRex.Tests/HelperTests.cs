@@ -1,0 +1,18 @@
+using DraneRex.Shared.Helpers;
+using Xunit;
+
+namespace DraneRex.Tests
+{
+	public class HelperTests
+	{
+		[Fact]
+		public void ShuffleKeepsEveryItem()
+		{
+			var items = Enumerable.Range(0, 50).ToList();
+
+			var shuffled = TableHelper.ShuffleListIntoNewList(items);
+
+			Assert.Equal(items, shuffled.OrderBy(i => i));
+		}
+	}
+}
