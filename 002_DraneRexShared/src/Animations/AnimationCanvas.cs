@@ -91,7 +91,7 @@ namespace DraneRex.Shared.Animations
             base.Start();
         }
 
-        public virtual void OnBackgroundTouched(SpriteTouchedEventType touchType)
+        public override void OnBackgroundTouched(SpriteTouchedEventType touchType)
         {
 
         }
