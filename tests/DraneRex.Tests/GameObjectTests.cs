@@ -1,0 +1,141 @@
+using DraneRex.Shared.Audio;
+using DraneRex.Shared.Config;
+using DraneRex.Shared.ContentData;
+using DraneRex.Shared.GameConfig;
+using DraneRex.Shared.GameLoops;
+using DraneRex.Shared.GameObjects;
+using DraneRex.Shared.GFXGameEngine;
+using DraneRex.Shared.GFXSprites;
+using DraneRex.Shared.Interfaces;
+using DraneRex.Shared.TextToSpeech;
+using DraneRex.Shared.ViewModels;
+using SkiaSharp;
+using Xunit;
+
+namespace DraneRex.Tests
+{
+    public class GameObjectTests
+    {
+        /// <summary>Cards and passage boxes only ask the device for a typeface.</summary>
+        class Fonts : IResourceHelper
+        {
+            public SKTypeface GetSKTypeface(FontTypeEnum font) => SKTypeface.Default;
+            public SKBitmap GetSKBitmap(string fileName) => null;
+            public ITextToSpeech GetTextToSpeech() => null;
+            public ISimpleAudioPlayer GetAudioPlayer() => null;
+            public IAudioSFXAdapter GetAudioSFXPlayer(int channelCount) => null;
+            public void ResetCache() { }
+            public string GetStringResourceByKey(string key) => key;
+            public void GetBitmapDimensionsWithoutLoading(string name, out float w, out float h) { w = h = 1; }
+            public string[] GetLocaleArray() => new string[0];
+        }
+
+        class PlainCard : Card { public PlainCard(SprArgs args) : base(null, args) { } }
+
+        static CanvasProperties Props()
+        {
+            ThisDevice.ResourceHelper ??= new Fonts();
+            ColorConfig.SetUpColorGroups();
+            var size = new Size2D(344, 600);
+            return new CanvasProperties(new TouchableCanvasWindow(new CanvasConfig(size, size, new MinMax(1f, 2f), new Margin2D(), new Margin2D())));
+        }
+
+        static QuestionModelGrammar Question(string[] phrases, int correctCount, int optionIndex) =>
+            new QuestionModelGrammar(1, 0, 1, optionIndex, ConversationLineType.NONE, correctCount, phrases.Length - correctCount, phrases, phrases, null, "", "", "");
+
+        [Fact]
+        public void SpeedRisesOnCorrectAndFallsOnIncorrect()
+        {
+            AppDataViewModel.SetIntegerSetting(AppOptionEnum.IntGameSpeed, MainConfig.DefaultUserGameSpeed);
+            var speed = new GameSpeedManager(GameSpeedMode.SMASH, 600, 5);
+            float start = speed.CurrentGameSpeed;
+            speed.SetCorrect();
+            float afterCorrect = speed.CurrentGameSpeed;
+            speed.SetIncorrect();
+            speed.Destroy();
+            Assert.True(start > 0 && afterCorrect > start && speed.CurrentGameSpeed < afterCorrect);
+        }
+
+        [Fact]
+        public void CorrectionsGroupAcceptsTheRightWordAndRejectsTheWrongOne()
+        {
+            AppDataViewModel.SetStringSetting(AppOptionEnum.StrSelectedTTSLocale, "US");
+            AppDataViewModel.SetBooleanSetting(AppOptionEnum.IsTextToSpeechEnabled, false);
+            var group = new GroupCorrections(Props(), new SprArgs { W = 344, H = 500 },
+                Question(new[] { "She", "goes", "to school.", "go", "going" }, 3, 1), 0, ObjectUseMode.GAME, false);
+            int right = 0, wrong = 0;
+            group.CorrectAnswer += s => right++;
+            group.IncorrectAnswer += s => wrong++;
+            var options = group.Children.SelectMany(x => x.Children).OfType<CardWordOption>().ToList();
+
+            // The wrong word shown in the sentence is not offered again.
+            Assert.Equal(new[] { "goes", "going" }, options.Select(c => c.WrittenTextValue).OrderBy(x => x));
+            Drop(group, options.Single(c => !c.IsTargetWord));
+            Assert.Equal((0, 1), (right, wrong));
+            Drop(group, options.Single(c => c.IsTargetWord));
+            Assert.Equal((1, 1), (right, wrong));
+        }
+
+        static void Drop(GroupCorrections group, CardWordOption card)
+        {
+            var mask = group.SentenceInBox.GetCurrentMask().GlobalBounds;
+            card.IsFocus = true;
+            card.SetPositionGlobal(mask.MidX - card.W / 2, mask.MidY - card.H / 2);
+            group.DragAndDrop(card, new SpriteTouchedEventArgs { EventType = SpriteTouchedEventType.TOUCH_UP });
+        }
+
+        [Fact]
+        public void CardGridFillsRowsFromTheGridOrigin()
+        {
+            var parent = new Sprite();
+            var cards = new List<Card>();
+            GameObjectHelper.CreateCardGrid(Props(), new CardGridArgs
+            {
+                CreateCard = (args, vocab, mode) => new PlainCard(args),
+                Vocab = Enumerable.Range(0, 5).Select(i => new QuestionModelVocabCard()).ToList(),
+                Grid = new CardGridDimensions { X = 10, Y = 20, AdvanceX = 100, AdvanceY = 50, CardWidth = 90, CardHeight = 40, RowCount = 3, ColCount = 2 },
+                CardGroup = cards,
+                Parent = parent
+            });
+            Assert.Equal(new[] { (10f, 20f), (110f, 20f), (10f, 70f), (110f, 70f), (10f, 120f) }, cards.Select(c => (c.X, c.Y)));
+            Assert.Equal(cards, parent.Children.Cast<Card>());
+        }
+
+        [Fact]
+        public void WordCardsLandInSentenceOrderInsideTheBox()
+        {
+            var props = Props();
+            string[] words = { "I", "like", "green", "apples." };
+            var box = new PassageBoxSetCorrect(props, new SprArgs { W = 344, H = 48 }, new CardConfiguration(CardColorMode.CORRECT), Question(words, 4, 3));
+            List<Card> cards = words.Select((w, i) => (Card)new CardWordLink(props, new SprArgs { X = 50 * i, Y = 300, W = 344, H = 48 }, w, w, new CardConfiguration(CardColorMode.CHOICE), i)).ToList();
+
+            var points = GameObjectHelper.CalculateIndividualDestinationWordPositionsRelativeToPassageBox(props, cards, box, 0, 0, 344, 500, AlignmentHorizontal.LEFT, AlignmentVertical.TOP);
+
+            for (int i = 0; i < cards.Count; i++)
+            {
+                cards[i].SetPosition(points[i].X, points[i].Y);
+                Assert.InRange(cards[i].CenterX, box.Left, box.Right);
+                Assert.InRange(cards[i].CenterY, box.Top, box.Bottom);
+                if (i > 0)
+                    Assert.True(cards[i].CenterX > cards[i - 1].CenterX && cards[i].Y == cards[i - 1].Y);
+            }
+        }
+
+        [Fact]
+        public void GameplayTutorialTimerFiresOnceAndNeverWhenGameplayIsUnderstood()
+        {
+            LogicFrameController.Start();
+            var fired = new int[3];
+            var timers = new[] { new GameplayTutorialTimer(false), new GameplayTutorialTimer(true), new GameplayTutorialTimer(false) };
+            for (int i = 0; i < timers.Length; i++)
+            {
+                int n = i;
+                timers[i].TimerComplete += a => Interlocked.Increment(ref fired[n]);
+                timers[i].Reset(50);
+            }
+            timers[2].UserHasWorkedOutGameplay();
+            Thread.Sleep(600);
+            Assert.Equal(new[] { 1, 0, 0 }, fired);
+        }
+    }
+}
