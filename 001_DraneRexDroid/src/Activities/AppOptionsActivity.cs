@@ -134,7 +134,7 @@ namespace DraneRex.Droid.Activities
 				if (TranslationsManager.SupportsGrammarTranslations) {
 					string sEnableTranslations = ResourceHelper.GetString (Resource.String.EnableLanguageTranslations);
 
-					txtTranslations.SetText (PseudoHtmlToSpanConverter.StringToSpanWithFlagIfLanguageSupported (sEnableTranslations, Resource.Drawable.lang_RU, Resource.Drawable.lang_UA, Resource.Drawable.lang_DE), TextView.BufferType.Spannable);
+					txtTranslations.SetText (PseudoHtmlToSpanConverter.StringToSpanWithFlagIfLanguageSupported (sEnableTranslations, Resource.Dimension.flag_span_gap, Resource.Dimension.flag_span_width, Resource.Integer.flag_span_offset_y_percent), TextView.BufferType.Spannable);
 				} else {
 					rlyShowTranslations.Visibility = ViewStates.Gone;
 				}

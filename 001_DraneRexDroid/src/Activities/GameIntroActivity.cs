@@ -186,7 +186,7 @@ namespace DraneRex.Droid.Activities
 
                 if (gameIntroModel.ChapterTitleTrans != null)
                 {
-                    txtChapterTitleTrans.SetText(PseudoHtmlToSpanConverter.StringToSpanWithFlag(gameIntroModel.ChapterTitleTrans, Resource.Color.app_gray), TextView.BufferType.Spannable);
+                    txtChapterTitleTrans.SetText(PseudoHtmlToSpanConverter.StringToSpanWithFlag(gameIntroModel.ChapterTitleTrans, Resource.Dimension.flag_span_gap), TextView.BufferType.Spannable);
                     txtChapterTitleTrans.Visibility = Android.Views.ViewStates.Invisible;
                 }
                 else
@@ -196,7 +196,7 @@ namespace DraneRex.Droid.Activities
 
                 if (gameIntroModel.UnitTitleTrans != null)
                 {
-                    txtUnitTitleTrans.SetText(PseudoHtmlToSpanConverter.StringToSpanWithFlag(gameIntroModel.UnitTitleTrans, Resource.Color.app_gray), TextView.BufferType.Spannable);
+                    txtUnitTitleTrans.SetText(PseudoHtmlToSpanConverter.StringToSpanWithFlag(gameIntroModel.UnitTitleTrans, Resource.Dimension.flag_span_gap), TextView.BufferType.Spannable);
                     txtUnitTitleTrans.Visibility = Android.Views.ViewStates.Invisible;
                 }
                 else
