@@ -143,17 +143,17 @@ namespace DraneRex.Droid.Activities
 
 		private void ChkUseTranslations_CheckedChange (object? sender, CompoundButton.CheckedChangeEventArgs e)
 		{
-			AppDataViewModel.SetBooleanSetting (AppOptionEnum.ShowTranslations, chkUseTranslations.Checked);
+			AppDataViewModel.SetBooleanSetting (AppOptionEnum.IsUseTranslations, chkUseTranslations.Checked);
 		}
 
 		#region Checkboxes functionalities
 
         private void SoundEffectsCheckBox_CheckedChange (object? sender, CompoundButton.CheckedChangeEventArgs e) {
-	        AppDataViewModel.SetBooleanSetting (AppOptionEnum.SoundEffects, chkSoundEffects.Checked);
+	        AppDataViewModel.SetBooleanSetting (AppOptionEnum.IsSoundEffectsEnabled, chkSoundEffects.Checked);
         }
 
         private void TtsCheckBox_CheckedChange (object? sender, CompoundButton.CheckedChangeEventArgs e) {
-            AppDataViewModel.SetBooleanSetting (AppOptionEnum.TTS, chkTTS.Checked);
+            AppDataViewModel.SetBooleanSetting (AppOptionEnum.IsTextToSpeechEnabled, chkTTS.Checked);
         }
 
         private void ImgBackButton_Click(object sender, EventArgs e)
@@ -163,7 +163,7 @@ namespace DraneRex.Droid.Activities
         
         private void ChkTCountdownimerEnabled_CheckedChange (object? sender, CompoundButton.CheckedChangeEventArgs e)
 		{
-			AppDataViewModel.SetBooleanSetting (AppOptionEnum.Countdownimer, chkCountdownTimerEnabled.Checked);
+			AppDataViewModel.SetBooleanSetting (AppOptionEnum.IsCountdownTimerEnabled, chkCountdownTimerEnabled.Checked);
 		}
 
 		private void RbtUS_Click(object sender, EventArgs e)
@@ -172,7 +172,7 @@ namespace DraneRex.Droid.Activities
 			// is then spoken in the newly chosen voice.
 			rbtUK.Checked = false;
 			rbtUS.Checked = true;
-			AppDataViewModel.SetStringSetting(AppOptionEnum.EnglishDialect, EnglishDialect.American.ToString());
+			AppDataViewModel.SetStringSetting(AppOptionEnum.StrSelectedTTSLocale, EnglishDialect.US.ToString());
 			// Stopping first keeps the new sample from overlapping speech that is still playing.
 			TextToSpeechPlayer.Stop();
 			TextToSpeechPlayer.Speak(TextToSpeechPlayer.GetTTSLocaleNameSpokenString(), false);
@@ -182,7 +182,7 @@ namespace DraneRex.Droid.Activities
 		{
 			rbtUK.Checked = true;
 			rbtUS.Checked = false;
-			AppDataViewModel.SetStringSetting(AppOptionEnum.EnglishDialect, EnglishDialect.British.ToString());
+			AppDataViewModel.SetStringSetting(AppOptionEnum.StrSelectedTTSLocale, EnglishDialect.GB.ToString());
 			TextToSpeechPlayer.Stop();
 			TextToSpeechPlayer.Speak(TextToSpeechPlayer.GetTTSLocaleNameSpokenString(), false);
 		}
@@ -231,28 +231,28 @@ namespace DraneRex.Droid.Activities
         
         void GetPreferencesFromDatabase()
         {
-            chkSoundEffects.Checked = AppDataViewModel.GetBooleanSetting(AppOptionEnum.SoundEffects);
-            chkTTS.Checked = AppDataViewModel.GetBooleanSetting(AppOptionEnum.TTS);
-            chkUseTranslations.Checked = AppDataViewModel.GetBooleanSetting(AppOptionEnum.ShowTranslations);
-            chkCountdownTimerEnabled.Checked = AppDataViewModel.GetBooleanSetting(AppOptionEnum.Countdownimer);
-	        selectedLanguage = AppDataViewModel.GetStringSetting(AppOptionEnum.EnglishDialect);
-	        if (selectedLanguage == EnglishDialect.British.ToString()) {
+            chkSoundEffects.Checked = AppDataViewModel.GetBooleanSetting(AppOptionEnum.IsSoundEffectsEnabled);
+            chkTTS.Checked = AppDataViewModel.GetBooleanSetting(AppOptionEnum.IsTextToSpeechEnabled);
+            chkUseTranslations.Checked = AppDataViewModel.GetBooleanSetting(AppOptionEnum.IsUseTranslations);
+            chkCountdownTimerEnabled.Checked = AppDataViewModel.GetBooleanSetting(AppOptionEnum.IsCountdownTimerEnabled);
+	        selectedLanguage = AppDataViewModel.GetStringSetting(AppOptionEnum.StrSelectedTTSLocale);
+	        if (selectedLanguage == EnglishDialect.GB.ToString()) {
 		        rbtUK.Checked = true;
 		        rbtUS.Checked = false;
-	        } else if (selectedLanguage == EnglishDialect.American.ToString()) {
+	        } else if (selectedLanguage == EnglishDialect.US.ToString()) {
 		        rbtUK.Checked = false;
 		        rbtUS.Checked = true;
 	        } else {
 		        rbtUK.Checked = true;
 		        rbtUS.Checked = false;
 	        }
-            skbGameSpeed.Progress = AppDataViewModel.GetIntegerSetting(AppOptionEnum.GameDelay);
-            skbSpeechVolume.Progress = AppDataViewModel.GetIntegerSetting(AppOptionEnum.SpeechVolume);
+            skbGameSpeed.Progress = AppDataViewModel.GetIntegerSetting(AppOptionEnum.IntGameSpeed);
+            skbSpeechVolume.Progress = AppDataViewModel.GetIntegerSetting(AppOptionEnum.IntTextToSpeechVolume);
             // Rate and pitch are stored on a 50..150 scale, while the slider works in 0..100 and
             // is converted back in the ProgressChanged handlers. Both sides must use the same min
             // and max, or the value drifts on every save.
-            skbSpeechRate.Progress = ConvertScaleToPercent(AppDataViewModel.GetIntegerSetting(AppOptionEnum.SpeechRate), 50, 150);
-            skbSpeechPitch.Progress = ConvertScaleToPercent(AppDataViewModel.GetIntegerSetting(AppOptionEnum.SpeechPitch), 50, 150);
+            skbSpeechRate.Progress = ConvertScaleToPercent(AppDataViewModel.GetIntegerSetting(AppOptionEnum.IntTextToSpeechRate), 50, 150);
+            skbSpeechPitch.Progress = ConvertScaleToPercent(AppDataViewModel.GetIntegerSetting(AppOptionEnum.IntTextToSpeechPitch), 50, 150);
         }
 
         /// <summary>
@@ -275,22 +275,22 @@ namespace DraneRex.Droid.Activities
 
 		private void GameSpeedSeek_ProgressChanged (object? sender, ProgressChangedEventArgs e)
 		{
-			AppDataViewModel.SetIntegerSetting (AppOptionEnum.GameDelay, skbGameSpeed.Progress);
+			AppDataViewModel.SetIntegerSetting (AppOptionEnum.IntGameSpeed, skbGameSpeed.Progress);
 		}
 
 		private void SpeechVolumeSeek_ProgressChanged (object? sender, ProgressChangedEventArgs e)
 		{
-			AppDataViewModel.SetIntegerSetting (AppOptionEnum.SpeechVolume, skbSpeechVolume.Progress);
+			AppDataViewModel.SetIntegerSetting (AppOptionEnum.IntTextToSpeechVolume, skbSpeechVolume.Progress);
 		}
 		
 		private void SpeechRateSeek_ProgressChanged (object? sender, ProgressChangedEventArgs e)
         {
-	        AppDataViewModel.SetIntegerSetting (AppOptionEnum.SpeechRate, ConvertPercentToScale (skbSpeechRate.Progress, 50, 150));
+	        AppDataViewModel.SetIntegerSetting (AppOptionEnum.IntTextToSpeechRate, ConvertPercentToScale (skbSpeechRate.Progress, 50, 150));
         }
 
 		private void SpeechPitch_ProgressChanged (object? sender, ProgressChangedEventArgs e)
 		{
-			AppDataViewModel.SetIntegerSetting (AppOptionEnum.SpeechPitch, ConvertPercentToScale (skbSpeechPitch.Progress, 50, 150));
+			AppDataViewModel.SetIntegerSetting (AppOptionEnum.IntTextToSpeechPitch, ConvertPercentToScale (skbSpeechPitch.Progress, 50, 150));
 		}
 
 		public override void OnBackPressed ()

@@ -50,7 +50,7 @@ namespace DraneRex.Droid.Activities
                 btnPurchaseInChapter = (Button)FindViewById(Resource.Id.btnPurchaseInChapter);
 
                 txtPageTitle = (TextView)FindViewById(Resource.Id.txtPageTitle);
-                txtPageTitle.Text = MenuManager.GetTitle(MenuManager.TitleType.NAV_COURSE);
+                txtPageTitle.Text = MenuManager.GetTitle(MenuManager.TitleType.CurrentCourseTitleShort);
 
                 imgBackFromChapter = (FocusableImageViewButton)FindViewById(Resource.Id.imgBackFromChapter);
                 imgBackFromChapter.Click += ImgBackFromChapter_Click;

@@ -19,6 +19,9 @@ using DraneRex.Shared.Config;
 using DraneRex.Shared.Helpers;
 using DraneRex.Shared.Interfaces;
 using DraneRex.Shared.ViewModels;
+using GameConfig = DraneRex.Shared.GameConfig;
+using GFXGameEngine = DraneRex.Shared.GFXGameEngine;
+using GFXSprites = DraneRex.Shared.GFXSprites;
 
 namespace DraneRex.Droid.Activities
 {
@@ -441,7 +444,7 @@ namespace DraneRex.Droid.Activities
                 btnGameplayTutorialOK.SetY(canvasView.GetY() + gameViewModel.NativeOKButtonY);
                 tweenBtnGameplayTutorialOK.Tween(Resource.Animation.fade_in_250ms);
                 btnGameplayTutorialOK.Text =
-                    ResourceHelper.GetString(gameViewModel.GameplayTutorialButton == GameViewModel.GameplayTutorialButtonLabelType.OK ? Resource.String.button_ok : Resource.String.button_start);
+                    ResourceHelper.GetString(gameViewModel.GameplayTutorialButton == GameViewModel.GameplayTutorialButtonLabelType.CONTINUE ? Resource.String.button_ok : Resource.String.button_start);
 
                 gameViewModel.ShowGameplayTutorial();
 
@@ -716,16 +719,16 @@ namespace DraneRex.Droid.Activities
                 switch (e.Event.Action & MotionEventActions.Mask)
                 {
                     case MotionEventActions.Down:
-                        eventType = GFXGameEngine.SpriteTouchedEventType.Start;
+                        eventType = GFXGameEngine.SpriteTouchedEventType.TOUCH_DOWN;
                         break;
                     case MotionEventActions.Move:
-                        eventType = GFXGameEngine.SpriteTouchedEventType.Move;
+                        eventType = GFXGameEngine.SpriteTouchedEventType.TOUCH_MOVED;
                         break;
                     case MotionEventActions.Up:
-                        eventType = GFXGameEngine.SpriteTouchedEventType.End;
+                        eventType = GFXGameEngine.SpriteTouchedEventType.TOUCH_UP;
                         break;
                     default:
-                        eventType = GFXGameEngine.SpriteTouchedEventType.End;
+                        eventType = GFXGameEngine.SpriteTouchedEventType.TOUCH_UP;
                         break;
                 }
                 var touchEvent = new GFXGameEngine.SpriteTouchedEventArgs { X = e.Event.GetX(), Y = e.Event.GetY(), EventType = eventType };

@@ -99,7 +99,7 @@ namespace DraneRex.Droid.Activities
                 tutScrollLinearLayout = FindViewById<LinearLayout>(Resource.Id.tut_linearInner);
 
                 // Captured before any change on this screen so the starting TTS setting is kept.
-                _intitialTtsPreferenceForSaving = AppDataViewModel.GetBooleanSetting(AppOptionEnum.TTS_IS_ENABLED);
+                _intitialTtsPreferenceForSaving = AppDataViewModel.GetBooleanSetting(AppOptionEnum.IsTextToSpeechEnabled);
 
                 _Refresh();
             }
@@ -126,7 +126,7 @@ namespace DraneRex.Droid.Activities
             if (gameIntroModel.IsTranslateHintShown)
             {
                 dismissibleTipTranslate.Visibility = Android.Views.ViewStates.Invisible;
-                dismissibleTipTranslate.SetMessage(AppOptionEnum.TRANSLATION_POPUP_IS_SHOWN);
+                dismissibleTipTranslate.SetMessage(AppOptionEnum.IsShowTipHighlightToTranslate);
             }
             else
             {
@@ -136,7 +136,7 @@ namespace DraneRex.Droid.Activities
             if (gameIntroModel.IsSkipHintShown)
             {
                 dismissibleTipSkip.Visibility = Android.Views.ViewStates.Invisible;
-                dismissibleTipSkip.SetMessage(AppOptionEnum.SKIP_BUTTON_HINT);
+                dismissibleTipSkip.SetMessage(AppOptionEnum.IsShowTipSkipLevel);
             }
             else
             {
@@ -235,23 +235,23 @@ namespace DraneRex.Droid.Activities
         {
             switch (gameIntroModel.NextButtonTextLabel)
             {
-                case GameIntroViewModel.NextButtonText.START:
+                case GameIntroViewModel.NextButtonText.PLAY:
                     btnNext.Text = ResourceHelper.GetString(Resource.String.BTN_Start);
                     break;
-                case GameIntroViewModel.NextButtonText.FINISH:
+                case GameIntroViewModel.NextButtonText.CONTINUE:
                     btnNext.Text = ResourceHelper.GetString(Resource.String.BTN_Finish);
                     break;
-                case GameIntroViewModel.NextButtonText.BUY:
+                case GameIntroViewModel.NextButtonText.PURCHASE:
                     btnNext.Text = ResourceHelper.GetString(Resource.String.label_BTN_Buy_Block);
                     break;
             }
 
-            if (gameIntroModel.NextButtonTextLabel == GameIntroViewModel.NextButtonText.BUY)
+            if (gameIntroModel.NextButtonTextLabel == GameIntroViewModel.NextButtonText.PURCHASE)
             {
                 Android.Graphics.Drawables.Drawable leftDrawable = ResourceHelper.GetDrawable(Resource.Drawable.ic_lock_primary_20);
                 btnNext.SetCompoundDrawablesWithIntrinsicBounds(leftDrawable, null, null, null);
             }
-            else if (lastButtonText.HasValue && lastButtonText == GameIntroViewModel.NextButtonText.BUY)
+            else if (lastButtonText.HasValue && lastButtonText == GameIntroViewModel.NextButtonText.PURCHASE)
             {
                 Android.Graphics.Drawables.Drawable leftDrawable = ResourceHelper.GetDrawable(Resource.Drawable.ic_play_pure_small);
                 btnNext.SetCompoundDrawablesWithIntrinsicBounds(leftDrawable, null, null, null);
@@ -480,7 +480,7 @@ namespace DraneRex.Droid.Activities
         {
             // The flag tells the dialogue whether the next action is starting a unit, as opposed
             // to finishing or buying.
-            warningTTS = new DialogueWarningTTS(DialogueWarningTTS.CurrentActivity.GAME_INTRO, gameIntroModel.NextButtonTextLabel == GameIntroViewModel.NextButtonText.START);
+            warningTTS = new DialogueWarningTTS(DialogueWarningTTS.CurrentActivity.GAME_INTRO, gameIntroModel.NextButtonTextLabel == GameIntroViewModel.NextButtonText.PLAY);
             FragmentTransaction tmpTransaction = SupportFragmentManager.BeginTransaction();
             warningTTS.Cancelable = true;
             warningTTS.Show(tmpTransaction, "TTS");
@@ -510,7 +510,7 @@ namespace DraneRex.Droid.Activities
             {
                 switch (gameIntroModel.NextNavigation)
                 {
-                    case NavigationFlag.TO_GAME:
+                    case NavigationFlag.NEW_GAME_SCREEN:
                         warningTTS?.Hide();
                         // Touch is disabled before leaving so a second tap cannot start
                         // GameActivity twice; OnResume re-enables it on return.
@@ -520,10 +520,10 @@ namespace DraneRex.Droid.Activities
                         // here and OnRestart decides whether to reload.
                         GoToNewScene(typeof(GameActivity), false);
                         break;
-                    case NavigationFlag.TO_TTS_WARNING:
+                    case NavigationFlag.NEW_TTS_WARNING_FRAGMENT:
                         CreateWarningTTS();
                         break;
-                    case NavigationFlag.TO_IAB:
+                    case NavigationFlag.NEW_PURCHASE_SCREEN:
                         _isActivityTouchable = false;
                         gameIntroModel.OnIABClick();
                         Intent tmpIntent = new Intent(this, typeof(BillingOfferActivity));
@@ -705,12 +705,12 @@ namespace DraneRex.Droid.Activities
         private void DismissibleTipSkip_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
             // The checkbox means "don't show again", so the stored "shown" setting is its inverse.
-            AppDataViewModel.SetBooleanSetting(AppOptionEnum.SKIP_BUTTON_HINT, !e.IsChecked);
+            AppDataViewModel.SetBooleanSetting(AppOptionEnum.IsShowTipSkipLevel, !e.IsChecked);
         }
 
         private void DismissibleTipTranslate_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            AppDataViewModel.SetBooleanSetting(AppOptionEnum.TRANSLATION_POPUP_IS_SHOWN, !e.IsChecked);
+            AppDataViewModel.SetBooleanSetting(AppOptionEnum.IsShowTipHighlightToTranslate, !e.IsChecked);
         }
 
         protected override void OnPause()

@@ -17,7 +17,6 @@ using DraneRex.Shared.Config;
 using DraneRex.Shared.Helpers;
 using DraneRex.Shared.Interfaces;
 using DraneRex.Shared.Models;
-using DraneRex.Shared.Queries;
 using DraneRex.Shared.TextToSpeech;
 using DraneRex.Shared.ViewModels;
 
@@ -146,12 +145,12 @@ namespace DraneRex.Droid.Activities
                 // The tip shows while its setting is true, or when the debug flag forces it.
                 // CheckedChange is subscribed only in this branch; removing a handler that was
                 // never added in OnPause has no effect.
-                if (AppDataViewModel.GetBooleanSetting(AppOptionEnum.TipHighlightToTranslate) || MainConfig.Debug.ForceIsShowTipHighlightToTranslate)
+                if (AppDataViewModel.GetBooleanSetting(AppOptionEnum.IsShowTipHighlightToTranslate) || MainConfig.Debug.ForceIsShowTipHighlightToTranslate)
                 {
                     dismissibleTip.Visibility = ViewStates.Visible;
                     dismissibleTip.CheckedChange += DismissibleTip_CheckedChange;
 
-                    dismissibleTip.SetMessage(AppOptionEnum.TipHighlightToTranslate);
+                    dismissibleTip.SetMessage(AppOptionEnum.IsShowTipHighlightToTranslate);
                 }
                 else
                 {
@@ -183,7 +182,7 @@ namespace DraneRex.Droid.Activities
         {
             // Checking the box stores false, which hides the tip from the next resume onward;
             // unchecking stores true again.
-            AppDataViewModel.SetBooleanSetting(AppOptionEnum.TipHighlightToTranslate, !e.IsChecked);
+            AppDataViewModel.SetBooleanSetting(AppOptionEnum.IsShowTipHighlightToTranslate, !e.IsChecked);
         }
 
         protected override void OnDestroy()

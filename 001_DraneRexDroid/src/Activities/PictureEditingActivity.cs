@@ -17,8 +17,6 @@ using DraneRex.Shared.Helpers;
 using DraneRex.Shared.ImageEditing;
 using DraneRex.Shared.Interfaces;
 using DraneRex.Shared.ViewModels;
-using DraneRex.Shared.ViewModels.OutputData;
-using DraneRex.Shared.ViewModels.ResultData;
 using System;
 using System.Diagnostics;
 using System.Threading.Tasks;
@@ -112,11 +110,11 @@ namespace DraneRex.Droid.Activities
             {
                 PictureEditingMode mode =
                     (
-                        rb.Id == Resource.Id.imageEditorPosition ? PictureEditingMode.Position :
-                        rb.Id == Resource.Id.imageEditorScale ? PictureEditingMode.Scale :
-                        rb.Id == Resource.Id.imageEditorRotation ? PictureEditingMode.Rotation :
-                        rb.Id == Resource.Id.imageEditorToBack ? PictureEditingMode.Background :
-                        PictureEditingMode.Position
+                        rb.Id == Resource.Id.imageEditorPosition ? PictureEditingMode.POSITION :
+                        rb.Id == Resource.Id.imageEditorScale ? PictureEditingMode.SCALE :
+                        rb.Id == Resource.Id.imageEditorRotation ? PictureEditingMode.ROTATION :
+                        rb.Id == Resource.Id.imageEditorToBack ? PictureEditingMode.TO_BACK :
+                        PictureEditingMode.POSITION
                     );
 
                 picEditingViewModel.SetEditMode(mode);
@@ -237,10 +235,10 @@ namespace DraneRex.Droid.Activities
                 // are classed by their base action; anything else, such as Cancel, counts as Up.
                 SpriteTouchedEventType eventType =
                 (e.Event.Action & MotionEventActions.Mask) == MotionEventActions.Down
-                            ? SpriteTouchedEventType.Down
+                            ? SpriteTouchedEventType.TOUCH_DOWN
                             : (e.Event.Action & MotionEventActions.Mask) == MotionEventActions.Move
-                                ? SpriteTouchedEventType.Move
-                                : SpriteTouchedEventType.Up;
+                                ? SpriteTouchedEventType.TOUCH_MOVED
+                                : SpriteTouchedEventType.TOUCH_UP;
 
                 SpriteTouchedEventArgs spriteTouchedEventArgs = new SpriteTouchedEventArgs()
                 {

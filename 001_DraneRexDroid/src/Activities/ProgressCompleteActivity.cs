@@ -101,11 +101,11 @@ namespace DraneRex.Droid.Activities
 
 				navBarProgressComplete = FindViewById<RelativeLayout>(Resource.Id.navBarProgressComplete);
 
-				// Only the side paddings come from resources. The top margin, bottom margin and
-				// icon size are passed as 0.
-				viewModel = new ProgressCompleteViewModel(new NativeViewsOnCanvasDimensions(topMargin: 0, bottomMargin: 0, iconSize: 0, 
-					                                                                        paddingSidesSmall: ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.left_side_padding_without_iconsize), 
-					                                                                        paddingSidesLarge: ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.left_side_padding_with_iconsize)));
+				// Only the side paddings come from resources. The top margin, bottom padding,
+				// icon size, HUD and text heights are passed as 0.
+				viewModel = new ProgressCompleteViewModel(new NativeViewsOnCanvasDimensions(verticalMargin: 0, verticalPadding: 0, buttonSizeInPanel: 0, hudIconAreaHeightWithMargins: 0, textHeightInPanel: 0,
+					                                                                        horizontalPadding: ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.left_side_padding_without_iconsize), 
+					                                                                        horizontalMargin: ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.left_side_padding_with_iconsize)));
 
 				bannerAdView = FindViewById<BannerAdViewContainer>(Resource.Id.banner_ad_view);
 				bannerAdView.RefreshAdView(AdMobConstants.AdUnitBannerProgressComplete);
@@ -152,11 +152,11 @@ namespace DraneRex.Droid.Activities
 		{
 			string strLabelPlain = labelType switch
 			{
-				ProgressCompleteViewModel.NextButtonLabelType.Next => ResourceHelper.GetString(Resource.String.btnNext),
-				ProgressCompleteViewModel.NextButtonLabelType.Finish => ResourceHelper.GetString(Resource.String.btnFinish),
-				ProgressCompleteViewModel.NextButtonLabelType.RateScores => MenuManager.GetTitle(MenuManager.TitleType.RateScoresPage),
-				ProgressCompleteViewModel.NextButtonLabelType.PointsBreakdown => MenuManager.GetTitle(MenuManager.TitleType.PointsBreakdownPage),
-				ProgressCompleteViewModel.NextButtonLabelType.AppReview => MenuManager.GetTitle(MenuManager.TitleType.AppReviewPage),
+				ProgressCompleteViewModel.NextButtonLabelType.CONTINUE => ResourceHelper.GetString(Resource.String.btnNext),
+				ProgressCompleteViewModel.NextButtonLabelType.MENU => ResourceHelper.GetString(Resource.String.btnFinish),
+				ProgressCompleteViewModel.NextButtonLabelType.NEXT_CHAPTER => MenuManager.GetTitle(MenuManager.TitleType.NextChapterTitle),
+				ProgressCompleteViewModel.NextButtonLabelType.NEXT_UNIT => MenuManager.GetTitle(MenuManager.TitleType.NextUnitTitle),
+				ProgressCompleteViewModel.NextButtonLabelType.NEXT_COURSE => MenuManager.GetTitle(MenuManager.TitleType.NextCourseTitleShort),
 				_ => ResourceHelper.GetString(Resource.String.btnNext)
 			};
 
@@ -176,7 +176,7 @@ namespace DraneRex.Droid.Activities
 
 			// The rate dialog is only hooked up when the screen opens on the unit score page.
 			// ShowNativeAppReview unsubscribes itself, so it runs at most once.
-			if (viewModel.CurrentSubPage == CurrentProgressCompleteSubPage.UnitScorePage)
+			if (viewModel.CurrentSubPage == CurrentProgressCompleteSubPage.UNIT_COMPLETE)
 				viewModel.SHOW_RATE_DLG += ShowNativeAppReview;
 
 			viewModel.InitCanvasContent();
@@ -194,8 +194,8 @@ namespace DraneRex.Droid.Activities
 		{
 			viewModel.ANIMATION_COMPLETE -= _OnCanvasAnimationSequenceFinished;
 
-			// The app review sub-page has no list or header. Only the Next button fades in.
-			if (viewModel.CurrentSubPage != CurrentProgressCompleteSubPage.AppReviewPage)
+			// The app-complete sub-page has no list or header. Only the Next button fades in.
+			if (viewModel.CurrentSubPage != CurrentProgressCompleteSubPage.APP_COMPLETE)
 				SetUpNativeProgressAnimation();
 			else
 			{
@@ -255,16 +255,16 @@ namespace DraneRex.Droid.Activities
 			// The view changes are posted to the UI thread, because they touch views.
 			RunOnUiThread(() =>
 			{
-				if (viewModel.CurrentSubPage != CurrentProgressCompleteSubPage.AppReviewPage)
+				if (viewModel.CurrentSubPage != CurrentProgressCompleteSubPage.APP_COMPLETE)
 				{
 					SetRecyclerDimensions();
 					// The list source depends on the sub-page. Any other sub-page falls back to
 					// the unit titles and scores.
-					if (viewModel.CurrentSubPage == CurrentProgressCompleteSubPage.UnitScorePage)
+					if (viewModel.CurrentSubPage == CurrentProgressCompleteSubPage.UNIT_COMPLETE)
 						progressCompleteAdapter = new ProgressCompleteAdapter(MenuManager.GetCompleteUnitTitlesAndScore());
-					else if (viewModel.CurrentSubPage == CurrentProgressCompleteSubPage.ChapterScorePage)
+					else if (viewModel.CurrentSubPage == CurrentProgressCompleteSubPage.CHAPTER_COMPLETE)
 						progressCompleteAdapter = new ProgressCompleteAdapter(MenuManager.GetCompleteChapterTitles());
-					else if (viewModel.CurrentSubPage == CurrentProgressCompleteSubPage.CourseScorePage)
+					else if (viewModel.CurrentSubPage == CurrentProgressCompleteSubPage.COURSE_COMPLETE)
 						progressCompleteAdapter = new ProgressCompleteAdapter(MenuManager.GetCompleteCourseTitles());
 					else
 						progressCompleteAdapter = new ProgressCompleteAdapter(MenuManager.GetCompleteUnitTitlesAndScore());
@@ -275,9 +275,9 @@ namespace DraneRex.Droid.Activities
 					// the course for chapters, and a fixed string for the whole course.
 					txtProgressCompleteHeader.Text = viewModel.CurrentSubPage switch
 					{
-						CurrentProgressCompleteSubPage.UnitScorePage => viewModel.ChapterTitle,
-						CurrentProgressCompleteSubPage.ChapterScorePage => viewModel.CourseTitle,
-						CurrentProgressCompleteSubPage.CourseScorePage => ResourceHelper.GetString(Resource.String.progress_complete_all),
+						CurrentProgressCompleteSubPage.UNIT_COMPLETE => viewModel.ChapterTitle,
+						CurrentProgressCompleteSubPage.CHAPTER_COMPLETE => viewModel.CourseTitle,
+						CurrentProgressCompleteSubPage.COURSE_COMPLETE => ResourceHelper.GetString(Resource.String.progress_complete_all),
 						_ => viewModel.ChapterTitle,
 					};
 				}	
@@ -360,9 +360,9 @@ namespace DraneRex.Droid.Activities
 
 		private void GoForwardsToNext(object sender, EventArgs e)
 		{
-			// A Finish label leads to the course menu. Any other label moves to the next unit,
+			// A MENU label leads to the course menu. Any other label moves to the next unit,
 			// then closes this activity.
-			if(viewModel.NextButtonLabel == ProgressCompleteViewModel.NextButtonLabelType.Finish)
+			if(viewModel.NextButtonLabel == ProgressCompleteViewModel.NextButtonLabelType.MENU)
 				GoToCourseMenuActivity(null, null);
 			else
 			{ 

@@ -15,7 +15,6 @@ using DraneRex.Shared;
 using DraneRex.Shared.Config;
 using DraneRex.Shared.Helpers;
 using DraneRex.Shared.Interfaces;
-using DraneRex.Shared.Queries;
 using DraneRex.Shared.TextToSpeech;
 using DraneRex.Shared.ViewModels;
 using System;

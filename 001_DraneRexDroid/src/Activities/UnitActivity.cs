@@ -102,7 +102,7 @@ namespace DraneRex.Droid.Activities
 
         private void SetChapterTitle()
         {
-            chapterHeaderTitle.SetText(PseudoHtmlToSpanConverter.StringToSpanWithPrecedingColoredNumber(MenuManager.GetTitle(MenuManager.TitleType.CURRENT_CHAPTER), Resource.Color.colorPrimary, MenuManager.GetChapter().ChapterOrder, 2), TextView.BufferType.Spannable);
+            chapterHeaderTitle.SetText(PseudoHtmlToSpanConverter.StringToSpanWithPrecedingColoredNumber(MenuManager.GetTitle(MenuManager.TitleType.CurrentChapterTitle), Resource.Color.colorPrimary, MenuManager.GetChapter().ChapterOrder, 2), TextView.BufferType.Spannable);
         }
 
         private void SetupUnitRecyclerView()

@@ -8,6 +8,7 @@ using AndroidX.Core.Content;
 using DraneRex.Droid.Helpers;
 using DraneRex.Shared.Config;
 using DraneRex.Shared.Models;
+using DraneRex.Shared.ViewModels;
 using DraneRex.Droid.Views;
 
 namespace DraneRex.Droid.Adapters
@@ -35,11 +36,11 @@ namespace DraneRex.Droid.Adapters
             // not reached from it.
             switch (viewType)
             {
-                case AchievementData.VIEW_TYPE_STATS:
+                case AchievementsViewModel.TYPE_STATS:
                     itemView = LayoutInflater.From(parent.Context)
                         .Inflate(Resource.Layout.item_achievement_stats, parent, false);
                     return new AchievementStatsTypeViewHolder(itemView, OnClick);
-                case AchievementData.VIEW_TYPE_ROW:
+                case AchievementsViewModel.TYPE_ACHIEVEMENT:
                     itemView = LayoutInflater.From(parent.Context)
                         .Inflate(Resource.Layout.item_achievement, parent, false);
                     return new AchievementTypeViewHolder(itemView);
@@ -59,13 +60,13 @@ namespace DraneRex.Droid.Adapters
 
             switch (item.DataType)
             {
-                case AchievementData.VIEW_TYPE_STATS:
-                    return AchievementData.VIEW_TYPE_STATS;
-                case AchievementData.VIEW_TYPE_ROW:
-                    return AchievementData.VIEW_TYPE_ROW;
+                case AchievementsViewModel.TYPE_STATS:
+                    return AchievementsViewModel.TYPE_STATS;
+                case AchievementsViewModel.TYPE_ACHIEVEMENT:
+                    return AchievementsViewModel.TYPE_ACHIEVEMENT;
                 default:
                     // fail
-                    return AchievementData.VIEW_TYPE_STATS;
+                    return AchievementsViewModel.TYPE_STATS;
             }
         }
 
@@ -76,7 +77,7 @@ namespace DraneRex.Droid.Adapters
             {
                 switch (item.DataType)
                 {
-                    case AchievementData.VIEW_TYPE_STATS:
+                    case AchievementsViewModel.TYPE_STATS:
                         // The holder type matches DataType because GetItemViewType chose the view
                         // type from the same field.
                         var statsTypeViewHolder = viewHolder as AchievementStatsTypeViewHolder;
@@ -87,7 +88,7 @@ namespace DraneRex.Droid.Adapters
                         statsTypeViewHolder.txtStatsUnitsCompleted.Text = item.Stats.TotalUnitsCompleted;
                         break;
 
-                    case AchievementData.VIEW_TYPE_ROW:
+                    case AchievementsViewModel.TYPE_ACHIEVEMENT:
                         var viewHolderType = viewHolder as AchievementTypeViewHolder;
 
                         viewHolderType.txtAchievement.Text = item.Row.Title;

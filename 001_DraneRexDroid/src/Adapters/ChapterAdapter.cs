@@ -162,7 +162,7 @@ namespace DraneRex.Droid.Adapters
 
             //Translated sub title
             if (item.TitleTrans != null
-                && AppDataViewModel.GetBooleanSetting(AppOptionEnum.ShowEnglishTranslations))
+                && AppDataViewModel.GetBooleanSetting(AppOptionEnum.IsUseTranslations))
             {
                 holder.txtChapterBody.SetText(PseudoHtmlToSpanConverter.StringToSpanWithSymbolsReplaced(item.TitleTrans), TextView.BufferType.Spannable);
             }

@@ -145,7 +145,7 @@ namespace DraneRex.Droid.Adapters
                         // The translated subtitle is used only when one exists and the learner has
                         // turned translations on.
                         if (course.TitleTrans != null
-                            && AppDataViewModel.GetBooleanSetting(AppOptionEnum.ShowEnglishTranslations))
+                            && AppDataViewModel.GetBooleanSetting(AppOptionEnum.IsUseTranslations))
                         {
                             holder.txtCourseBody.Text = course.TitleTrans;
                         }

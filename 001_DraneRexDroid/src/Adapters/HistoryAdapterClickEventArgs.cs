@@ -16,6 +16,6 @@ namespace DraneRex.Droid.Adapters
         /// <summary>
         /// When no locale is set, it defaults to the American dialect, as for plain row clicks.
         /// </summary>
-        public string Locale { get; set; } = EnglishDialect.en_US.ToString();
+        public string Locale { get; set; } = EnglishDialect.US.ToString();
     }
 }

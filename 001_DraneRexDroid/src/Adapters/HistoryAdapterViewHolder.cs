@@ -42,12 +42,12 @@ namespace DraneRex.Droid.Adapters
 
             // An unsupported locale leaves its button and flag with no handler and hides both, so
             // no row can request a voice the device lacks.
-            if (Shared.TextToSpeech.TextToSpeechPlayer.IsTTSLocaleSupported(EnglishDialect.en_GB.ToString()))
+            if (Shared.TextToSpeech.TextToSpeechPlayer.IsTTSLocaleSupported(EnglishDialect.GB.ToString()))
             {
-                btnListenGB.Click += (sender, e) => listenClickListener(new HistoryAdapterClickEventArgs { View = itemView, Position = AbsoluteAdapterPosition, Locale = EnglishDialect.en_GB.ToString() });
+                btnListenGB.Click += (sender, e) => listenClickListener(new HistoryAdapterClickEventArgs { View = itemView, Position = AbsoluteAdapterPosition, Locale = EnglishDialect.GB.ToString() });
                 // The flag image raises the same listen event as the button, so a tap on either
                 // plays the same dialect.
-                imgFlagGB.Click += (sender, e) => listenClickListener(new HistoryAdapterClickEventArgs { View = itemView, Position = AbsoluteAdapterPosition, Locale = EnglishDialect.en_GB.ToString() });
+                imgFlagGB.Click += (sender, e) => listenClickListener(new HistoryAdapterClickEventArgs { View = itemView, Position = AbsoluteAdapterPosition, Locale = EnglishDialect.GB.ToString() });
             }
             else
             {
@@ -55,10 +55,10 @@ namespace DraneRex.Droid.Adapters
                 imgFlagGB.Visibility = ViewStates.Gone;
             }
             
-            if (Shared.TextToSpeech.TextToSpeechPlayer.IsTTSLocaleSupported(EnglishDialect.en_US.ToString()))
+            if (Shared.TextToSpeech.TextToSpeechPlayer.IsTTSLocaleSupported(EnglishDialect.US.ToString()))
             {
-                btnListenUS.Click += (sender, e) => listenClickListener(new HistoryAdapterClickEventArgs { View = itemView, Position = AbsoluteAdapterPosition, Locale = EnglishDialect.en_US.ToString() });
-                imgFlagUS.Click += (sender, e) => listenClickListener(new HistoryAdapterClickEventArgs { View = itemView, Position = AbsoluteAdapterPosition, Locale = EnglishDialect.en_US.ToString() });
+                btnListenUS.Click += (sender, e) => listenClickListener(new HistoryAdapterClickEventArgs { View = itemView, Position = AbsoluteAdapterPosition, Locale = EnglishDialect.US.ToString() });
+                imgFlagUS.Click += (sender, e) => listenClickListener(new HistoryAdapterClickEventArgs { View = itemView, Position = AbsoluteAdapterPosition, Locale = EnglishDialect.US.ToString() });
             }
             else
             {

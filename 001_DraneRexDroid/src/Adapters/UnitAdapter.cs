@@ -11,7 +11,6 @@ using DraneRex.Shared.ContentData;
 using DraneRex.Shared.Enums;
 using DraneRex.Shared.Interfaces;
 using DraneRex.Shared.Models;
-using DraneRex.Shared.Repository;
 using DraneRex.Shared.TextToSpeech;
 using DraneRex.Shared.ViewModels;
 
@@ -94,7 +93,7 @@ namespace DraneRex.Droid.Adapters
             var holder = viewHolder as UnitAdapterViewHolder;
 
             // Text
-            if (item.TitleTrans != null && AppDataViewModel.GetBooleanSetting(AppOptionEnum.ShowTitleTranslation))
+            if (item.TitleTrans != null && AppDataViewModel.GetBooleanSetting(AppOptionEnum.IsUseTranslations))
                 holder.txtUnitBody.SetText(PseudoHtmlToSpanConverter.StringToSpanWithSymbolsReplaced(item.TitleTrans), TextView.BufferType.Spannable);
             else
                 holder.txtUnitBody.Visibility = ViewStates.Gone;
@@ -194,7 +193,7 @@ namespace DraneRex.Droid.Adapters
             {
                 // A warning is shown when the speech engine is missing or listening is turned off,
                 // and the guide icon replaces play.
-                if (!TextToSpeechPlayer.IsInstalled || !AppDataViewModel.GetBooleanSetting(AppOptionEnum.ListeningEnabled))
+                if (!TextToSpeechPlayer.IsInstalled || !AppDataViewModel.GetBooleanSetting(AppOptionEnum.IsTextToSpeechEnabled))
                 {
                     holder.imgTTSWarning.Visibility = ViewStates.Visible;
                     holder.imgGuide.Visibility = ViewStates.Visible;

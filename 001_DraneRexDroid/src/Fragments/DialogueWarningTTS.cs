@@ -111,7 +111,7 @@ namespace DraneRex.Droid.Fragments
                     ((PanelDownloadTts)normalisePanel).ActivateIfRequired();
                 }
 
-                TtsEnabled = AppDataViewModel.GetBooleanSetting(AppOptionEnum.GameTTSEnabled);
+                TtsEnabled = AppDataViewModel.GetBooleanSetting(AppOptionEnum.IsTextToSpeechEnabled);
 
                 // The toggle panel is hidden when text-to-speech is already on, so the
                 // check-change handler is only attached when it is off.
@@ -180,7 +180,7 @@ namespace DraneRex.Droid.Fragments
         }
         private void ChkTTS_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            AppDataViewModel.SetBooleanSetting(AppOptionEnum.GameTTSEnabled, chkTTS.Checked);
+            AppDataViewModel.SetBooleanSetting(AppOptionEnum.IsTextToSpeechEnabled, chkTTS.Checked);
 
             TtsEnabled = chkTTS.Checked;
 

@@ -35,33 +35,33 @@ public class PseudoHtmlToSpanConverter
     {
         return spanType switch
         {
-                SpanType.BulletBlack => 
+                SpanType.TITLE_LEGEND => 
                     Resource.Drawable.ic_bullet_black,
-                SpanType.Curly => 
+                SpanType.TITLE_STUDY => 
                     Resource.Drawable.ic_bullet_curly,
-                SpanType.Arrow => 
+                SpanType.BULLET_EX => 
                     Resource.Drawable.ic_bullet_arrow,
-                SpanType.RedCircle => 
+                SpanType.SYMBOL_NEG => 
                     Resource.Drawable.ic_bullet_redcircle,
-                SpanType.BlackCircle => 
+                SpanType.SYMBOL_GB => 
                     Resource.Drawable.ic_bullet_blackcircle,
-                SpanType.RedTriangle => 
+                SpanType.TITLE_WARNING => 
                     Resource.Drawable.ic_bullet_redtriangle,
-                SpanType.BulletBlue => 
+                SpanType.SYMBOL_US => 
                     Resource.Drawable.ic_bullet_blue,
-                SpanType.BulletGreen => 
+                SpanType.SYMBOL_TICK => 
                     Resource.Drawable.ic_bullet_green,
-                SpanType.Warning => 
+                SpanType.BULLET_B => 
                     Resource.Drawable.ic_warning,
-                SpanType.RightOrWrongCheck => 
+                SpanType.BULLET_A => 
                     Resource.Drawable.ic_bullet_check,
-                SpanType.RightArrow => 
+                SpanType.SYMBOL_ARROW => 
                     Resource.Drawable.ic_bullet_arrowright,
-                SpanType.BulletRed => 
+                SpanType.SYMBOL_CROSS => 
                     Resource.Drawable.ic_bullet_red,
-                SpanType.GreenCircle => 
+                SpanType.SYMBOL_POS => 
                     Resource.Drawable.ic_bullet_greencircle,
-                SpanType.BlueCircle => 
+                SpanType.SYMBOL_QUESTION => 
                     Resource.Drawable.ic_bullet_bluecircle,
         _ => null
         };
@@ -75,7 +75,7 @@ public class PseudoHtmlToSpanConverter
     {
         return symbol switch
         {
-            SpanType.Curly =>
+            SpanType.TITLE_STUDY =>
                 ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.textSpansCurlyYOffsetFine),
             _ => 0
         };
@@ -85,29 +85,29 @@ public class PseudoHtmlToSpanConverter
     {
         return symbol switch
         {
-            SpanType.Curly =>
+            SpanType.TITLE_STUDY =>
                 ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.textSpansCurlyXOffsetFine),
-            SpanType.RedTriangle =>
+            SpanType.TITLE_WARNING =>
                 ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.textSpansRedTriangleXOffsetFine),
-            SpanType.BulletBlack =>
+            SpanType.TITLE_LEGEND =>
                 ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.textSpansBulletXOffsetFine),
             _ => 0
         };
     }
 
     /// <summary>
-    /// Curly, RedTriangle and BulletBlack are drawn 20% larger than the text-based size; callers
-    /// multiply this by textSizeMultiplier, so 1.2 with a multiplier of 1.5 gives 1.8.
+    /// TITLE_STUDY, TITLE_WARNING and TITLE_LEGEND are drawn 20% larger than the text-based
+    /// size; callers multiply this by textSizeMultiplier, so 1.2 with a multiplier of 1.5 gives 1.8.
     /// </summary>
     private static float SymbolSizeMultiplier(SpanType symbol)
     {
         return symbol switch
         {
-            SpanType.Curly =>
+            SpanType.TITLE_STUDY =>
                 1.2f,
-            SpanType.RedTriangle =>
+            SpanType.TITLE_WARNING =>
                 1.2f,
-            SpanType.BulletBlack =>
+            SpanType.TITLE_LEGEND =>
                 1.2f,
             _ => 1
         };
@@ -117,11 +117,11 @@ public class PseudoHtmlToSpanConverter
     {
         return symbol switch
         {
-            SpanType.Curly =>
+            SpanType.TITLE_STUDY =>
                 ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.textSpansLargeGapWidth),
-            SpanType.RedTriangle =>
+            SpanType.TITLE_WARNING =>
                 ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.textSpansLargeGapWidth),
-            SpanType.BulletBlack =>
+            SpanType.TITLE_LEGEND =>
                 ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.textSpansLargeGapWidth),
             _ => 0
         };
@@ -134,7 +134,7 @@ public class PseudoHtmlToSpanConverter
     {
         return symbol switch
         {
-            SpanType.RedTriangle => 
+            SpanType.TITLE_WARNING => 
                 ResourceHelper.GetColor(Resource.Color.red),
             _ => null
         };
@@ -156,18 +156,18 @@ public class PseudoHtmlToSpanConverter
         {   
             var sC = spanList[i];
             var end = sC.Start + sC.Length;
-            // ColorKeyUnderline is rendered only as bold here; its colour comes from a separate
+            // TABLE_LIST_HEADER is rendered only as bold here; its colour comes from a separate
             // colour-key span, if the list has one.
-            if (sC.SpanType == SpanType.ColorKeyUnderline || sC.SpanType == SpanType.Bold)
+            if (sC.SpanType == SpanType.TABLE_LIST_HEADER || sC.SpanType == SpanType.BOLD)
             {
                 sp.SetSpan(new StyleSpan(TypefaceStyle.Bold), sC.Start,end,
                     Spans.SpanTypes.ExclusiveExclusive);
             }
-            else if (sC.SpanType == SpanType.NoSpacingLeadingMargin || sC.SpanType == SpanType.Indent)
+            else if (sC.SpanType == SpanType.BULLET_INDENT || sC.SpanType == SpanType.BULLET)
             {
-                // Indent gets the bullet alone; only NoSpacingLeadingMargin also pushes the
+                // BULLET gets the bullet alone; only BULLET_INDENT also pushes the
                 // paragraph in by the bullet indent width.
-                if(sC.SpanType == SpanType.NoSpacingLeadingMargin)
+                if(sC.SpanType == SpanType.BULLET_INDENT)
                 {
                     var margin = ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.textSpansIndentWidthBullet);
                     sp.SetSpan(new LeadingMarginSpanStandard(margin), sC.Start, end, Spans.SpanTypes.ExclusiveExclusive);
@@ -182,7 +182,7 @@ public class PseudoHtmlToSpanConverter
                         textSizeMultiplier),
                     sC.Start, end, Spans.SpanTypes.ExclusiveExclusive);
             }
-            else if (sC.SpanType == SpanType.Arrow || sC.SpanType == SpanType.RightOrWrongCheck || sC.SpanType == SpanType.Warning)
+            else if (sC.SpanType == SpanType.BULLET_EX || sC.SpanType == SpanType.BULLET_A || sC.SpanType == SpanType.BULLET_B)
             {
                 // These image bullets always get the standard bullet indent, so wrapped lines line
                 // up under the text and not under the picture.
@@ -201,7 +201,7 @@ public class PseudoHtmlToSpanConverter
                             Color.White),
                         sC.Start, end, Spans.SpanTypes.ExclusiveExclusive);
             }
-            else if (sC.SpanType == SpanType.Curly || sC.SpanType == SpanType.BulletBlack || sC.SpanType == SpanType.RedTriangle)
+            else if (sC.SpanType == SpanType.TITLE_STUDY || sC.SpanType == SpanType.TITLE_LEGEND || sC.SpanType == SpanType.TITLE_WARNING)
             {
                 var height = ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.textSpansBaseHeight);
                 var bitmap = SymbolCodeToBitmap(sC.SpanType);
@@ -234,9 +234,9 @@ public class PseudoHtmlToSpanConverter
                         Spans.SpanTypes.ExclusiveExclusive);
                 }
             }
-            else if (sC.SpanType == SpanType.TranslationSmall || sC.SpanType == SpanType.Translation || sC.SpanType == SpanType.TranslationSmallIndented)
+            else if (sC.SpanType == SpanType.TRANS_ROW || sC.SpanType == SpanType.TRANS_LIST || sC.SpanType == SpanType.TRANS_ROW_INDENT)
             {
-                if(sC.SpanType == SpanType.TranslationSmallIndented)
+                if(sC.SpanType == SpanType.TRANS_ROW_INDENT)
                 {
                     var margin = ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.textSpansIndentWidthBullet);
                     sp.SetSpan(new LeadingMarginSpanStandard(margin),sC.Start,end,
@@ -244,16 +244,16 @@ public class PseudoHtmlToSpanConverter
                 }
                 sp.SetSpan(new StyleSpan(TypefaceStyle.Italic), sC.Start,end,
                     Spans.SpanTypes.ExclusiveExclusive);
-                if(sC.SpanType == SpanType.TranslationSmall || sC.SpanType == SpanType.TranslationSmallIndented)
+                if(sC.SpanType == SpanType.TRANS_ROW || sC.SpanType == SpanType.TRANS_ROW_INDENT)
                 {
                     // The integer resource is a percentage, so 80 gives a RelativeSizeSpan of 0.8.
                     sp.SetSpan(new RelativeSizeSpan((ResourceHelper.GetInteger(Resource.Integer.textSpansSmallTextSizePercent) * 0.01f)), sC.Start,end,
                         Spans.SpanTypes.ExclusiveExclusive);
                 }
                 // The flag used depends both on grammar translations being supported and on the
-                // user's GrammarTranslation setting; with no matching flag, the translation is
+                // user's IsUseTranslations setting; with no matching flag, the translation is
                 // shown without one.
-                var g = ResourceHelper.GetFlagDrawableId(TranslationsManager.SupportsGrammarTranslations && AppDataViewModel.GetBooleanSetting(AppOptionEnum.GrammarTranslation),
+                var g = ResourceHelper.GetFlagDrawableId(TranslationsManager.SupportsGrammarTranslations && AppDataViewModel.GetBooleanSetting(AppOptionEnum.IsUseTranslations),
                     TranslationsManager.DatabaseLanguageString);
                 if(g != null)
                 {
@@ -289,7 +289,7 @@ public class PseudoHtmlToSpanConverter
                         sC.Start, end, Spans.SpanTypes.ExclusiveExclusive);
                 }
             }
-            else if (sC.SpanType == SpanType.Blank)
+            else if (sC.SpanType == SpanType.BLANK)
             {
                 // For a blank, SpanInfoInt holds a dimension resource id for the gap width; with
                 // no id, the text is left as it is and no blank is drawn.
@@ -308,11 +308,11 @@ public class PseudoHtmlToSpanConverter
     /// These bounds are public static fields that are not readonly, so code elsewhere can move
     /// them; they are read on every conversion.
     /// </summary>
-    public static int ColorEnumRangeStart = (int) SpanType.ColorKeyRed;
-    public static int ColorEnumRangeEnd = (int) SpanType.ColorKeyDefinition;
+    public static int ColorEnumRangeStart = (int) SpanType.COLOR_TARGET;
+    public static int ColorEnumRangeEnd = (int) SpanType.COLOR_EX_4;
 
-    public static int SymbolEnumRangeStart = (int) SpanType.BulletBlue;
-    public static int SymbolEnumRangeEnd = (int) SpanType.RightArrow;
+    public static int SymbolEnumRangeStart = (int) SpanType.SYMBOL_US;
+    public static int SymbolEnumRangeEnd = (int) SpanType.SYMBOL_ARROW;
 
     /// <summary>
     /// Caches resolved key colours per SpanType. It is filled lazily and never cleared, so a colour
@@ -384,13 +384,13 @@ public class PseudoHtmlToSpanConverter
     {
         return spanType switch
         {
-            SpanType.ColorKeyMaroon => ResourceHelper.GetColor(Resource.Color.key_maroon),
-            SpanType.ColorKeyRed => ResourceHelper.GetColor(Resource.Color.key_red),
-            SpanType.ColorKeyGreen => ResourceHelper.GetColor(Resource.Color.key_green),
-            SpanType.ColorKeyBlue => ResourceHelper.GetColor(Resource.Color.key_blue),
-            SpanType.ColorKeyGray => ResourceHelper.GetColor(Resource.Color.key_gray),
-            SpanType.ColorKeyDefinition => ResourceHelper.GetColor(Resource.Color.key_gold),
-            SpanType.ColorKeyOrange => ResourceHelper.GetColor(Resource.Color.key_orange),
+            SpanType.COLOR_TARGET_2 => ResourceHelper.GetColor(Resource.Color.key_maroon),
+            SpanType.COLOR_TARGET => ResourceHelper.GetColor(Resource.Color.key_red),
+            SpanType.COLOR_EX_1 => ResourceHelper.GetColor(Resource.Color.key_green),
+            SpanType.COLOR_EX_2 => ResourceHelper.GetColor(Resource.Color.key_blue),
+            SpanType.COLOR_INCORRECT => ResourceHelper.GetColor(Resource.Color.key_gray),
+            SpanType.COLOR_EX_4 => ResourceHelper.GetColor(Resource.Color.key_gold),
+            SpanType.COLOR_EX_3 => ResourceHelper.GetColor(Resource.Color.key_orange),
             _ => ResourceHelper.GetColor(MainConfig.Debug.ExportTutorialViewsAsPngs && MainConfig.Debug.InvertTutorialColorsForPrinting ?
                 Resource.Color.text_on_light :
                 Resource.Color.ThemeActivity_TextViewStyle_TextColor)
@@ -403,7 +403,7 @@ public class PseudoHtmlToSpanConverter
         // index 0.
         var newText = $"_{s}";//Insert placeholder for image text into first character, to be replaced by image afterward
         var spannable = new Android.Text.SpannableString(newText);
-        var g = ResourceHelper.GetFlagDrawableId(TranslationsManager.SupportsGrammarTranslations && AppDataViewModel.GetBooleanSetting(AppOptionEnum.GrammarTranslation),
+        var g = ResourceHelper.GetFlagDrawableId(TranslationsManager.SupportsGrammarTranslations && AppDataViewModel.GetBooleanSetting(AppOptionEnum.IsUseTranslations),
             TranslationsManager.DatabaseLanguageString);
         if(g != null)
         {
@@ -421,7 +421,7 @@ public class PseudoHtmlToSpanConverter
         int widthDimenId, int offsetYPercentId)
     {
         Android.Text.SpannableString spannable;
-        // Unlike StringToSpanWithFlag, this ignores the user's GrammarTranslation setting, so the
+        // Unlike StringToSpanWithFlag, this ignores the user's IsUseTranslations setting, so the
         // flag shows whenever the language is supported.
         var flagDrawableId = ResourceHelper.GetFlagDrawableId(TranslationsManager.SupportsGrammarTranslations,
             TranslationsManager.DatabaseLanguageString);
@@ -473,7 +473,7 @@ public class PseudoHtmlToSpanConverter
         var arrowIndex = text.IndexOf('→');
         if (arrowIndex > -1)
         {
-            var b = SymbolCodeToBitmap(SpanType.RightArrow);
+            var b = SymbolCodeToBitmap(SpanType.SYMBOL_ARROW);
             if (b != null)
             {
                 s.SetSpan(

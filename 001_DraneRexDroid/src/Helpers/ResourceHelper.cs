@@ -97,11 +97,11 @@ namespace DraneRex.Droid.Helpers
             // Any font value that is not listed falls back to the Light weight.
             int fontId = font switch
             {
-                FontTypeEnum.GenShinGothic_Medium => Resource.Raw.GenShinGothic_Medium,
-                FontTypeEnum.GenShinGothic_Light => Resource.Raw.GenShinGothic_Light,
-                FontTypeEnum.GenShinGothic_Regular => Resource.Raw.GenShinGothic_Regular,
-                FontTypeEnum.GenShinGothic_Bold => Resource.Raw.GenShinGothic_Bold,
-                FontTypeEnum.GenShinGothic_Heavy => Resource.Raw.GenShinGothic_Heavy,
+                FontTypeEnum.GAME => Resource.Raw.GenShinGothic_Medium,
+                FontTypeEnum.DEFAULT => Resource.Raw.GenShinGothic_Light,
+                FontTypeEnum.TRANSLATION => Resource.Raw.GenShinGothic_Regular,
+                FontTypeEnum.TITLES => Resource.Raw.GenShinGothic_Bold,
+                FontTypeEnum.VIBE => Resource.Raw.GenShinGothic_Heavy,
                 _ => Resource.Raw.GenShinGothic_Light
             };
 

@@ -81,11 +81,11 @@ namespace DraneRex.Droid.SetupScripts
             ThisDevice.IsLowSpec = Build.VERSION.SdkInt > BuildVersionCodes.P ? false : true;
 
             // set up database interfaces
-            DatabaseManager.SetDatabasePath(DataBaseType.GameContentDatabase,
+            DatabaseManager.SetDatabasePath(DataBaseType.CONTENT_DATA,
                 System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Shared.Config.MainConfig.CurrentContentDatabaseFilename));
             // Both databases sit in the app's private Personal folder. Their paths must be set
             // before InitiDictionary.
-            DatabaseManager.SetDatabasePath(DataBaseType.GameUserDataDatabase,
+            DatabaseManager.SetDatabasePath(DataBaseType.SAVE_DATA,
                 System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Shared.Config.MainConfig.CurrentUserDataDatabaseFilename));
 
             DatabaseManager.InitiDictionary();

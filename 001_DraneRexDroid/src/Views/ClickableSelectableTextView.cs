@@ -6,7 +6,6 @@ using Android.Views.InputMethods;
 using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.Widget;
-using DraneRex.Shared.ViewModels.Properties;
 using System.Diagnostics;
 using static Android.Views.View;
 

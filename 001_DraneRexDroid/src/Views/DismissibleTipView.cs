@@ -8,7 +8,6 @@ using DraneRex.Shared.Interfaces;
 using DraneRex.Shared.ViewModels;
 using System;
 using Application = Android.App.Application;
-using NavigationViewModel = DraneRex.Shared.ViewModels.NavigationViewModel;
 
 namespace DraneRex.Droid.Views
 {
@@ -144,14 +143,14 @@ namespace DraneRex.Droid.Views
 
         public void SetMessage(AppOptionEnum appOption)
         {
-            if (appOption == AppOptionEnum.EnableLineBreakInFullScreen)
+            if (appOption == AppOptionEnum.IsLineBreakInFullScreenEnabled)
             {
                 var tempText = ResourceHelper.GetString(Resource.String.settings_option_description_linebreak);
                 _text = string.Format("{0} {1}", ResourceHelper.GetString(Resource.String.settings_tip_linebreak_header), tempText);
                 // Going through the property also pushes the text into the message view.
                 Text = _text;
             }
-            else if (appOption == AppOptionEnum.EnableWordWrap)
+            else if (appOption == AppOptionEnum.IsWordWrapEnabled)
             {
                 var headerText = ResourceHelper.GetString(Resource.String.settings_tip_linebreak_header);
                 var tempText = ResourceHelper.GetString(Resource.String.settings_option_description_word_wrap);
@@ -166,7 +165,7 @@ namespace DraneRex.Droid.Views
                 // though _text was updated.
                 if (replaceBitmap != null && placeholerOrigin > -1)
                 {
-                    ss.SetSpan(new WMImageTextReplacementSpan(replaceBitmap), placeholerOrigin, placeholerOrigin + 2, SpanTypes.ExclusiveExclusive);
+                    ss.SetSpan(new WMImageTextReplacementSpan(replaceBitmap, 0, 1f), placeholerOrigin, placeholerOrigin + 2, SpanTypes.ExclusiveExclusive);
                     txtTipMessage?.SetText(ss, TextView.BufferType.Spannable);
                 }
             }

@@ -6,7 +6,6 @@ using Android.Widget;
 using Android.Views;
 using Android.Graphics;
 using Android.Views.InputMethods;
-using DraneRex.Shared.InteractiveContent;
 using DraneRex.Shared.ContentData;
 
 namespace DraneRex.Droid.Views

@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Text;
 using Android.Views;
 using AndroidX.AppCompat.Widget;
-using DraneRex.Shared.ViewModels.Properties;
 
 namespace DraneRex.Droid.Views
 {

@@ -47,7 +47,7 @@ namespace DraneRex.Droid.Views
             LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent);
 
             _IsSupportsGrammarTranslations = TranslationsManager.SupportsGrammarTranslations &&
-                AppDataViewModel.GetBooleanSetting(AppOptionEnum.GTStateLangOptionInTutorials);
+                AppDataViewModel.GetBooleanSetting(AppOptionEnum.IsUseTranslations);
         }
 
         public TutorialView(Context context) : base(context)
@@ -57,7 +57,7 @@ namespace DraneRex.Droid.Views
             LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent);
 
             _IsSupportsGrammarTranslations = TranslationsManager.SupportsGrammarTranslations &&
-                AppDataViewModel.GetBooleanSetting(AppOptionEnum.GTStateLangOptionInTutorials);
+                AppDataViewModel.GetBooleanSetting(AppOptionEnum.IsUseTranslations);
         }
 
         public virtual void AddContentToTutorialView(List<TutorialDataItem> tutDataList, TutorialUse use,
@@ -95,7 +95,7 @@ namespace DraneRex.Droid.Views
                         debugAddedAlreadyList.Add(key, true);
                     }
                 }
-                else if (tutItem.BoxType != TutorialBoxType.Missing)
+                else if (tutItem.BoxType != TutorialBoxType.MISSING)
                 {
                     LinearLayout boxContainer = ReturnBoxContainer(tutItem, thisContext, this);
 
@@ -110,7 +110,7 @@ namespace DraneRex.Droid.Views
         {
             TextView retValue;
 
-            if (boxType != TutorialBoxType.Button)
+            if (boxType != TutorialBoxType.BUTTON)
             {
                 SelectableTextView sTV = LayoutInflater.From(parent.Context)?.Inflate(Resource.Layout.selectable_text_view, parent, false)
                 ?.FindViewById(Resource.Id.selectable_text_view) as SelectableTextView;
@@ -145,7 +145,7 @@ namespace DraneRex.Droid.Views
 
                 if (drawable != null)
                 {
-                    if (tutItem.BoxType == TutorialBoxType.Button)
+                    if (tutItem.BoxType == TutorialBoxType.BUTTON)
                         drawable.SetColorFilter(new PorterDuffColorFilter(ResourceHelper.GetColor(Resource.Color.wmYellow), PorterDuff.Mode.SrcAtop));
                     else
                         drawable.ClearColorFilter();
@@ -228,13 +228,13 @@ namespace DraneRex.Droid.Views
                         TutorialDataCell nextCell = tutItem.GetCell(rowIterator, colIterator + 1);
                         // This counts spans that are not masks, despite the name hasMask. A
                         // mask-only cell therefore gives false here.
-                        bool hasMask = nextCell.Spans.Where(x => x.SpanType != SpanType.Mask).Count() > 0;
+                        bool hasMask = nextCell.Spans.Where(x => x.SpanType != SpanType.MASK).Count() > 0;
                         hasBackgroundColor = TutorialViewConfig.IsBackgroundDivider(
                             nextCell.ContentData, hasMask, tutItem.BoxType, rowElement);
                     }
 
 
-                    bool hasMaskStyle = cell.Spans.Where(x => x.SpanType != SpanType.Mask).Count() > 0;
+                    bool hasMaskStyle = cell.Spans.Where(x => x.SpanType != SpanType.MASK).Count() > 0;
 
                     bool processedBackground = TutorialViewConfig.SetBackgroundAsThickDividerIfNecessary(
                         textView, cell.ContentData, hasMaskStyle, tutItem.BoxType, rowElement);
@@ -284,7 +284,7 @@ namespace DraneRex.Droid.Views
             for (int i = ClickViewList.Count - 1; i >= 0; i--)
             {
                 SelectableTextView sTV = ClickViewList[i] as SelectableTextView;
-                sTV.SetTextSelectionEnabled(isEnabled: false);
+                sTV.SetTextSelectionEnabled(enabled: false);
                 ClickViewList.RemoveAt(i);
                 if (sTV.Background != null)
                 {

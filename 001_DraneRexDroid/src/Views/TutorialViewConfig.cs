@@ -38,18 +38,18 @@ public static class TutorialViewConfig
 
     private static int _GetTextSizeResourceId(TutorialBoxType boxType, TutorialParagraphStyle paraType)
     {
-        // A NEW_SENT_LIST box uses one size for every paragraph style, so it is checked before the
+        // A LIST_BOX uses one size for every paragraph style, so it is checked before the
         // style switch.
-        if (boxType == TutorialBoxType.NEW_SENT_LIST)
+        if (boxType == TutorialBoxType.LIST_BOX)
             return Resource.Dimension.td_attn_size;
 
         return paraType switch
         {
-            TutorialParagraphStyle.ListItem => Resource.Dimension.td_list_item_size,
-            TutorialParagraphStyle.TableCell => Resource.Dimension.td_table_cell_size,
-            TutorialParagraphStyle.PrimaryHeader => Resource.Dimension.td_emphasized_text_size,
-            TutorialParagraphStyle.BoldText => Resource.Dimension.td_emphasized_text_size,
-            TutorialParagraphStyle.Paragraph => Resource.Dimension.td_primary_header_text_size,
+            TutorialParagraphStyle.LIST_ITEM => Resource.Dimension.td_list_item_size,
+            TutorialParagraphStyle.T_DATA => Resource.Dimension.td_table_cell_size,
+            TutorialParagraphStyle.H1 => Resource.Dimension.td_emphasized_text_size,
+            TutorialParagraphStyle.T_TITLE => Resource.Dimension.td_emphasized_text_size,
+            TutorialParagraphStyle.P => Resource.Dimension.td_primary_header_text_size,
             _ => Resource.Dimension.td_paragraph_size
         };
     }
@@ -58,11 +58,11 @@ public static class TutorialViewConfig
     {
         return contentType switch
         {
-            TutorialBoxType.NORMAL => false,
+            TutorialBoxType.TEXT => false,
             TutorialBoxType.ATTN => false,
             TutorialBoxType.QUESTION => true,
-            TutorialBoxType.NEW_SENT_LIST => true,
-            TutorialBoxType.EXAMPLES => false,
+            TutorialBoxType.LIST_BOX => true,
+            TutorialBoxType.EXAMPLES_BOX => false,
             TutorialBoxType.ITALIC_IND => false,
             TutorialBoxType.ATTN_DARK => true,
             TutorialBoxType.EXAMPLES_GREEN => true,
@@ -78,7 +78,7 @@ public static class TutorialViewConfig
     public static bool IsBackgroundDivider(string cellText, bool hasSpanInfo, TutorialBoxType contentType, TutorialParagraphStyle RowElement)
     {
         if ((contentType == TutorialBoxType.QUESTION || contentType == TutorialBoxType.EXAMPLES_GREEN) &&
-            RowElement == TutorialParagraphStyle.BoldText && !hasSpanInfo && !nonSpaceMatch.IsMatch(cellText))
+            RowElement == TutorialParagraphStyle.T_TITLE && !hasSpanInfo && !nonSpaceMatch.IsMatch(cellText))
             return true;
 
         return false;
@@ -92,9 +92,9 @@ public static class TutorialViewConfig
             LayoutParameters = new LinearLayout.LayoutParams(ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.td_division_line_width), Android.Views.ViewGroup.LayoutParams.MatchParent)
         };
 
-        // NEW_SENT_LIST dividers take the page background colour. The padding sets their vertical
+        // LIST_BOX dividers take the page background colour. The padding sets their vertical
         // inset.
-        if (contentType == TutorialBoxType.NEW_SENT_LIST)
+        if (contentType == TutorialBoxType.LIST_BOX)
         {
             dividerLine.SetBackgroundColor(ResourceHelper.GetColor(Resource.Color.tutorialBackgroundColor));
             dividerLine.SetPadding(0, ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.td_divider_padding_ns_vert), 0, ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.td_divider_padding_ns_bottom));
@@ -124,7 +124,7 @@ public static class TutorialViewConfig
 
     public static Color GetBoxDividingLineColor(TutorialBoxType contentType)
     {
-        return ResourceHelper.GetColor(contentType == TutorialBoxType.NEW_SENT_LIST ? Resource.Color.td_table_divider_ns_background : Resource.Color.td_table_divider_background);
+        return ResourceHelper.GetColor(contentType == TutorialBoxType.LIST_BOX ? Resource.Color.td_table_divider_ns_background : Resource.Color.td_table_divider_background);
     }
 
 
@@ -154,7 +154,7 @@ public static class TutorialViewConfig
         // Only the non-first columns of bold rows in ATTN_DARK boxes get this. The integer
         // resource is a percentage, so 120 gives 1.2.
         if (boxType == TutorialBoxType.ATTN_DARK
-            && paraStyle == TutorialParagraphStyle.BoldText
+            && paraStyle == TutorialParagraphStyle.T_TITLE
             && colIndex > 0
             && (TranslationsManager.DatabaseLanguageString == "JA" ||
                 TranslationsManager.DatabaseLanguageString == "KO"))
@@ -165,7 +165,7 @@ public static class TutorialViewConfig
 
     public static float GetLineSpacingAddition(TutorialBoxType boxType, TutorialParagraphStyle paraStyle)
     {
-        return ResourceHelper.GetDimensionInPrecisePixels(paraStyle == TutorialParagraphStyle.BoldText || boxType == TutorialBoxType.NEW_SENT_LIST ? Resource.Dimension.td_list_lineSpacingExtra : Resource.Dimension.td_cell_lineSpacingExtra);
+        return ResourceHelper.GetDimensionInPrecisePixels(paraStyle == TutorialParagraphStyle.T_TITLE || boxType == TutorialBoxType.LIST_BOX ? Resource.Dimension.td_list_lineSpacingExtra : Resource.Dimension.td_cell_lineSpacingExtra);
     }
 
     public static Color GetBoxBulletColor()
@@ -184,13 +184,13 @@ public static class TutorialViewConfig
             return -1;
 
         // The order of the checks matters. A single cell (col 0, row 0, with one column and one
-        // row) is matched first, and Paragraph rows are matched before the corner and edge checks,
+        // row) is matched first, and P rows are matched before the corner and edge checks,
         // so they never get corner shapes.
         if (col == 0 && _lastCol == 0 && row == 0 && _lastRow == 0)
             return Resource.Drawable.text_view_background;
-        else if (rowElement == TutorialParagraphStyle.Paragraph && contentType != TutorialBoxType.NEW_SENT_LIST)
+        else if (rowElement == TutorialParagraphStyle.P && contentType != TutorialBoxType.LIST_BOX)
             return Resource.Drawable.text_view_full_bg_paragraph;
-        else if (rowElement == TutorialParagraphStyle.Paragraph && contentType == TutorialBoxType.NEW_SENT_LIST)
+        else if (rowElement == TutorialParagraphStyle.P && contentType == TutorialBoxType.LIST_BOX)
             return Resource.Drawable.text_view_top_bg_full;
         else if (col == 0 && _lastCol != 0 && row == 0 && _lastRow == 0)
             return Resource.Drawable.text_view_left_bg;
@@ -217,12 +217,12 @@ public static class TutorialViewConfig
     /// </summary>
     public static SquareDims GetPadding(TutorialParagraphStyle RowElement, bool isLeftCol = true, bool isRightCol = true)
     {
-        if (RowElement == TutorialParagraphStyle.BoldText)
+        if (RowElement == TutorialParagraphStyle.T_TITLE)
             return new SquareDims(ResourceHelper.GetDimensionInPrecisePixels(isLeftCol ? Resource.Dimension.td_left_right_pad : Resource.Dimension.td_left_rightLowerCell_pad)
                 , ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.td_vert_pad)
                 , ResourceHelper.GetDimensionInPrecisePixels(isRightCol ? Resource.Dimension.td_left_right_pad : Resource.Dimension.td_left_rightLowerCell_pad)
                 , ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.td_vert_pad));
-        else if (RowElement == TutorialParagraphStyle.Paragraph)
+        else if (RowElement == TutorialParagraphStyle.P)
             return new SquareDims(ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.td_left_right_pad)
                 , ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.td_vert_pad)
                 , ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.td_left_right_pad)
@@ -238,14 +238,14 @@ public static class TutorialViewConfig
     // This function ccould be moved elsewhere - it doesn't sit with this layout logic really
     public static void CalculateSpaceSpans(TextView textView, TutorialDataCell cellData, TutorialBoxType contentType, float scaleFactor)
     {
-        if (contentType == TutorialBoxType.ITALIC_IND && cellData.ParaStyle == TutorialParagraphStyle.BoldText)
+        if (contentType == TutorialBoxType.ITALIC_IND && cellData.ParaStyle == TutorialParagraphStyle.T_TITLE)
         {
             // Column layout comes from the first text row only: every space span starting at or
             // before that row's end marks a column break, so one span gives two columns. Every row
             // is expected to have the same number of breaks.
             var textRows = cellData.ContentData.AsMemory().TokenSplit('\n');
             var textRowNumber = textRows.Length;
-            var allSpans = cellData.Spans.FindAll(x => x.SpanType == SpanType.Space);
+            var allSpans = cellData.Spans.FindAll(x => x.SpanType == SpanType.SPACE);
             var nonSpaceSpans = cellData.Spans.FindAll(x => (int)x.SpanType >= PseudoHtmlToSpanConverter.SymbolEnumRangeStart && (int)x.SpanType <= PseudoHtmlToSpanConverter.SymbolEnumRangeEnd);
             var targetColumns = allSpans.FindAll(x => x.Start <= textRows[0].Length).Count + 1;
 

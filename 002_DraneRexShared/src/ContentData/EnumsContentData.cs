@@ -28,7 +28,19 @@ namespace DraneRex.Shared.ContentData
         LIST_BOX,
         SUMMARY_BOX,
         LEGEND_BOX,
-        HINTS_BOX
+        HINTS_BOX,
+
+        ATTN,
+        ATTN_DARK,
+        QUESTION,
+        ITALIC_IND,
+        RESULT_IND,
+        EXAMPLES_GREEN,
+        BUTTON,
+        /// <summary>
+        /// Boxes of this type are not shown.
+        /// </summary>
+        MISSING
     }
 
     /// <summary>
@@ -41,6 +53,7 @@ namespace DraneRex.Shared.ContentData
         H1,
         H2,
         P,
+        LIST_ITEM,
     }
 
     /// <summary>
@@ -118,7 +131,13 @@ namespace DraneRex.Shared.ContentData
 
         BULLET_INDENT,
         TABLE_LIST_HEADER,
-        BOLD
+        BOLD,
+
+        /// <summary>
+        /// A gap whose width is the dimension resource id in TextSpan.SpanInfoInt.
+        /// </summary>
+        BLANK,
+        MASK
     }
 
     /// <summary>

@@ -13,6 +13,12 @@ namespace DraneRex.Shared.Models
         NEW_CHAPTER_SELECT_SCREEN,
         NEW_UNIT_SELECT_SCREEN,
 
-        BACK
+        BACK,
+
+        /// <summary>
+        /// Where the purchase offer was opened from.
+        /// </summary>
+        NAVIGATED_FROM_MENU,
+        NAVIGATED_FROM_ON_BOARDING
     }
 }

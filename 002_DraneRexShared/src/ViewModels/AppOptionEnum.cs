@@ -107,6 +107,13 @@ namespace DraneRex.Shared.ViewModels
         /// One voice per dialect, matching EnglishDialect US and GB.
         /// </summary>
         SelectedVoiceUS,
-        SelectedVoiceGB
+        SelectedVoiceGB,
+
+        /// <summary>
+        /// Line-break and word-wrap display options, named for the tips that explain them; no
+        /// setting is stored under these keys.
+        /// </summary>
+        IsLineBreakInFullScreenEnabled,
+        IsWordWrapEnabled
     }
 }

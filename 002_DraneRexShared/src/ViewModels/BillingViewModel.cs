@@ -42,7 +42,9 @@ namespace DraneRex.Shared.ViewModels
 		{
 			SIDE_BAR,
 			MENU,
-			PROGRESS
+			PROGRESS,
+			UNIT,
+			GAME_INTRO
 		}
 
 		public enum IABProductTag
