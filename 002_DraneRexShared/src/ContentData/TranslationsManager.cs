@@ -19,8 +19,11 @@ namespace DraneRex.Shared.ContentData
     {
 
         public static string DatabaseLanguageString;
-        public static List<string> SupportedLanguages;
-        static List<MenuGrammarTrans> _menuGrammarTransList;
+        /// <summary>
+        /// The languages with a column in MENU_GRAMMAR_TRANS (see MenuGrammarTrans).
+        /// </summary>
+        public static List<string> SupportedLanguages = new List<string> { "DE", "RU", "UK" };
+        static List<MenuGrammarTrans> _menuGrammarTransList = new List<MenuGrammarTrans>();
         public static bool SupportsMenuTranslations { get; set; }
         public static bool SupportsGrammarTranslations { get; set; }
 
@@ -29,7 +32,7 @@ namespace DraneRex.Shared.ContentData
         private const string complexSubstitutionPattern = @"(?<=\{).+?(?=\})";
         private const string mainItemInComplexSubstitutionPattern = @"(?<=\[)[A-Za-z_]+(?=\{)";
         private const string replaceMarker = "XYZ";
-        static StringBuilder stringBuilder;
+        static StringBuilder stringBuilder = new StringBuilder(256);
 
         public static async Task<bool> Init()
         {
