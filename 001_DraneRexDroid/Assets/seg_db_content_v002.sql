@@ -223,7 +223,7 @@ INSERT INTO APP_DATA VALUES
 ('IsUseTranslations', 'True', 'BOOL'), ('IsShowTipHighlightToTranslate', 'True', 'BOOL'),
 ('IsShowTipSmash', 'True', 'BOOL'), ('IsShowTipLink', 'True', 'BOOL'), ('IsShowTipListenAndLink', 'True', 'BOOL'),
 ('IsShowTipCorrect', 'True', 'BOOL'), ('IsShowTipPhrasePairs', 'True', 'BOOL'), ('IsShowTipGapFill', 'True', 'BOOL'),
-('IsShowTipVocabGrow', 'True', 'BOOL'), ('IsShowTipVocabMatch', 'True', 'BOOL'), ('IsShowTipSkipLevel', 'True', 'BOOL'),
+('IsShowTipVocabGrow', 'True', 'BOOL'), ('IsShowTipVocabMatch', 'True', 'BOOL'), ('IsShowTipSkipLevel', 'True', 'BOOL'), ('IsLineBreakInFullScreenEnabled', 'True', 'BOOL'), ('IsWordWrapEnabled', 'True', 'BOOL'),
 ('IsGoogleTextToSpeechInstalled', 'False', 'BOOL'),
 ('IsUnderstoodGameTypeSmash', 'False', 'BOOL'), ('IsUnderstoodGameTypeLink', 'False', 'BOOL'), ('IsUnderstoodGameTypeCorrect', 'False', 'BOOL'),
 ('IsUnderstoodGameTypeGather', 'False', 'BOOL'), ('IsUnderstoodGameTypeGapFill', 'False', 'BOOL'),

@@ -16,8 +16,6 @@ public class LoadedDataFixture
 {
     public LoadedDataFixture()
     {
-        MainConfig.debugType = DebugTypeEnum.RELEASE;
-        MainConfig.SetDebugSettings();
         string folder = Directory.CreateTempSubdirectory("dranerex").FullName;
         ServiceContainer.Register<IFileAccessHelper>(() => new TempFolderFiles(folder));
         ThisDevice.ResourceHelper = new GermanLocaleResources();

@@ -34,7 +34,7 @@ namespace DraneRex.Tests
 
         static CanvasProperties Props()
         {
-            ThisDevice.ResourceHelper ??= new Fonts();
+            ThisDevice.ResourceHelper = new Fonts();
             ColorConfig.SetUpColorGroups();
             var size = new Size2D(344, 600);
             return new CanvasProperties(new TouchableCanvasWindow(new CanvasConfig(size, size, new MinMax(1f, 2f), new Margin2D(), new Margin2D())));

@@ -1,6 +1,8 @@
 using DraneRex.Shared.Helpers;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DraneRex.Tests
 {
 	public class HelperTests

@@ -200,7 +200,7 @@ namespace DraneRex.Shared.Config
     public static class MainConfig
     {
         // Set the debug type here
-        public static DebugTypeEnum debugType = DebugTypeEnum.DEBUG;
+        public static DebugTypeEnum debugType = DebugTypeEnum.RELEASE;
         /// <summary>
         /// Built once from debugType when the class is first used; changing debugType later has no
         /// effect until SetDebugSettings is called.
