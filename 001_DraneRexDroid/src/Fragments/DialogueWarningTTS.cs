@@ -2,6 +2,7 @@ using System;
 using System.Text;
 
 using Android;
+using Android.Content;
 using Android.OS;
 using Android.Util;
 using Android.Graphics;
