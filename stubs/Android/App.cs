@@ -25,7 +25,7 @@ namespace Android.App
         public ScreenOrientation ScreenOrientation { get; set; }
     }
 
-    public class Application : Context
+    public partial class Application : Context
     {
         /// <summary>The application context, shared by the whole app.</summary>
         public static Context Context => AndroidHost.Application;
