@@ -31,6 +31,7 @@ namespace Android.Content
     [Flags]
     public enum ActivityFlags
     {
+        NewTask = 0x10000000,
         SingleTop = 0x20000000,
         ClearTop = 0x04000000,
         ReorderToFront = 0x00020000,
@@ -60,6 +61,11 @@ namespace Android.Content
         {
             ActivityType = type;
             Component = new ComponentName(packageContext.PackageName, type.FullName);
+        }
+
+        public Intent(string action)
+        {
+            Action = action;
         }
 
         public Intent(string action, Android.Net.Uri uri)

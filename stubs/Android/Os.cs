@@ -1,6 +1,7 @@
 // Stand-in for Android.OS, Android.Runtime, Android.Net and Android.Util, and for namespaces that the
 // app only names in using lines (one empty type each, so that the namespace exists).
 using System;
+using System.Collections.Generic;
 using System.Xml.Linq;
 using Android.Runtime;
 
@@ -16,8 +17,13 @@ namespace Android.OS
 {
     public class Bundle : Java.Lang.Object
     {
-        /// <summary>Nothing in the app puts values, so every key is missing.</summary>
-        public bool GetBoolean(string key, bool defaultValue) => defaultValue;
+        readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
+        public bool GetBoolean(string key, bool defaultValue) => values.TryGetValue(key, out var v) && v is bool b ? b : defaultValue;
+
+        public float GetFloat(string key, float defaultValue) => values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
+
+        public void PutFloat(string key, float value) => values[key] = value;
     }
 
     public enum BuildVersionCodes

@@ -113,6 +113,9 @@ namespace Android.Content.Res
 
         internal AssetFileDescriptor(string path) { this.path = path; }
 
+        /// <summary>The asset's file name, for the media stand-ins to print.</summary>
+        internal string FileName => Path.GetFileName(path);
+
         public Stream CreateInputStream() => File.OpenRead(path);
     }
 

@@ -10,7 +10,6 @@ using DraneRex.Droid.Adapters;
 using DraneRex.Droid.Helpers;
 using DraneRex.Droid.SetupScripts;
 using DraneRex.Droid.Views;
-using DraneRex.Droid.Views.Banners;
 using DraneRex.Shared;
 using DraneRex.Shared.Config;
 using DraneRex.Shared.Helpers;
