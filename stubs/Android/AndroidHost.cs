@@ -1,8 +1,10 @@
 // Not a stand-in for an Android type: the place where a host plugs the stand-in Android API into a
-// running app. It holds the app (assembly, project folder), the fixed phone screen, the activity back
-// stack, the attached windows and the main-thread queue (a virtual clock in milliseconds). Starting
-// an activity, finishing one and showing a dialog are posted here, as Android does, and run when the
-// host calls RunPending or Advance.
+// running app. It holds the app (assembly, project folder, its Application), the fixed phone screen,
+// the activity back stack, the attached windows and the main thread's looper: a queue on a virtual
+// clock in milliseconds, which any thread may post to, and the SynchronizationContext and
+// MainThread dispatcher that post there. Starting an activity, finishing one and showing a dialog
+// are posted here, as Android does, and run when the host calls RunPending or Advance. What a person
+// does with the phone is in AndroidHost.Person.cs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,7 +19,7 @@ using SkiaSharp.Views.Android;
 
 namespace Android.Runtime
 {
-    public static class AndroidHost
+    public static partial class AndroidHost
     {
         // The one fixed phone screen: 1080x1920 px at density 2.625 (420 dpi) with a 24dp status bar.
         public const int ScreenWidthPixels = 1080;
@@ -30,7 +32,9 @@ namespace Android.Runtime
         static Resources resources;
         static Application application;
         static readonly List<(long Due, long Seq, Action Action)> queue = new List<(long, long, Action)>();
-        static long seq;
+        static readonly AutoResetEvent posted = new AutoResetEvent(false);
+        static readonly Looper looper = new Looper();
+        static long seq, postsFromOtherThreads;
         static bool traversalScheduled;
 
         /// <summary>The app's assembly, where its generated Resource class is found. When it is not set,
@@ -38,7 +42,15 @@ namespace Android.Runtime
         public static Assembly AppAssembly
         {
             get => appAssembly;
-            set { appAssembly = value; resources = null; }
+            set
+            {
+                if (appAssembly != value)
+                {
+                    appAssembly = value;
+                    resources = null;
+                    application = null;
+                }
+            }
         }
 
         /// <summary>The app project's folder: Resources/, Assets/ and Properties/AndroidManifest.xml.</summary>
@@ -55,10 +67,11 @@ namespace Android.Runtime
 
         public static Resources Resources => resources ??= new Resources(new ResourceTable(appAssembly, appRoot));
 
-        /// <summary>The app's Application (a plain one unless the host sets the app's own subclass).</summary>
+        /// <summary>The app's Application: its own subclass in AppAssembly if it declares one (made and
+        /// created on first use, before any activity), otherwise a plain one.</summary>
         public static Application Application
         {
-            get => application ??= new Application();
+            get => application ?? CreateApplication();
             set => application = value;
         }
 
@@ -75,12 +88,40 @@ namespace Android.Runtime
 
         public static bool IsMainThread => Thread.CurrentThread.ManagedThreadId == MainThreadId;
 
+        /// <summary>From any thread.</summary>
         public static void Post(Action action, long delayMillis = 0)
         {
             lock (queue)
             {
                 queue.Add((Now + Math.Max(0, delayMillis), seq++, action));
             }
+            if (!IsMainThread)
+            {
+                Interlocked.Increment(ref postsFromOtherThreads);
+            }
+            posted.Set();
+        }
+
+        /// <summary>In line on the main thread, otherwise posted to it.</summary>
+        public static void RunOnMainThread(Action action)
+        {
+            if (IsMainThread)
+            {
+                action();
+            }
+            else
+            {
+                Post(action);
+            }
+        }
+
+        /// <summary>Makes the calling thread the main thread: awaits on it, RunOnUiThread and
+        /// MainThread.BeginInvokeOnMainThread from other threads come back through the queue.</summary>
+        public static void UseThisThreadAsMain()
+        {
+            MainThreadId = Thread.CurrentThread.ManagedThreadId;
+            SynchronizationContext.SetSynchronizationContext(looper);
+            Xamarin.Essentials.MainThread.Dispatcher = RunOnMainThread;
         }
 
         /// <summary>Runs what is due now, including what that posts.</summary>
@@ -89,7 +130,7 @@ namespace Android.Runtime
         /// <summary>Moves the clock on, running what falls due in order.</summary>
         public static void Advance(long millis)
         {
-            long end = Now + millis;
+            long end = Now + Math.Max(0, millis);
 
             while (true)
             {
@@ -120,39 +161,22 @@ namespace Android.Runtime
             RunPending();
         }
 
-        /// <summary>The back key: cancels the top cancelable dialog, otherwise goes to the activity.</summary>
-        public static void Back()
+        /// <summary>Raises PaintSurface on the view's raster surface and returns the frame.</summary>
+        public static SKImage DrawFrame(SKGLTextureView view) => view.DrawFrame()?.Snapshot();
+
+        /// <summary>The first Application subclass in the app's assembly, made through the constructor
+        /// that Xamarin.Android uses (or a parameterless one), then created.</summary>
+        static Application CreateApplication()
         {
-            var activity = CurrentActivity;
-            var dialog = (activity as AndroidX.AppCompat.App.AppCompatActivity)?.SupportFragmentManager.Shown.LastOrDefault();
-
-            if (dialog != null)
+            var type = appAssembly?.GetTypes().FirstOrDefault(t => t.IsSubclassOf(typeof(Application)) && !t.IsAbstract);
+            if (type == null)
             {
-                if (dialog.Cancelable)
-                {
-                    dialog.Cancel();
-                }
+                return application = new Application();
             }
-            else
-            {
-                activity?.OnBackPressed();
-            }
-            RunPending();
-        }
-
-        /// <summary>Raises PaintSurface on a raster surface of the view's size and returns the frame.</summary>
-        public static SKImage DrawFrame(SKGLTextureView view)
-        {
-            if (!view.IsAvailable)
-            {
-                return null;
-            }
-
-            using (var surface = SKSurface.Create(new SKImageInfo(view.Width, view.Height)))
-            {
-                view.RaisePaintSurface(surface);
-                return surface.Snapshot();
-            }
+            var ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, new[] { typeof(IntPtr), typeof(JniHandleOwnership) });
+            application = (Application)(ctor != null ? ctor.Invoke(new object[] { IntPtr.Zero, JniHandleOwnership.DoNotTransfer }) : Activator.CreateInstance(type, true));
+            application.OnCreate();
+            return application;
         }
 
         internal static void StartActivity(Activity caller, Intent intent, int requestCode)
@@ -230,6 +254,13 @@ namespace Android.Runtime
         {
             Activities.Remove(activity);
             activity.PerformDestroy();
+        }
+
+        sealed class Looper : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => AndroidHost.Post(() => d(state));
+
+            public override SynchronizationContext CreateCopy() => this;
         }
 
         /// <summary>A layout pass on every window, posted once however often layout is requested.</summary>

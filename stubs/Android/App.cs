@@ -1,7 +1,10 @@
-// Stand-in for Android.App (Activity, Application, Dialog, Result, ActivityAttribute). The lifecycle
-// is driven by AndroidHost: starting and finishing are posted, and the window is attached (its views
-// get OnAttachedToWindow) when the activity first resumes.
+// Stand-in for Android.App (Activity, Application with its activity-lifecycle callbacks, Dialog,
+// Result, ActivityAttribute). The lifecycle is driven by AndroidHost: starting and finishing are
+// posted, the window is attached (its views get OnAttachedToWindow) when the activity first resumes,
+// and it is on screen from its resume to its stop. Activity's own OnCreate, OnStart... tell the
+// Application's callbacks, as the real ones do when a subclass calls base.
 using System;
+using System.Collections.Generic;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
@@ -27,8 +30,38 @@ namespace Android.App
 
     public class Application : Context
     {
+        readonly List<IActivityLifecycleCallbacks> callbacks = new List<IActivityLifecycleCallbacks>();
+
+        public Application() { }
+
+        protected Application(IntPtr javaReference, JniHandleOwnership transfer) { }
+
         /// <summary>The application context, shared by the whole app.</summary>
         public static Context Context => AndroidHost.Application;
+
+        /// <summary>Called once, before any activity is created.</summary>
+        public virtual void OnCreate() { }
+
+        public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => callbacks.Add(callback);
+
+        internal void Dispatch(Action<IActivityLifecycleCallbacks> call)
+        {
+            foreach (var callback in callbacks.ToArray())
+            {
+                call(callback);
+            }
+        }
+
+        public interface IActivityLifecycleCallbacks
+        {
+            void OnActivityCreated(Activity activity, Bundle savedInstanceState);
+            void OnActivityStarted(Activity activity);
+            void OnActivityResumed(Activity activity);
+            void OnActivityPaused(Activity activity);
+            void OnActivityStopped(Activity activity);
+            void OnActivitySaveInstanceState(Activity activity, Bundle outState);
+            void OnActivityDestroyed(Activity activity);
+        }
     }
 
     public class Dialog : Java.Lang.Object, IDialogInterface
@@ -56,18 +89,21 @@ namespace Android.App
 
         public bool IsFinishing { get; private set; }
 
+        /// <summary>On screen: from its resume to its stop.</summary>
+        internal bool IsVisible { get; private set; }
+
         internal Activity Caller { get; set; }
         internal int RequestCode { get; set; } = -1;
         internal Result ResultCode { get; private set; } = Result.Canceled;
         internal Intent ResultData { get; private set; }
 
-        protected virtual void OnCreate(Bundle savedInstanceState) { }
-        protected virtual void OnStart() { }
+        protected virtual void OnCreate(Bundle savedInstanceState) => AndroidHost.Application.Dispatch(c => c.OnActivityCreated(this, savedInstanceState));
+        protected virtual void OnStart() => AndroidHost.Application.Dispatch(c => c.OnActivityStarted(this));
         protected virtual void OnRestart() { }
-        protected virtual void OnResume() { }
-        protected virtual void OnPause() { }
-        protected virtual void OnStop() { }
-        protected virtual void OnDestroy() { }
+        protected virtual void OnResume() => AndroidHost.Application.Dispatch(c => c.OnActivityResumed(this));
+        protected virtual void OnPause() => AndroidHost.Application.Dispatch(c => c.OnActivityPaused(this));
+        protected virtual void OnStop() => AndroidHost.Application.Dispatch(c => c.OnActivityStopped(this));
+        protected virtual void OnDestroy() => AndroidHost.Application.Dispatch(c => c.OnActivityDestroyed(this));
         protected virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data) { }
 
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
@@ -102,17 +138,7 @@ namespace Android.App
         }
 
         /// <summary>In line on the main thread, otherwise posted to it.</summary>
-        public void RunOnUiThread(Action action)
-        {
-            if (AndroidHost.IsMainThread)
-            {
-                action();
-            }
-            else
-            {
-                AndroidHost.Post(action);
-            }
-        }
+        public void RunOnUiThread(Action action) => AndroidHost.RunOnMainThread(action);
 
         internal void PerformCreate() => OnCreate(null);
 
@@ -135,6 +161,7 @@ namespace Android.App
                 OnResume();
             }
             Window.Attach();
+            IsVisible = true;
         }
 
         internal void PerformRestart(Activity finished = null)
@@ -161,7 +188,12 @@ namespace Android.App
             if (started)
             {
                 started = false;
+                IsVisible = false;
                 OnStop();
+                if (!IsFinishing)
+                {
+                    AndroidHost.Application.Dispatch(c => c.OnActivitySaveInstanceState(this, new Bundle()));
+                }
             }
         }
 

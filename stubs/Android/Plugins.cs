@@ -1,6 +1,7 @@
 // Stand-in for Android.Gms.Ads (an ad view that loads nothing), SkiaSharp.Views.Android (the GL
-// texture view, drawn on a raster surface by AndroidHost.DrawFrame) and Plugin.StoreReview (a review
-// request leaves the app: it is printed as one line).
+// texture view: while attached it renders continuously, as GLTextureView does, raising PaintSurface
+// on a raster surface every frame it is on screen) and Plugin.StoreReview (a review request leaves
+// the app: it is printed as one line).
 using System;
 using System.Threading.Tasks;
 using Android.Content;
@@ -61,18 +62,64 @@ namespace SkiaSharp.Views.Android
 
     public class SKGLTextureView : TextureView
     {
+        /// <summary>Milliseconds between frames: 60 a second.</summary>
+        internal const int FrameMillis = 16;
+
+        SKSurface surface;
+        SKSizeI surfaceSize;
+        int renderLoop;
+
         public SKGLTextureView(Context context) : base(context) { }
         public SKGLTextureView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public event EventHandler<SKPaintGLSurfaceEventArgs> PaintSurface;
 
-        internal void RaisePaintSurface(SKSurface surface)
+        /// <summary>Raises PaintSurface on a surface of the view's size, kept from frame to frame as a
+        /// GL surface is; null while the view has no surface.</summary>
+        internal SKSurface DrawFrame()
         {
+            if (!IsAvailable)
+            {
+                return null;
+            }
+            if (surface == null || surfaceSize != new SKSizeI(Width, Height))
+            {
+                surface?.Dispose();
+                surface = SKSurface.Create(new SKImageInfo(Width, Height));
+                surfaceSize = new SKSizeI(Width, Height);
+            }
             using (var target = new GRBackendRenderTarget(Width, Height, 0, 8, new GRGlFramebufferInfo(0, 0x8058)))
+            using (new SKAutoCanvasRestore(surface.Canvas, true))
             {
                 PaintSurface?.Invoke(this, new SKPaintGLSurfaceEventArgs(surface, target));
             }
             surface.Canvas.Flush();
+            return surface;
+        }
+
+        internal override void DispatchAttachedToWindow()
+        {
+            base.DispatchAttachedToWindow();
+            int loop = ++renderLoop;
+            AndroidHost.Post(() => Render(loop), FrameMillis);
+        }
+
+        internal override void DispatchDetachedFromWindow()
+        {
+            renderLoop++;
+            base.DispatchDetachedFromWindow();
+        }
+
+        void Render(int loop)
+        {
+            if (loop == renderLoop)
+            {
+                if (IsShown)
+                {
+                    DrawFrame();
+                }
+                AndroidHost.Post(() => Render(loop), FrameMillis);
+            }
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for Android.Views: View and ViewGroup (a view tree with ids, visibility, layout params,
 // touch and click, attach and detach, and a plain measure and layout pass that fires LayoutChange),
-// MotionEvent, Window, ActionMode, menus and the enums the app uses.
+// MotionEvent, Window, ActionMode, menus and the enums the app uses. A ViewGroup hands a touch to
+// the top child under it, which then gets the rest of the gesture, as Android's does.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -86,6 +87,8 @@ namespace Android.Views
                 Enabled = a.Bool("enabled") ?? true;
                 Clickable = a.Bool("clickable") ?? Clickable;
                 Alpha = a.Number("alpha") ?? 1;
+                MinimumWidth = a.Size("minWidth") ?? 0;
+                MinimumHeight = a.Size("minHeight") ?? 0;
                 int padding = a.Size("padding") ?? 0;
                 SetPadding(a.Size("paddingLeft") ?? a.Size("paddingStart") ?? padding, a.Size("paddingTop") ?? padding,
                     a.Size("paddingRight") ?? a.Size("paddingEnd") ?? padding, a.Size("paddingBottom") ?? padding);
@@ -156,6 +159,13 @@ namespace Android.Views
         public int PaddingTop { get; private set; }
         public int PaddingRight { get; private set; }
         public int PaddingBottom { get; private set; }
+
+        /// <summary>The least size that the content may give the view.</summary>
+        internal int MinimumWidth { get; set; }
+        internal int MinimumHeight { get; set; }
+
+        /// <summary>How far the content is scrolled up (ScrollView, RecyclerView).</summary>
+        public int ScrollY { get; internal set; }
 
         /// <summary>Subscribing makes the view clickable, as setOnClickListener does.</summary>
         public event EventHandler Click
@@ -270,6 +280,23 @@ namespace Android.Views
             outRect.Bottom = AndroidHost.ScreenHeightPixels;
         }
 
+        /// <summary>Visible, as are its parents, in a window that is on screen.</summary>
+        internal bool IsShown
+        {
+            get
+            {
+                var view = this;
+                for (; view.Parent != null; view = view.Parent)
+                {
+                    if (view.Visibility != ViewStates.Visible)
+                    {
+                        return false;
+                    }
+                }
+                return view.Visibility == ViewStates.Visible && AndroidHost.Windows.Any(w => w.DecorView == view && w.IsShown);
+            }
+        }
+
         /// <summary>Marks this view and its parents for the next layout pass, and posts that pass.</summary>
         public void RequestLayout()
         {
@@ -313,22 +340,24 @@ namespace Android.Views
         }
 
         /// <summary>Sizes this view within the room its parent gives: a fixed size; the room itself for
-        /// match_parent when the parent's size is known (exact); otherwise its content, capped by the room.</summary>
-        internal void Measure(int maxWidth, int maxHeight, bool exactWidth = true, bool exactHeight = true)
+        /// match_parent when the parent's size is known (exact); otherwise its content, capped by the room.
+        /// A parent may set the size in place of the layout params' (a weight's share, match_parent
+        /// once its own size is known).</summary>
+        internal void Measure(int maxWidth, int maxHeight, bool exactWidth = true, bool exactHeight = true, int? setWidth = null, int? setHeight = null)
         {
             if (visibility == ViewStates.Gone)
             {
                 MeasuredWidth = MeasuredHeight = 0;
                 return;
             }
-            int lw = layoutParameters?.Width ?? ViewGroup.LayoutParams.MatchParent;
-            int lh = layoutParameters?.Height ?? ViewGroup.LayoutParams.MatchParent;
+            int lw = setWidth ?? layoutParameters?.Width ?? ViewGroup.LayoutParams.MatchParent;
+            int lh = setHeight ?? layoutParameters?.Height ?? ViewGroup.LayoutParams.MatchParent;
             ExactWidth = lw >= 0 || (lw == ViewGroup.LayoutParams.MatchParent && exactWidth);
             ExactHeight = lh >= 0 || (lh == ViewGroup.LayoutParams.MatchParent && exactHeight && maxHeight < Unbounded / 2);
             int width = lw >= 0 ? lw : maxWidth, height = lh >= 0 ? lh : maxHeight;
             var (cw, ch) = MeasureContent(Math.Max(0, width - PaddingLeft - PaddingRight), Math.Max(0, height - PaddingTop - PaddingBottom));
-            MeasuredWidth = ExactWidth ? width : Math.Min(cw + PaddingLeft + PaddingRight, maxWidth);
-            MeasuredHeight = ExactHeight ? height : Math.Min(ch + PaddingTop + PaddingBottom, maxHeight);
+            MeasuredWidth = ExactWidth ? width : Math.Min(Math.Max(cw + PaddingLeft + PaddingRight, MinimumWidth), maxWidth);
+            MeasuredHeight = ExactHeight ? height : Math.Min(Math.Max(ch + PaddingTop + PaddingBottom, MinimumHeight), maxHeight);
         }
 
         /// <summary>Whether this view's size was known before its content was measured, as its
@@ -414,6 +443,7 @@ namespace Android.Views
     public class ViewGroup : View
     {
         readonly List<View> children = new List<View>();
+        View touchTarget;
 
         public ViewGroup(Context context) : base(context) { }
         public ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
@@ -469,6 +499,44 @@ namespace Android.Views
 
         public virtual bool OnInterceptTouchEvent(MotionEvent ev) => false;
 
+        /// <summary>A Down goes to the top visible child under it that takes it, unless this group
+        /// intercepts it; the rest of the gesture follows the Down. What no child takes, this group gets.</summary>
+        public override bool DispatchTouchEvent(MotionEvent e)
+        {
+            var action = e.Action & MotionEventActions.Mask;
+            if (action == MotionEventActions.Down)
+            {
+                touchTarget = null;
+                if (!OnInterceptTouchEvent(e))
+                {
+                    foreach (var child in Enumerable.Reverse(children.ToList()))
+                    {
+                        float x = e.GetX() - child.Left, y = e.GetY() + ScrollY - child.GetY();
+                        if (child.Visibility == ViewStates.Visible && x >= 0 && y >= 0 && x < child.Width && y < child.Height && DispatchToChild(child, e))
+                        {
+                            touchTarget = child;
+                            return true;
+                        }
+                    }
+                }
+            }
+            else if (touchTarget != null)
+            {
+                var target = touchTarget;
+                if (action == MotionEventActions.Up || action == MotionEventActions.Cancel)
+                {
+                    touchTarget = null;
+                }
+                return DispatchToChild(target, e);
+            }
+            return base.DispatchTouchEvent(e);
+        }
+
+        bool DispatchToChild(View child, MotionEvent e)
+        {
+            return child.DispatchTouchEvent(MotionEvent.Obtain(0, 0, e.Action, e.GetX() - child.Left, e.GetY() + ScrollY - child.GetY(), 0));
+        }
+
         internal void MoveToFront(View child)
         {
             children.Remove(child);
@@ -517,7 +585,8 @@ namespace Android.Views
 
         internal virtual LayoutParams GenerateLayoutParams(Attrs attrs) => new LayoutParams(attrs);
 
-        /// <summary>Children are stacked on one another (a frame), each at its margins.</summary>
+        /// <summary>Children are stacked on one another (a frame), each at its margins; when the frame's
+        /// size comes from its content, its match_parent children then take that size.</summary>
         internal override (int Width, int Height) MeasureContent(int width, int height)
         {
             int w = 0, h = 0;
@@ -527,6 +596,17 @@ namespace Android.Views
                 child.Measure(Math.Max(0, width - m.Left - m.Right), Math.Max(0, height - m.Top - m.Bottom), ExactWidth, ExactHeight);
                 w = Math.Max(w, child.MeasuredWidth + m.Left + m.Right);
                 h = Math.Max(h, child.MeasuredHeight + m.Top + m.Bottom);
+            }
+            foreach (var child in children)
+            {
+                var m = Margins(child);
+                bool matchWidth = !ExactWidth && child.LayoutParameters?.Width == LayoutParams.MatchParent;
+                bool matchHeight = !ExactHeight && child.LayoutParameters?.Height == LayoutParams.MatchParent;
+                if (matchWidth || matchHeight)
+                {
+                    child.Measure(Math.Max(0, width - m.Left - m.Right), Math.Max(0, height - m.Top - m.Bottom), ExactWidth, ExactHeight,
+                        matchWidth ? Math.Max(0, w - m.Left - m.Right) : null, matchHeight ? Math.Max(0, h - m.Top - m.Bottom) : null);
+                }
             }
             return (w, h);
         }
@@ -540,19 +620,32 @@ namespace Android.Views
             }
         }
 
-        /// <summary>Children one after another, down or across (LinearLayout, RecyclerView).</summary>
+        /// <summary>Children one after another, down or across (LinearLayout, RecyclerView). When the
+        /// line's length is known, the room the others leave is shared among the weighted children by
+        /// weight; otherwise a weighted child wraps its content.</summary>
         internal (int Width, int Height) MeasureLine(int width, int height, bool vertical)
         {
-            int along = 0, across = 0;
-            foreach (var child in children)
+            int along = 0, across = 0, room = vertical ? height : width;
+            bool exact = vertical ? ExactHeight : ExactWidth;
+            float weights = children.Sum(Weight);
+            foreach (var child in children.Where(c => !exact || Weight(c) == 0).Concat(children.Where(c => exact && Weight(c) > 0)))
             {
                 var m = Margins(child);
-                child.Measure(Math.Max(0, width - m.Left - m.Right - (vertical ? 0 : along)), Math.Max(0, height - m.Top - m.Bottom - (vertical ? along : 0)), ExactWidth, ExactHeight);
+                int? size = Weight(child) == 0 ? null : exact ? (int)((room - along) * Weight(child) / weights) : LayoutParams.WrapContent;
+                if (Weight(child) > 0 && exact)
+                {
+                    weights -= Weight(child);
+                    size = Math.Max(0, size.Value - (vertical ? m.Top + m.Bottom : m.Left + m.Right));
+                }
+                child.Measure(Math.Max(0, width - m.Left - m.Right - (vertical ? 0 : along)), Math.Max(0, height - m.Top - m.Bottom - (vertical ? along : 0)), ExactWidth, ExactHeight,
+                    vertical ? null : size, vertical ? size : null);
                 along += vertical ? child.MeasuredHeight + m.Top + m.Bottom : child.MeasuredWidth + m.Left + m.Right;
                 across = Math.Max(across, vertical ? child.MeasuredWidth + m.Left + m.Right : child.MeasuredHeight + m.Top + m.Bottom);
             }
             return vertical ? (across, along) : (along, across);
         }
+
+        static float Weight(View child) => child.Visibility == ViewStates.Gone ? 0 : (child.LayoutParameters as Android.Widget.LinearLayout.LayoutParams)?.Weight ?? 0;
 
         internal void LayoutLine(bool vertical)
         {
@@ -656,9 +749,11 @@ namespace Android.Views
     public class Window : Java.Lang.Object
     {
         readonly ViewGroup decor;
+        readonly Context context;
 
         internal Window(Context context, bool isDialog)
         {
+            this.context = context;
             decor = new Android.Widget.FrameLayout(context);
             int size = isDialog ? ViewGroup.LayoutParams.WrapContent : ViewGroup.LayoutParams.MatchParent;
             DecorView.LayoutParameters = new ViewGroup.LayoutParams(size, size);
@@ -675,6 +770,9 @@ namespace Android.Views
         public View DecorView => decor;
 
         internal ViewGroup Content { get; }
+
+        /// <summary>An activity's window, and its dialogs' windows, are on screen while it is started.</summary>
+        internal bool IsShown => !(context is Android.App.Activity activity) || activity.IsVisible;
 
         public void SetBackgroundDrawableResource(int resId) { }
 

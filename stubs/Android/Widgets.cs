@@ -1,6 +1,7 @@
 // Stand-in for Android.Widget: text views, buttons, compound buttons (check box, radio button,
-// switch), images, seek and progress bars, and the linear, relative, frame and scroll layouts. Each
-// reads its own android: attributes from a layout, as the real constructors do.
+// switch), images, seek and progress bars, and the linear (with weights), relative (with its rules),
+// frame and scroll layouts. Each reads its own android: attributes from a layout, as the real
+// constructors do.
 using System;
 using System.Linq;
 using Android.Content;
@@ -152,6 +153,14 @@ namespace Android.Widget
         }
 
         public virtual void Toggle() => Checked = !Checked;
+
+        /// <summary>The button (32dp square) before the text.</summary>
+        internal override (int Width, int Height) MeasureContent(int width, int height)
+        {
+            int button = (int)(32 * AndroidHost.Density);
+            var (w, h) = base.MeasureContent(System.Math.Max(0, width - button), height);
+            return (w + button, System.Math.Max(h, button));
+        }
 
         /// <summary>A click toggles first, then clicks.</summary>
         public override bool PerformClick()
@@ -335,8 +344,6 @@ namespace Android.Widget
         public ScrollView(Context context) : base(context) { }
         public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-        public int ScrollY { get; private set; }
-
         public bool FullScroll(FocusSearchDirection direction)
         {
             ScrollY = direction == FocusSearchDirection.Up ? 0 : System.Math.Max(0, (GetChildAt(0)?.Height ?? 0) - Height);
@@ -353,8 +360,13 @@ namespace Android.Widget
         }
     }
 
+    /// <summary>Each child is placed by its rules: against the parent's edges or centre, or beside a
+    /// sibling (a gone sibling stands in with its own rule of the same kind); without rules, top left.
+    /// Where the layout's size comes from its content, its end and centre rules follow that size.</summary>
     public class RelativeLayout : ViewGroup
     {
+        static readonly string[] ruleNames = { "toStartOf", "toEndOf", "above", "below", "toLeftOf", "toRightOf" };
+
         public RelativeLayout(Context context) : base(context) { }
         public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
@@ -364,11 +376,117 @@ namespace Android.Widget
 
         internal override ViewGroup.LayoutParams GenerateLayoutParams(Attrs attrs) => new LayoutParams(attrs);
 
+        internal override (int Width, int Height) MeasureContent(int width, int height)
+        {
+            var placed = new System.Collections.Generic.HashSet<View>();
+            int w = 0, h = 0;
+            // Anchors first: a child waits for the siblings it is placed beside.
+            while (placed.Count < ChildCount)
+            {
+                var child = Children.FirstOrDefault(c => !placed.Contains(c) && ruleNames.All(r => Anchor(c, r) is not View a || placed.Contains(a)))
+                    ?? Children.First(c => !placed.Contains(c));
+                var lp = (LayoutParams)child.LayoutParameters;
+                var m = Margins(child);
+                int? left = Edge(child, "toEndOf", (a, p) => p.X + a.MeasuredWidth + Margins(a).Right + m.Left) ?? Edge(child, "toRightOf", (a, p) => p.X + a.MeasuredWidth + Margins(a).Right + m.Left);
+                int? right = Edge(child, "toStartOf", (a, p) => p.X - Margins(a).Left - m.Right) ?? Edge(child, "toLeftOf", (a, p) => p.X - Margins(a).Left - m.Right);
+                int? top = Edge(child, "below", (a, p) => p.Y + a.MeasuredHeight + Margins(a).Bottom + m.Top);
+                int? bottom = Edge(child, "above", (a, p) => p.Y - Margins(a).Top - m.Bottom);
+                left = lp.Is("alignParentStart") || lp.Is("alignParentLeft") ? PaddingLeft + m.Left : left;
+                right = (lp.Is("alignParentEnd") || lp.Is("alignParentRight")) && ExactWidth ? PaddingLeft + width - m.Right : right;
+                top = lp.Is("alignParentTop") ? PaddingTop + m.Top : top;
+                bottom = lp.Is("alignParentBottom") && ExactHeight ? PaddingTop + height - m.Bottom : bottom;
+                int roomWidth = Math.Max(0, (right ?? PaddingLeft + width - m.Right) - (left ?? PaddingLeft + m.Left));
+                int roomHeight = Math.Max(0, (bottom ?? PaddingTop + height - m.Bottom) - (top ?? PaddingTop + m.Top));
+                child.Measure(roomWidth, roomHeight, ExactWidth, ExactHeight, left != null && right != null ? roomWidth : null, top != null && bottom != null ? roomHeight : null);
+                bool centerH = lp.Is("centerHorizontal") || lp.Is("centerInParent"), centerV = lp.Is("centerVertical") || lp.Is("centerInParent");
+                lp.X = left ?? (right - child.MeasuredWidth) ?? (centerH && ExactWidth ? PaddingLeft + (width - child.MeasuredWidth) / 2 : PaddingLeft + m.Left);
+                lp.Y = top ?? (bottom - child.MeasuredHeight) ?? (centerV && ExactHeight ? PaddingTop + (height - child.MeasuredHeight) / 2 : PaddingTop + m.Top);
+                placed.Add(child);
+                w = Math.Max(w, lp.X + child.MeasuredWidth + m.Right - PaddingLeft);
+                h = Math.Max(h, lp.Y + child.MeasuredHeight + m.Bottom - PaddingTop);
+            }
+            foreach (var child in Children)
+            {
+                var lp = (LayoutParams)child.LayoutParameters;
+                var m = Margins(child);
+                if (!ExactWidth && (lp.Is("alignParentEnd") || lp.Is("alignParentRight")))
+                {
+                    lp.X = PaddingLeft + w - m.Right - child.MeasuredWidth;
+                }
+                else if (!ExactWidth && (lp.Is("centerHorizontal") || lp.Is("centerInParent")) && Anchor(child, "toEndOf") == null && Anchor(child, "toStartOf") == null)
+                {
+                    lp.X = PaddingLeft + (w - child.MeasuredWidth) / 2;
+                }
+                if (!ExactHeight && lp.Is("alignParentBottom"))
+                {
+                    lp.Y = PaddingTop + h - m.Bottom - child.MeasuredHeight;
+                }
+                else if (!ExactHeight && (lp.Is("centerVertical") || lp.Is("centerInParent")) && Anchor(child, "below") == null && Anchor(child, "above") == null)
+                {
+                    lp.Y = PaddingTop + (h - child.MeasuredHeight) / 2;
+                }
+            }
+            return (w, h);
+        }
+
+        internal override void LayoutChildren()
+        {
+            foreach (var child in Children.ToList())
+            {
+                var lp = (LayoutParams)child.LayoutParameters;
+                child.Layout(lp.X, lp.Y, lp.X + child.MeasuredWidth, lp.Y + child.MeasuredHeight);
+            }
+        }
+
+        /// <summary>The sibling that a rule names; for a gone one, the sibling its own rule names.</summary>
+        View Anchor(View child, string rule)
+        {
+            var anchor = child;
+            do
+            {
+                int id = ((LayoutParams)anchor.LayoutParameters).Rules.TryGetValue(rule, out int i) ? i : 0;
+                anchor = id == 0 ? null : Children.FirstOrDefault(c => c.Id == id && c != child);
+            }
+            while (anchor != null && anchor.Visibility == ViewStates.Gone);
+            return anchor;
+        }
+
+        /// <summary>An edge beside the rule's sibling, as placed in this pass.</summary>
+        int? Edge(View child, string rule, Func<View, LayoutParams, int> edge)
+        {
+            return Anchor(child, rule) is View a ? edge(a, (LayoutParams)a.LayoutParameters) : null;
+        }
+
         public new class LayoutParams : MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height) { }
             public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
-            internal LayoutParams(Attrs attrs) : base(attrs) { }
+
+            internal LayoutParams(Attrs attrs) : base(attrs)
+            {
+                foreach (string rule in ruleNames.Concat(new[] { "alignParentStart", "alignParentEnd", "alignParentLeft", "alignParentRight", "alignParentTop",
+                    "alignParentBottom", "centerHorizontal", "centerVertical", "centerInParent" }))
+                {
+                    string value = attrs.Raw("layout_" + rule);
+                    if (value != null && value.Contains('/'))
+                    {
+                        Rules[rule] = AndroidHost.Resources.Table.IdOf("id", value.Substring(value.IndexOf('/') + 1));
+                    }
+                    else if (attrs.Bool("layout_" + rule) == true)
+                    {
+                        Rules[rule] = -1;
+                    }
+                }
+            }
+
+            /// <summary>The rules from the layout: a sibling's id, or -1 for those that are true or false.</summary>
+            internal System.Collections.Generic.Dictionary<string, int> Rules { get; } = new System.Collections.Generic.Dictionary<string, int>();
+
+            /// <summary>Where the last measure placed the child.</summary>
+            internal int X { get; set; }
+            internal int Y { get; set; }
+
+            internal bool Is(string rule) => Rules.ContainsKey(rule);
         }
     }
 
@@ -403,9 +521,16 @@ namespace Android.Widget
         {
             public LayoutParams(int width, int height) : base(width, height) { }
             public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
-            internal LayoutParams(Attrs attrs) : base(attrs) { }
+
+            internal LayoutParams(Attrs attrs) : base(attrs)
+            {
+                Weight = attrs.Number("layout_weight") ?? 0;
+            }
 
             public GravityFlags Gravity { get; set; }
+
+            /// <summary>The child's share of the room its siblings leave.</summary>
+            public float Weight { get; set; }
         }
     }
 

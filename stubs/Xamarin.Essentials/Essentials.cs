@@ -7,10 +7,21 @@ namespace Xamarin.Essentials
 {
     public static class MainThread
     {
-        /// <summary>Runs the action on the app's main thread; in line until a host installs its looper.</summary>
+        /// <summary>Set by the host: runs an action in line on its main thread, otherwise posts it to
+        /// the main thread's queue.</summary>
+        public static Action<Action> Dispatcher { get; set; }
+
+        /// <summary>Runs the action on the app's main thread; in line until a host sets its Dispatcher.</summary>
         public static void BeginInvokeOnMainThread(Action action)
         {
-            action();
+            if (Dispatcher != null)
+            {
+                Dispatcher(action);
+            }
+            else
+            {
+                action();
+            }
         }
     }
 
