@@ -165,9 +165,11 @@ namespace Android.Runtime
         public static SKImage DrawFrame(SKGLTextureView view) => view.DrawFrame()?.Snapshot();
 
         /// <summary>The first Application subclass in the app's assembly, made through the constructor
-        /// that Xamarin.Android uses (or a parameterless one), then created.</summary>
+        /// that Xamarin.Android uses (or a parameterless one), then created. As on a phone, the app's
+        /// private files folder (Personal) exists before it runs.</summary>
         static Application CreateApplication()
         {
+            Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create);
             var type = appAssembly?.GetTypes().FirstOrDefault(t => t.IsSubclassOf(typeof(Application)) && !t.IsAbstract);
             if (type == null)
             {

@@ -28,7 +28,13 @@ namespace Android.App
         public ScreenOrientation ScreenOrientation { get; set; }
     }
 
-    public partial class Application : Context
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ApplicationAttribute : Attribute
+    {
+        public string Label { get; set; }
+    }
+
+    public class Application : Context
     {
         readonly List<IActivityLifecycleCallbacks> callbacks = new List<IActivityLifecycleCallbacks>();
 
