@@ -11,22 +11,8 @@ using Xunit;
 
 namespace DraneRex.Tests;
 
-/// <summary>Loads the built databases once, from a temp folder, as the app's start does.</summary>
-public class LoadedDataFixture
-{
-    public LoadedDataFixture()
-    {
-        string folder = Directory.CreateTempSubdirectory("dranerex").FullName;
-        ServiceContainer.Register<IFileAccessHelper>(() => new TempFolderFiles(folder));
-        ThisDevice.ResourceHelper = new GermanLocaleResources();
-        DatabaseManager.SetDatabasePath(DataBaseType.CONTENT_DATA, Path.Combine(folder, MainConfig.CurrentContentDatabaseFilename));
-        DatabaseManager.SetDatabasePath(DataBaseType.SAVE_DATA, Path.Combine(folder, MainConfig.CurrentUserDataDatabaseFilename));
-        DatabaseManager.InitiDictionary();
-        new CrossPlatformLoader().Init().GetAwaiter().GetResult();
-    }
-}
-
-public class DataTests : IClassFixture<LoadedDataFixture>
+[Collection("App")]
+public class DataTests
 {
     [Fact]
     public async Task LoadingFillsCoursesChaptersUnitsAndSettings()
@@ -85,40 +71,4 @@ public class DataTests : IClassFixture<LoadedDataFixture>
         Assert.Equal(unitId, GameState.PreloadedQuestionManager.UnitId);
         Assert.True(options.Count() >= minimum && options.All(c => c > 0));
     }
-}
-
-/// <summary>IFileAccessHelper of the tests: the assets are the databases built next to them.</summary>
-class TempFolderFiles(string folder) : IFileAccessHelper
-{
-    public string GetSpecialFolderPersonal() => folder;
-    public bool CopyDatabaseFromAssets(string path, string dbFilename)
-    {
-        File.Copy(Path.Combine(AppContext.BaseDirectory, "Assets", dbFilename), Path.Combine(path, dbFilename), true);
-        return true;
-    }
-    public bool DeleteFile(string dbPath) { File.Delete(dbPath); return true; }
-    public string GetSpecialFolderLocalApplicationDataFolder() => folder;
-    public string GetLocalApplicationDataFilePath(string filename) => Path.Combine(folder, filename);
-    public string GetUserAccessibleFilePath(string filename) => Path.Combine(folder, filename);
-    public void WriteData(string fileName, string data) => throw new NotImplementedException();
-    public void ExportTextFile(string fileName, string data) => throw new NotImplementedException();
-    public void WriteDataToAccessibleFolder(string fileName, string data) => throw new NotImplementedException();
-    public string ReadData(string filename) => "";
-    public void DecompressUserDataFiles() { }
-    public bool DoUserDataFilesExistInPersonalFolder() => false;
-    public bool CopyUserDataFilesFromAssets() => false;
-}
-
-/// <summary>IResourceHelper of the tests: a German device, and nothing else is asked of it.</summary>
-class GermanLocaleResources : IResourceHelper
-{
-    public string[] GetLocaleArray() => new[] { "de-DE" };
-    public ITextToSpeech GetTextToSpeech() => throw new NotImplementedException();
-    public SKBitmap GetSKBitmap(string fileName) => throw new NotImplementedException();
-    public ISimpleAudioPlayer GetAudioPlayer() => throw new NotImplementedException();
-    public IAudioSFXAdapter GetAudioSFXPlayer(int channelCount) => throw new NotImplementedException();
-    public void ResetCache() { }
-    public string GetStringResourceByKey(string key) => key;
-    public void GetBitmapDimensionsWithoutLoading(string fileNameWithoutExtension, out float wImageResource, out float hImageResource) => throw new NotImplementedException();
-    public SKTypeface GetSKTypeface(FontTypeEnum font) => throw new NotImplementedException();
 }

@@ -14,27 +14,13 @@ using Xunit;
 
 namespace DraneRex.Tests
 {
+    [Collection("App")]
     public class GameObjectTests
     {
-        /// <summary>Cards and passage boxes only ask the device for a typeface.</summary>
-        class Fonts : IResourceHelper
-        {
-            public SKTypeface GetSKTypeface(FontTypeEnum font) => SKTypeface.Default;
-            public SKBitmap GetSKBitmap(string fileName) => null;
-            public ITextToSpeech GetTextToSpeech() => null;
-            public ISimpleAudioPlayer GetAudioPlayer() => null;
-            public IAudioSFXAdapter GetAudioSFXPlayer(int channelCount) => null;
-            public void ResetCache() { }
-            public string GetStringResourceByKey(string key) => key;
-            public void GetBitmapDimensionsWithoutLoading(string name, out float w, out float h) { w = h = 1; }
-            public string[] GetLocaleArray() => new string[0];
-        }
-
         class PlainCard : Card { public PlainCard(SprArgs args) : base(null, args) { } }
 
         static CanvasProperties Props()
         {
-            ThisDevice.ResourceHelper = new Fonts();
             ColorConfig.SetUpColorGroups();
             var size = new Size2D(344, 600);
             return new CanvasProperties(new TouchableCanvasWindow(new CanvasConfig(size, size, new MinMax(1f, 2f), new Margin2D(), new Margin2D())));
