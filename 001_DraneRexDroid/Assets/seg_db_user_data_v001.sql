@@ -12,8 +12,9 @@ CREATE TABLE PROGRESS (Id INTEGER PRIMARY KEY AUTOINCREMENT, UnitId INTEGER, Sco
 CREATE TABLE ACHIEVEMENTS (Id INTEGER PRIMARY KEY, Date TEXT);
 
 -- The sentence history is kept in one row, lines joined by newlines, and is only ever updated.
+-- The row always reads as at least one sentence, so it starts with a real one, not a blank row.
 CREATE TABLE HISTORY (HistoryId INTEGER PRIMARY KEY, Sentence TEXT, SpokenText TEXT);
-INSERT INTO HISTORY VALUES (1, '', '');
+INSERT INTO HISTORY VALUES (1, 'I am happy.', 'I am happy.');
 
 -- Store purchases plus the one Free row of the free course, which restoring never deletes.
 CREATE TABLE PURCHASES (CourseId INTEGER, ProductId TEXT, State TEXT, TransactionDateUtc TEXT, AutoRenewing INTEGER, PurchaseToken TEXT, ConsumptionState TEXT, Tag TEXT);

@@ -41,12 +41,10 @@ namespace DraneRex.Droid.Activities
                 txtPageTitle = FindViewById<TextView>(Resource.Id.txtPageTitle);
                 txtPageTitle.Text = ResourceHelper.GetString(Resource.String.title_about);
                 imgBackFromAbout = (FocusableImageViewButton)FindViewById(Resource.Id.imgBackFromAbout);
-                imgBackFromAbout.Click += ImgBackFromAbout_Click;
                 txtVersion = FindViewById<TextView>(Resource.Id.txtVersion);
                 // Shows versionName from the package manager for this app's own package.
                 txtVersion.Text = Application.Context.ApplicationContext.PackageManager.GetPackageInfo(Application.Context.ApplicationContext.PackageName, 0).VersionName;
                 txtPrivacyLink = FindViewById<TextView>(Resource.Id.txtPrivacyLink);
-                txtPrivacyLink.Click += TxtPrivacyLink_Click;
             }
         }
 
@@ -84,9 +82,7 @@ namespace DraneRex.Droid.Activities
             if (LoadingSetup.FinishedLoading)
             {
                 bannerAdView?.Pause();
-                // Handlers are removed on pause and added again on resume. With the subscription
-                // in OnCreate, the first resume adds a second one, so a tap runs the handler
-                // twice.
+                // Handlers are removed on pause and added again on resume.
                 imgBackFromAbout.Click -= ImgBackFromAbout_Click;
                 txtPrivacyLink.Click -= TxtPrivacyLink_Click;
             }

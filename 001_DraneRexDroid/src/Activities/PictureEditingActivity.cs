@@ -188,9 +188,10 @@ namespace DraneRex.Droid.Activities
         private void CanvasDisplayed(object sender, EventArgs e)
         {
             // CanvasContentDisplayed may be raised off the UI thread, so the touch handler is
-            // attached through RunOnUiThread.
+            // attached through RunOnUiThread. The first word exists only now that the canvas does.
             base.RunOnUiThread(() =>
             {
+                wordTitle.Text = picEditingViewModel.GetCurrentWord();
                 canvasView.Touch += CanvasView_Touch;
             });
         }

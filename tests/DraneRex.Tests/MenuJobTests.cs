@@ -1,0 +1,265 @@
+using System.Diagnostics;
+using System.IO.Compression;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using DraneRex.Droid.Activities;
+using DraneRex.Shared.Config;
+using DraneRex.Shared.GFXGameEngine;
+using DraneRex.Shared.Helpers;
+using DraneRex.Shared.Models;
+using DraneRex.Shared.ViewModels;
+using Xunit;
+using CountType = DraneRex.Shared.ViewModels.MenuManager.CountType;
+
+namespace DraneRex.Tests;
+
+/// <summary>The menu screens' jobs, done as a person does them on the stand-in phone.</summary>
+[Collection("App")]
+public class MenuJobTests
+{
+    static string Text(string id, int row = 0) => ((TextView)AndroidHost.FindView(id, row)).Text;
+
+    static bool Shown(string id, int row = 0)
+    {
+        try { AndroidHost.FindView(id, row); return true; }
+        catch (ArgumentException) { return false; }
+    }
+
+    /// <summary>What the screen shows in row N of its list.</summary>
+    static string Row(int row)
+    {
+        string screen = AndroidHost.Screen();
+        int start = screen.IndexOf($"row {row}\n"), end = screen.IndexOf($"row {row + 1}\n");
+        return end < 0 ? screen[start..] : screen[start..end];
+    }
+
+    static string Top() => AndroidHost.Screen().Split('\n')[0];
+
+    /// <summary>What the action sends out of the app (URLs, speech), one line each.</summary>
+    static string[] Out(Action action)
+    {
+        var console = Console.Out;
+        var lines = new StringWriter();
+        Console.SetOut(lines);
+        try { action(); }
+        finally { Console.SetOut(console); }
+        return lines.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries);
+    }
+
+    static string Setting(AppOptionEnum key) =>
+        DatabaseManager.GetFromOpenDatabaseAsync<AppData>(DataBaseType.SAVE_DATA, "SELECT * FROM APP_DATA").Result.Single(d => d.Key == key.ToString()).Value;
+
+    [Fact]
+    public void StartShowsCoursesUnderTheStatsRow()
+    {
+        AndroidHost.Launch(typeof(MainActivity));
+
+        Assert.False(Shown("layLoading"));
+        Assert.Equal(MenuManager.GetCount(CountType.TotalUnitsCompleted).ToString(), Text("txtStatsUnitsCompleted", 1));
+        Assert.Equal(AppDataViewModel.GetTotalAppTimeToString(), Text("txtStatsTotalTime", 1));
+        Assert.Equal("01. English Grammar: Starter", Text("txtCourseTitle", 2));
+        Assert.Equal("02. English Grammar: Next Steps", Text("txtCourseTitle", 3));
+        Assert.False(Shown("btnPurchase", 2));
+        Assert.Equal(MenuManager.GetCourse(2).IsTryBeforeBuy, Shown("btnPurchase", 3));
+    }
+
+    [Fact]
+    public void CourseRowListsItsChapters()
+    {
+        AndroidHost.Launch(typeof(MainActivity));
+
+        AndroidHost.Tap("txtCourseTitle", 2);
+        Assert.Equal("ChapterActivity", Top());
+        Assert.Equal("Starter", Text("txtPageTitle"));
+        Assert.Equal(new[] { "01. The verb 'to be'", "02. Present simple", "03. Words and pictures" },
+            Enumerable.Range(1, 3).Select(row => Text("txtChapterTitle", row)));
+        Assert.False(Shown("txtChapterTitle", 4) || Shown("btnPurchaseInChapter"));
+
+        AndroidHost.Back();
+        AndroidHost.Tap("txtCourseTitle", 3);
+        Assert.Equal("01. Can and can't", Text("txtChapterTitle", 1));
+        Assert.Equal(MenuManager.GetCourse(2).IsTryBeforeBuy, Shown("btnPurchaseInChapter") && Shown("txtChapterTrial", 1));
+    }
+
+    [Fact]
+    public async Task ChapterRowListsItsUnitsWithStarsAndLocks()
+    {
+        await MenuManager.SetUnitCompleteTests(1);
+        int score = MenuManager.GetUnit(1).Score;
+        AndroidHost.Launch(typeof(MainActivity));
+        AndroidHost.Tap("txtCourseTitle", 2);
+
+        AndroidHost.Tap("txtChapterTitle", 1);
+        Assert.Equal("UnitActivity", Top());
+        Assert.Equal("01. I am, you are", Text("txtUnit", 1));
+        Assert.Equal(score == 100 ? 3 : 2, Row(1).Split("@drawable/icon_star_gold").Length - 1);
+        Assert.True(Shown("imgReplay", 1));
+        Assert.False(Shown("vwOverlay", 2));
+        for (int row = 2; row <= 5; row++)
+        {
+            Assert.Equal(!MenuManager.GetUnitListForChapter(1)[row - 1].IsPlayable, Shown("vwOverlay", row));
+        }
+    }
+
+    [Fact]
+    public async Task AchievementsOpenFromTheStatsRowAndTheButton()
+    {
+        await MenuManager.SetUnitCompleteTests(1);
+        AndroidHost.Launch(typeof(MainActivity));
+        string unitsCompleted = Text("txtStatsUnitsCompleted", 1);
+
+        AndroidHost.Tap("txtStatsUnitsCompleted", 1);
+        Assert.Equal("AchievementsActivity", Top());
+        Assert.Equal(unitsCompleted, Text("txtStatsUnitsCompleted", 1));
+        Assert.Equal("First unit completed", Text("txtAchievement", 2));
+        Assert.True(Shown("txtAchievementDate", 2));
+        Assert.Equal(1.0f, AndroidHost.FindView("imgAward", 2).Alpha);
+        Assert.Equal("All courses completed", Text("txtAchievement", 11));
+        Assert.False(Shown("txtAchievementDate", 11));
+        Assert.Equal(0.2f, AndroidHost.FindView("imgAward", 11).Alpha);
+
+        AndroidHost.Back();
+        AndroidHost.Tap("btnAchievements");
+        Assert.Equal("AchievementsActivity", Top());
+    }
+
+    [Fact]
+    public void HistoryRowSpeaksItsSentence()
+    {
+        AndroidHost.Launch(typeof(MainActivity));
+        AndroidHost.Tap("btnHistory");
+        History newest = HistoryViewModel.GetSentenceHistoryList()[0];
+        Assert.Equal(newest.Sentence, Text("txtSentence", 1));
+
+        var said = Out(() => AndroidHost.Tap("txtSentence", 1));
+
+        Assert.Equal(new[] { "speak: " + newest.SpokenText }, said);
+        Assert.DoesNotContain(HistoryViewModel.GetSentenceHistoryList(), h => h.Sentence == "");
+    }
+
+    [Fact]
+    public void AboutShowsTheVersionAndOpensThePrivacyPolicy()
+    {
+        AndroidHost.Launch(typeof(MainActivity));
+        AndroidHost.Tap("btnAbout");
+        Assert.Equal("1.0", Text("txtVersion"));
+
+        var opened = Out(() => AndroidHost.Tap("txtPrivacyLink"));
+
+        Assert.Equal(new[] { "intent: android.intent.action.VIEW https://www.studio-site.example/privacy-policy-mobile-apps.php" }, opened);
+        AndroidHost.Tap("imgBackFromAbout");
+        Assert.Equal("MainActivity", Top());
+    }
+
+    [Fact]
+    public void RateYesOpensTheStoreAndNoJustCloses()
+    {
+        AndroidHost.Launch(typeof(MainActivity));
+        AndroidHost.Tap("btnRate");
+        Assert.Empty(Out(() => AndroidHost.Tap("btnNo")));
+        Assert.Equal("MainActivity", Top());
+
+        AndroidHost.Tap("btnRate");
+        var opened = Out(() => AndroidHost.Tap("btnYes"));
+
+        Assert.Contains("intent: android.intent.action.VIEW " + MainConfig.GetRateUrl(), opened);
+        Assert.True(AppDataViewModel.GetBooleanSetting(AppOptionEnum.IsAppRated));
+        Assert.Equal("MainActivity", Top());
+    }
+
+    [Fact]
+    public void HomeSavesPendingSettingsAndStopsTheClockUntilResumed()
+    {
+        AppDataViewModel.SetBooleanSetting(AppOptionEnum.IsShowTipHighlightToTranslate, true);
+        AndroidHost.Launch(typeof(MainActivity));
+        AndroidHost.Tap("btnHistory");
+        Assert.True(Shown("dismissibleTip"));
+
+        AndroidHost.Tap("checkBox");
+        Assert.Equal("True", Setting(AppOptionEnum.IsShowTipHighlightToTranslate));
+        AndroidHost.Home();
+        Assert.Equal("False", Setting(AppOptionEnum.IsShowTipHighlightToTranslate));
+        Assert.False(LogicFrameController.IsRunning);
+
+        AndroidHost.Resume();
+        Assert.True(LogicFrameController.IsRunning);
+        Assert.False(Shown("dismissibleTip"));
+        AppDataViewModel.SetBooleanSetting(AppOptionEnum.IsShowTipHighlightToTranslate, true);
+    }
+
+    [Fact]
+    public void PictureEditingStartedByNameStepsWordsAndExportsSavedChanges()
+    {
+        AndroidHost.Launch(typeof(MainActivity));
+        AndroidHost.Start("PictureEditingActivity");
+        Assert.True(AndroidHost.WaitUntil(() => Text("wordTitle") == "cat"));
+        AndroidHost.Tap("imageEditorNext");
+        Assert.Equal("apples", Text("wordTitle"));
+        AndroidHost.Tap("imageEditorPrev");
+        Assert.Equal("cat", Text("wordTitle"));
+
+        View canvas = AndroidHost.FindView("imageEditorCanvas");
+        AndroidHost.Drag("imageEditorCanvas", canvas.Width / 2, canvas.Height / 2, canvas.Width / 2 + 200, canvas.Height / 2);
+        AndroidHost.Tap("imageEditorSaveImageChangesToSession");
+        AndroidHost.Tap("imageEditorExport");
+
+        string csv = File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "composite_images_from_xamarin.csv"));
+        string[] cat = csv.Split('\n').Single(line => line.StartsWith("cat,")).Split(',');
+        Assert.True(float.Parse(cat[6]) > 0.6f);
+    }
+
+    /// <summary>The app started afresh in a process of its own (the console host, built beside this
+    /// assembly's project) with this HOME, like `am start` when an activity is named; every screen
+    /// it printed for the commands.</summary>
+    static string FreshStart(string home, string activity, string commands)
+    {
+        string dir = AppContext.BaseDirectory, config = new DirectoryInfo(dir).Parent.Name;
+        var start = new ProcessStartInfo("dotnet", new[] { Path.GetFullPath($"../../../../../stubs/AndroidHost/bin/{config}/net10.0/AndroidHost.dll", dir), activity })
+        {
+            RedirectStandardInput = true, RedirectStandardOutput = true, Environment = { ["HOME"] = home }
+        };
+        using var host = Process.Start(start);
+        host.StandardInput.Write(commands + "\nquit\n");
+        string screens = host.StandardOutput.ReadToEnd();
+        host.WaitForExit();
+        return screens;
+    }
+
+    /// <summary>A screen started by name before the app has loaded hands over to the launcher,
+    /// which loads and lists the courses.</summary>
+    [Fact]
+    public void ScreenStartedBeforeLoadingGoesToTheLoadedCourseList()
+    {
+        string screens = FreshStart(Directory.CreateTempSubdirectory("dranerex-home").FullName, "AboutActivity", "");
+
+        Assert.StartsWith("MainActivity", screens);
+        Assert.Contains("\"01. English Grammar: Starter\"", screens);
+    }
+
+    /// <summary>A first start on a phone that holds the old app's user files (gzipped JSON in the
+    /// private folder): the progress (but not an unscored unit) and the settings come over.</summary>
+    [Fact]
+    public void FirstStartConvertsOldUserData()
+    {
+        string home = Directory.CreateTempSubdirectory("dranerex-old").FullName, files = Path.Combine(home, "Documents");
+        Directory.CreateDirectory(files);
+        void Old(string name, string json)
+        {
+            using var gzip = new GZipStream(File.Create(Path.Combine(files, name + ".dat")), CompressionLevel.Optimal);
+            gzip.Write(System.Text.Encoding.UTF8.GetBytes(json));
+        }
+        Old("userdata", "{\"versionNumber\":\"3\",\"GDPRConsent\":\"true\",\"sessions\":7}");
+        Old("userprogresse", "{\"1\":{\"be_statements\":{\"d\":1584340066,\"p\":80},\"be_questions\":{\"d\":0,\"p\":100},\"be_pairs\":{\"d\":0,\"p\":0}}}");
+
+        string screens = FreshStart(home, "MainActivity", "tap txtCourseTitle 2\ntap txtChapterTitle 1");
+
+        Assert.Contains("txtStatsUnitsCompleted TextView \"2\"", screens);
+        string unit2 = screens.Substring(screens.LastIndexOf("\"02. Is he at home?\""));
+        Assert.Equal(3, unit2.Split("row 3")[0].Split("icon_star_gold").Length - 1);
+        using var saved = new SQLite.SQLiteConnection(Path.Combine(files, MainConfig.CurrentUserDataDatabaseFilename));
+        var settings = saved.Query<AppData>("SELECT * FROM APP_DATA").ToDictionary(d => d.Key, d => d.Value);
+        Assert.Equal("7", settings[nameof(AppOptionEnum.IntAnalyticsSessionCount)]);
+        Assert.Equal("True", settings[nameof(AppOptionEnum.IsGDPRConsentGiven)]);
+    }
+}
