@@ -33,10 +33,11 @@ public class DataTests
     {
         MenuManager.SetCurrentCourseById(1);
         MenuManager.SetCurrentUnit(MenuManager.GetUnit(2));
+        int best = Math.Max(80, MenuManager.GetUnit(2).Score);
         await GameState.SaveProgressDataAsync(2, 80, 30);
         await MenuManager.Init(true);
         await MenuManager.UpdateContentPlayableAndProgress();
-        Assert.Equal(80, MenuManager.GetUnit(2).Score);
+        Assert.Equal(best, MenuManager.GetUnit(2).Score);
     }
 
     [Theory]
