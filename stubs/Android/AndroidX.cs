@@ -75,6 +75,7 @@ namespace AndroidX.Fragment.App
     public class DialogFragment : Java.Lang.Object
     {
         FragmentManager manager;
+        bool dismissed;
 
         public Dialog Dialog { get; private set; }
 
@@ -108,8 +109,13 @@ namespace AndroidX.Fragment.App
         {
             manager = transaction.Manager;
             Tag = tag;
+            dismissed = false;
             AndroidHost.Post(() =>
             {
+                if (dismissed)
+                {
+                    return;
+                }
                 manager.Shown.Add(this);
                 OnCreate(null);
                 Dialog = new Dialog(Activity);
@@ -124,10 +130,16 @@ namespace AndroidX.Fragment.App
             return 0;
         }
 
-        /// <summary>The window goes at once; the fragment hears of it on the next turn.</summary>
+        /// <summary>The window goes at once; the fragment hears of it on the next turn. Dismissed
+        /// before its show has run, it never appears.</summary>
         public void Dismiss()
         {
-            if (manager == null || !manager.Shown.Remove(this))
+            if (manager == null || dismissed)
+            {
+                return;
+            }
+            dismissed = true;
+            if (!manager.Shown.Remove(this))
             {
                 return;
             }

@@ -280,6 +280,9 @@ namespace Android.Widget
 
         public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
 
+        /// <summary>The thumb (32dp high) that a finger moves along the bar.</summary>
+        internal override (int Width, int Height) MeasureContent(int width, int height) => (0, (int)(32 * AndroidHost.Density));
+
         internal override void ChangeProgress(int value, bool fromUser)
         {
             int old = Progress;

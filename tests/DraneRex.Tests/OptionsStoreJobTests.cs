@@ -1,0 +1,288 @@
+using System.Reflection;
+using Android.Runtime;
+using DraneRex.Droid.Activities;
+using DraneRex.Shared.GameLoops;
+using DraneRex.Shared.GFXGameEngine;
+using DraneRex.Shared.GameObjects;
+using DraneRex.Shared.Helpers;
+using DraneRex.Shared.Models;
+using DraneRex.Shared.ViewModels;
+using Plugin.InAppBilling;
+using Xunit;
+
+namespace DraneRex.Tests;
+
+/// <summary>The options, clear data, consent, the store and the offer screen, used as a person would.</summary>
+[Collection("App")]
+public class OptionsStoreJobTests
+{
+	const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+
+	static bool Shows(string text) => AndroidHost.Screen().Contains(text);
+
+	static string Text(string id, int row = 0) => ((Android.Widget.TextView)AndroidHost.FindView(id, row)).Text;
+
+	static bool Setting(AppOptionEnum key) => AppDataViewModel.GetBooleanSetting(key);
+
+	/// <summary>What the app says to the world (speech, sounds) while the action runs.</summary>
+	static string Said(Action action)
+	{
+		var old = Console.Out;
+		var said = new StringWriter();
+		Console.SetOut(said);
+		try
+		{
+			action();
+		}
+		finally
+		{
+			Console.SetOut(old);
+		}
+		return said.ToString();
+	}
+
+	/// <summary>The course list with no game under way (one left over would hide clear data, or take the place of the next game).</summary>
+	static void FromTheCourseList()
+	{
+		AndroidHost.Launch(typeof(MainActivity));
+		lock (LogicFrameController.lockLogicForMultiThreads)
+			GameState.DestroyGameLoop();
+	}
+
+	static List<AppData> StoredSettings() =>
+		DatabaseManager.GetFromOpenDatabaseAsync<AppData>(DataBaseType.SAVE_DATA, "SELECT * FROM APP_DATA").Result;
+
+	/// <summary>Clearing the data empties the stored settings as well, until the app's next first
+	/// start stores them again; they are put back for the tests that follow.</summary>
+	static void KeepingStoredSettings(Action clear)
+	{
+		var settings = StoredSettings();
+		try
+		{
+			clear();
+		}
+		finally
+		{
+			foreach (var setting in settings)
+				DatabaseManager.AddSingleDatabaseQueryToList(new DatabaseQuery { Query = "INSERT OR REPLACE INTO APP_DATA (Key, Value, Type) VALUES (?, ?, ?)", Args = new[] { setting.Key, setting.Value, setting.Type } });
+			Task.Run(DatabaseManager.ExecuteAsyncDatabaseQueryList).Wait();
+		}
+	}
+
+	static bool Locked => !MenuManager.GetUnit(12).IsPlayable && !MenuManager.GetChapter(5).IsPlayable;
+
+	/// <summary>From the course list into a game of course 1: chapter and unit rows as listed.</summary>
+	static void Play(int chapterRow, int unitRow)
+	{
+		FromTheCourseList();
+		AndroidHost.Tap("txtCourseTitle", 2);
+		AndroidHost.Tap("txtChapterTitle", chapterRow);
+		AndroidHost.Tap("txtUnit", unitRow);
+		AndroidHost.Tap("btnNext");
+		if (Shows("btn_gameplay_tutorial_ok"))
+			AndroidHost.Tap("btn_gameplay_tutorial_ok");
+	}
+
+	static object Field(object owner, Type type, string name) => type.GetField(name, Private).GetValue(owner);
+
+	[Fact]
+	public void SoundOffAndGameSpeedFromTheGameChangeIt()
+	{
+		Play(1, 1);
+		var loop = GameState.CurrentGameLoop;
+		var speed = (GameSpeedManager)Field(loop, typeof(LoopSmash), "speed");
+		float before = (float)Field(speed, typeof(GameSpeedManager), "_baseSpeed");
+		int setting = AppDataViewModel.GetIntegerSetting(AppOptionEnum.IntGameSpeed);
+		// A word shot up at the sentence makes a sound, right or wrong.
+		Assert.Contains("sound: ", Said(() => AndroidHost.Drag("gameActivityCanvasView", 361, 1553, 361, 300)));
+		try
+		{
+			AndroidHost.Tap("btn_settings");
+			AndroidHost.Tap("chkEnabledSoundEffects");
+			AndroidHost.Touch("skbGameSpeed", 0, 10);
+			AndroidHost.Back();
+			Assert.False(Setting(AppOptionEnum.IsSoundEffectsEnabled));
+			Assert.Equal(0, AppDataViewModel.GetIntegerSetting(AppOptionEnum.IntGameSpeed));
+			Assert.Equal(before * 0.5f / (1 + (setting - 50) * 0.01f), (float)Field(speed, typeof(GameSpeedManager), "_baseSpeed"), 4);
+			Assert.DoesNotContain("sound: ", Said(() => AndroidHost.Drag("gameActivityCanvasView", 361, 1553, 361, 300)));
+		}
+		finally
+		{
+			AppDataViewModel.SetBooleanSetting(AppOptionEnum.IsSoundEffectsEnabled, true);
+			AppDataViewModel.SetIntegerSetting(AppOptionEnum.IntGameSpeed, 50);
+			FromTheCourseList();
+		}
+	}
+
+	[Fact]
+	public void TimerOffFromTheGameHidesTheCountdown()
+	{
+		Play(2, 1);
+		var clock = (CountDownClock)Field(Field(GameState.CurrentGameLoop, typeof(GameLoop), "hud"), typeof(Hud), "countdownClock");
+		Assert.True(clock.IsVisible);
+		try
+		{
+			AndroidHost.Tap("btn_settings");
+			// Wiping progress and the consent change are not offered while a game is under way.
+			Assert.False(Shows("btnClearUserData") || Shows("btnGDPRChange"));
+			AndroidHost.Tap("chkEnabledTimeCounting");
+			AndroidHost.Back();
+			Assert.False(Setting(AppOptionEnum.IsCountdownTimerEnabled));
+			Assert.False(clock.IsVisible);
+		}
+		finally
+		{
+			AppDataViewModel.SetBooleanSetting(AppOptionEnum.IsCountdownTimerEnabled, true);
+			FromTheCourseList();
+		}
+	}
+
+	[Fact]
+	public void SpeechSettingsAreStoredAndSpeechFollowsThem()
+	{
+		AndroidHost.Launch(typeof(MainActivity));
+		AndroidHost.Tap("btnOptions");
+		try
+		{
+			Assert.Contains("speak: British English", Said(() => AndroidHost.Tap("radioUK")));
+			Assert.Contains("speak: American English", Said(() => AndroidHost.Tap("radioUS")));
+			Assert.Contains("speak: This is a test sentence", Said(() => AndroidHost.Tap("btnTestTTS")));
+			AndroidHost.Touch("skbSpeechVolume", 0, 10);
+			AndroidHost.Touch("skbSpeechRate", 0, 10);
+			AndroidHost.Touch("skbSpeechPitch", AndroidHost.FindView("skbSpeechPitch").Width - 1, 10);
+			AndroidHost.Tap("chkEnabledTTS");
+			Assert.DoesNotContain("speak: ", Said(() => AndroidHost.Tap("btnTestTTS")));
+			AndroidHost.Back();
+			var saved = StoredSettings().ToDictionary(d => d.Key, d => d.Value);
+			Assert.Equal("US", saved[nameof(AppOptionEnum.StrSelectedTTSLocale)]);
+			Assert.Equal("0", saved[nameof(AppOptionEnum.IntTextToSpeechVolume)]);
+			Assert.Equal("50", saved[nameof(AppOptionEnum.IntTextToSpeechRate)]);
+			Assert.Equal("150", saved[nameof(AppOptionEnum.IntTextToSpeechPitch)]);
+			Assert.False(Setting(AppOptionEnum.IsTextToSpeechEnabled));
+		}
+		finally
+		{
+			AppDataViewModel.SetBooleanSetting(AppOptionEnum.IsTextToSpeechEnabled, true);
+			AppDataViewModel.SetIntegerSetting(AppOptionEnum.IntTextToSpeechVolume, 100);
+			AppDataViewModel.SetIntegerSetting(AppOptionEnum.IntTextToSpeechRate, 100);
+			AppDataViewModel.SetIntegerSetting(AppOptionEnum.IntTextToSpeechPitch, 100);
+		}
+	}
+
+	[Fact]
+	public void TranslationsOffHidesThemInTheCourseList()
+	{
+		AndroidHost.Launch(typeof(MainActivity));
+		Assert.True(AndroidHost.FindView("txtCourseBody", 2).Visibility == Android.Views.ViewStates.Visible);
+		try
+		{
+			AndroidHost.Tap("btnOptions");
+			AndroidHost.Tap("chkShowTranslations");
+			AndroidHost.Back();
+			Assert.False(Setting(AppOptionEnum.IsUseTranslations));
+			Assert.False(Shows("txtCourseBody"));
+		}
+		finally
+		{
+			AppDataViewModel.SetBooleanSetting(AppOptionEnum.IsUseTranslations, true);
+		}
+	}
+
+	[Fact]
+	public void ClearUserDataAsksThenWipesProgressAndRestoresPurchases()
+	{
+		Task.Run(async () =>
+		{
+			await GameState.LogUnitsCompletedAsTestScript(new List<int> { 1 });
+			await MenuManager.Init(true);
+			await MenuManager.UpdateContentPlayableAndProgress();
+		}).Wait();
+		FromTheCourseList();
+		AndroidHost.Tap("btnOptions");
+		AndroidHost.Tap("btnClearUserData");
+		AndroidHost.Tap("btnNo");
+		Assert.Equal(75, MenuManager.GetUnit(1).Score);
+		KeepingStoredSettings(() =>
+		{
+			AndroidHost.Tap("btnClearUserData");
+			AndroidHost.Tap("btnYes");
+		});
+		Assert.True(Shows("MainActivity"));
+		Assert.Equal(0, MenuManager.GetUnit(1).Score);
+		Assert.Equal("0", Text("txtStatsUnitsCompleted", 1));
+		Assert.Equal(1, MenuManager.GetLocalPurchasesCount());
+		Assert.True(MenuManager.GetUnit(1).IsPlayable && Locked);
+	}
+
+	[Fact]
+	public void ConsentChangeAsksAgainAndStoresTheAnswer()
+	{
+		FromTheCourseList();
+		AndroidHost.Tap("btnOptions");
+		AndroidHost.Tap("btnGDPRChange");
+		AndroidHost.Tap("btnNotUsePersonalData");
+		AndroidHost.Tap("btnUseNPAAds");
+		Assert.False(Setting(AppOptionEnum.IsGDPRConsentGiven));
+		Assert.True(Setting(AppOptionEnum.IsGDPRConsentFinished));
+		AndroidHost.Tap("btnGDPRChange");
+		AndroidHost.Tap("btnUsePersonalData");
+		Assert.True(Setting(AppOptionEnum.IsGDPRConsentGiven));
+		Assert.False(Shows("btnUsePersonalData"));
+	}
+
+	[Fact]
+	public void StoreListsProductsAndRefusesUnpaidPurchaseAndRestoresNone()
+	{
+		FromTheCourseList();
+		AndroidHost.Tap("btnStore");
+		var ids = MenuManager.GetProductContent().Select(p => p.ProductId).ToList();
+		for (int row = 1; row <= ids.Count; row++)
+			Assert.Equal(ids[row - 1] + " ", Text("txtProductState", row));
+		Assert.Throws<ArgumentException>(() => AndroidHost.FindView("txtProductState", ids.Count + 1));
+		AndroidHost.Tap("txtProduct", 1);
+		Assert.True(Shows("The purchase could not be completed."));
+		AndroidHost.Tap("btnOK");
+		Assert.True(Shows("MainActivity") && Locked);
+		AndroidHost.Tap("btnStore");
+		AndroidHost.Tap("btnRestorePurchases");
+		AndroidHost.Tap("btnOK");
+		Assert.Equal(1, MenuManager.GetLocalPurchasesCount());
+		Assert.True(Locked);
+	}
+
+	[Fact]
+	public void OfferScreenFromLockedUnitsRefusesBuyNow()
+	{
+		FromTheCourseList();
+		AndroidHost.Tap("txtCourseTitle", 3);
+		AndroidHost.Tap("txtChapterTitle", 1);
+		AndroidHost.Tap("purchase_button");
+		Assert.Equal("all_courses", Text("txtBillingOfferBigTitle"));
+		Assert.Equal("course_next_steps", Text("txtBillingOfferSmallTitle"));
+		Assert.True(Shows("txtBillingOfferSmallPrice TextView \"0.00\""));
+		AndroidHost.Tap("btnBillingOfferBigBuyNow");
+		AndroidHost.Tap("btnOK");
+		Assert.True(Shows("UnitActivity") && Locked);
+	}
+
+	[Fact]
+	public void PaidPurchaseUnlocksTheCourse()
+	{
+		FromTheCourseList();
+		Assert.True(Locked);
+		CrossInAppBilling.PaysForPurchases = true;
+		try
+		{
+			AndroidHost.Tap("btnStore");
+			AndroidHost.Tap("txtProduct", 1);
+			Assert.True(Shows("Thank you for your purchase."));
+			Assert.False(Locked);
+		}
+		finally
+		{
+			CrossInAppBilling.PaysForPurchases = false;
+			KeepingStoredSettings(() => Task.Run(AppDataViewModel.ClearUserProgressData).Wait());
+		}
+		Assert.True(Locked);
+	}
+}
