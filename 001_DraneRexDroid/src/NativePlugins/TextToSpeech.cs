@@ -40,19 +40,27 @@ namespace DraneRex.Droid.NativePlugins
         /// </summary>
         public Task Init()
         {
-            initSource = new TaskCompletionSource<bool>();
-            textToSpeech = new AndroidTextToSpeech(Android.App.Application.Context, this);
-            return initSource.Task;
+            // Init runs off the main thread and OnInit on it, so OnInit waits until the engine is
+            // assigned.
+            lock (this)
+            {
+                initSource = new TaskCompletionSource<bool>();
+                textToSpeech = new AndroidTextToSpeech(Android.App.Application.Context, this);
+                return initSource.Task;
+            }
         }
 
         public void OnInit(OperationResult status)
         {
-            IsInstalled = status == OperationResult.Success && !MainConfig.Debug.MockTtsNotInstalled;
-            if (IsInstalled)
+            lock (this)
             {
-                textToSpeech.SetOnUtteranceProgressListener(new UtteranceListener(this));
+                IsInstalled = status == OperationResult.Success && !MainConfig.Debug.MockTtsNotInstalled;
+                if (IsInstalled)
+                {
+                    textToSpeech.SetOnUtteranceProgressListener(new UtteranceListener(this));
+                }
+                initSource.TrySetResult(IsInstalled);
             }
-            initSource.TrySetResult(IsInstalled);
         }
 
         public Task<IEnumerable<CrossLocale>> GetInstalledLanguages()
