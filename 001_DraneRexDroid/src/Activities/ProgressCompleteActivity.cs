@@ -174,9 +174,9 @@ namespace DraneRex.Droid.Activities
 			viewModel.ANIMATION_COMPLETE += _OnCanvasAnimationSequenceFinished;
 			viewModel.ANIMATION_INITIALIZED += OnAnimationInitialized;
 
-			// The rate dialog is only hooked up when the screen opens on the unit score page.
-			// ShowNativeAppReview unsubscribes itself, so it runs at most once.
-			if (viewModel.CurrentSubPage == CurrentProgressCompleteSubPage.UNIT_COMPLETE)
+			// The rate dialog is only hooked up when the screen opens on the chapter page, the one
+			// that raises it. ShowNativeAppReview unsubscribes itself, so it runs at most once.
+			if (viewModel.CurrentSubPage == CurrentProgressCompleteSubPage.CHAPTER_COMPLETE)
 				viewModel.SHOW_RATE_DLG += ShowNativeAppReview;
 
 			viewModel.InitCanvasContent();
