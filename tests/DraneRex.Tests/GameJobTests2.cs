@@ -1,12 +1,9 @@
-using System.Reflection;
 using Android.Runtime;
-using DraneRex.Droid.Activities;
 using DraneRex.Shared.Animations;
 using DraneRex.Shared.GameLoops;
 using DraneRex.Shared.GameObjects;
 using DraneRex.Shared.GFXGameEngine;
 using DraneRex.Shared.GFXSprites;
-using DraneRex.Shared.Helpers;
 using DraneRex.Shared.Models;
 using DraneRex.Shared.ViewModels;
 using Xunit;
@@ -21,99 +18,62 @@ namespace DraneRex.Tests;
 /// the middle of its target.
 /// </summary>
 [Collection("App")]
-public class GameJobTests2 : IDisposable
+public class GameJobTests2
 {
-    const string Canvas = "gameActivityCanvasView";
-
-    static T Field<T>(object owner, string name)
-    {
-        for (var type = owner.GetType(); type != null; type = type.BaseType)
-        {
-            var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            if (field != null)
-            {
-                return (T)field.GetValue(owner);
-            }
-        }
-        throw new MissingFieldException(name);
-    }
-
     // Each gives the card to drag and the target to drop it on.
-    static (SpriteBounds, SpriteBounds) GapFillAnswer(IGameLoop loop)
+    static (ISprite, ISprite) GapFillAnswer(IGameLoop loop)
     {
         var group = Field<GroupGapFill>(loop, "currentWordGroupCards");
-        return (Field<List<CardWordOption>>(group, "cardList").Last(c => c.IsTargetWord).GlobalBounds, group.SentenceInBox.GetCurrentMask().GlobalBounds);
+        return (Field<List<CardWordOption>>(group, "cardList").Last(c => c.IsTargetWord), group.SentenceInBox.GetCurrentMask());
     }
 
-    static (SpriteBounds, SpriteBounds) GapFillWrongAnswer(IGameLoop loop)
+    static (ISprite, ISprite) GapFillWrongAnswer(IGameLoop loop)
     {
         var group = Field<GroupGapFill>(loop, "currentWordGroupCards");
-        return (Field<List<CardWordOption>>(group, "cardList").First(c => !c.IsTargetWord).GlobalBounds, group.SentenceInBox.GetCurrentMask().GlobalBounds);
+        return (Field<List<CardWordOption>>(group, "cardList").First(c => !c.IsTargetWord), group.SentenceInBox.GetCurrentMask());
     }
 
-    static (SpriteBounds, SpriteBounds) VocabMatchAnswer(IGameLoop loop)
+    static (ISprite, ISprite) VocabMatchAnswer(IGameLoop loop)
     {
         var card = Field<List<Card>>(loop, "choiceCards").First(c => c.IsVisible);
-        return (card.GlobalBounds, Field<List<Card>>(loop, "targetCards").First(t => t.Key == card.Key).GlobalBounds);
+        return (card, Field<List<Card>>(loop, "targetCards").First(t => t.Key == card.Key));
     }
 
-    static (SpriteBounds, SpriteBounds) VocabGrowAnswer(IGameLoop loop)
+    static (ISprite, ISprite) VocabGrowAnswer(IGameLoop loop)
     {
         var picture = Field<Card>(loop, "targetCard");
-        return (Field<List<Card>>(loop, "choiceCards").First(c => c.Key == picture.Key).GlobalBounds, Field<ISprite>(loop, "targetBoundary").GlobalBounds);
+        return (Field<List<Card>>(loop, "choiceCards").First(c => c.Key == picture.Key), Field<ISprite>(loop, "targetBoundary"));
     }
 
     static bool Shows(string id) => AndroidHost.Screen().Contains(id + " ");
 
-    /// <summary>The app started afresh on its course list. A new start of the app has no game in
-    /// progress, so one left by a test (the activities are closed, not the app) is ended too.</summary>
-    static void StartAfresh()
-    {
-        AndroidHost.Launch(typeof(MainActivity));
-        lock (LogicFrameController.lockLogicForMultiThreads)
-        {
-            GameState.DestroyGameLoop();
-        }
-    }
-
-    public void Dispose() => StartAfresh();
-
     /// <summary>Course 1, the chapter and unit rows given, Start; the game is on screen.</summary>
     static void OpenGame(int chapterRow, int unitRow, bool dismissTutorial = true)
     {
-        StartAfresh();
-        AndroidHost.Tap("txtCourseTitle", 2);
-        AndroidHost.Tap("txtChapterTitle", chapterRow);
-        AndroidHost.Tap("txtUnit", unitRow);
-        AndroidHost.Tap("btnNext");
-        Assert.True(AndroidHost.WaitUntil(() => GameState.CurrentGameLoop != null && Shows("btn_pause_on_game_screen")));
-        if (dismissTutorial && Shows("btn_gameplay_tutorial_ok"))
-        {
-            AndroidHost.Tap("btn_gameplay_tutorial_ok");
-        }
+        OpenUnit(chapterRow, unitRow);
+        StartGame(dismissTutorial);
     }
 
     /// <summary>One answer: Next first if it is showing, then the card dragged onto its target.</summary>
-    static void Answer(Func<IGameLoop, (SpriteBounds Card, SpriteBounds Target)> answer)
+    static void Answer(Func<IGameLoop, (ISprite Card, ISprite Target)> answer)
     {
         var loop = GameState.CurrentGameLoop;
         if (loop.ShouldNextButtonBeShowing)
         {
             AndroidHost.Tap(Canvas);
         }
-        SpriteBounds card, target;
+        ISprite card, target;
         lock (LogicFrameController.lockLogicForMultiThreads)
         {
             (card, target) = answer(loop);
         }
-        AndroidHost.Drag(Canvas, card.MidX, card.MidY, target.MidX, target.MidY + card.H / 2);
+        DropOn(card, target);
     }
 
-    static int SavedScore(int unitId) => DatabaseManager.GetFromOpenDatabaseAsync<UnitProgress>(DataBaseType.SAVE_DATA, "SELECT * FROM PROGRESS").Result
-        .Where(p => p.UnitId == unitId).Select(p => p.Score).DefaultIfEmpty(0).Max();
+    static int SavedScore(int unitId) => SavedScores(unitId).DefaultIfEmpty(0).Max();
 
     /// <summary>Plays the unit with right answers only to the results screen; its 100% is saved.</summary>
-    static void PlayToResults(int chapterRow, int unitRow, int unitId, Func<IGameLoop, (SpriteBounds, SpriteBounds)> rightAnswer)
+    static void PlayToResults(int chapterRow, int unitRow, int unitId, Func<IGameLoop, (ISprite, ISprite)> rightAnswer)
     {
         OpenGame(chapterRow, unitRow);
         var loop = GameState.CurrentGameLoop;
@@ -122,11 +82,7 @@ public class GameJobTests2 : IDisposable
         {
             Answer(rightAnswer);
         }
-        if (loop.ShouldEndGameButtonBeShowing)
-        {
-            AndroidHost.Tap(Canvas);
-        }
-        Assert.True(AndroidHost.WaitUntil(() => AndroidHost.Screen().StartsWith("ProgressCompleteActivity")));
+        EndGame();
         Assert.NotSame(results, GameState.ProgressCompleteInfo);
         Assert.Equal(100, GameState.ProgressCompleteInfo.GameScorePercent);
         Assert.True(AndroidHost.WaitUntil(() => SavedScore(unitId) == 100));
@@ -209,9 +165,12 @@ public class GameJobTests2 : IDisposable
         string frame = Path.GetTempFileName();
         AndroidHost.Shot(Canvas, frame);
         byte[] first = File.ReadAllBytes(frame);
-        AndroidHost.Wait(500);
-        AndroidHost.Shot(Canvas, frame);
-        Assert.NotEqual(first, File.ReadAllBytes(frame));
+        // It moves (between holds of half a second).
+        Assert.True(AndroidHost.WaitUntil(() =>
+        {
+            AndroidHost.Shot(Canvas, frame);
+            return !first.SequenceEqual(File.ReadAllBytes(frame));
+        }, 3000));
         File.Delete(frame);
         AndroidHost.Tap("btn_gameplay_tutorial_ok");
         Assert.False(Shows("btn_gameplay_tutorial_ok"));
@@ -262,20 +221,13 @@ public class GameJobTests2 : IDisposable
         Assert.All(played, sentence => Assert.Contains($"txtSentence ClickableSelectableTextView \"{sentence}\"", dialog));
         Assert.False(((TouchableCanvasWindow)GameState.CurrentGameLoop).SceneIsTouchable);
 
-        var said = new StringWriter();
-        var console = Console.Out;
-        Console.SetOut(said);
-        try
+        string said = Out(() =>
         {
             AndroidHost.Tap("btnListenGB", 1);
             AndroidHost.Tap("btnListenUS", 2);
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        Assert.Contains($"speak: {played[0]}", said.ToString());
-        Assert.Contains($"speak: {played[1]}", said.ToString());
+        });
+        Assert.Contains($"speak: {played[0]}", said);
+        Assert.Contains($"speak: {played[1]}", said);
 
         AndroidHost.Tap("btnNo");
         Assert.DoesNotContain("DialoguePause", AndroidHost.Screen());

@@ -1,12 +1,6 @@
-using System.Diagnostics;
-using System.Reflection;
 using Android.Runtime;
 using Android.Widget;
-using DraneRex.Droid.Activities;
 using DraneRex.Shared.GameObjects;
-using DraneRex.Shared.GFXGameEngine;
-using DraneRex.Shared.GFXSprites;
-using DraneRex.Shared.Helpers;
 using DraneRex.Shared.Models;
 using DraneRex.Shared.ViewModels;
 using Xunit;
@@ -16,8 +10,6 @@ namespace DraneRex.Tests;
 [Collection("App")]
 public class IntroJobTests
 {
-    const string Canvas = "gameActivityCanvasView";
-
     /// <summary>A unit row opens its intro: titles, the tutorial's first page with an "n/m" counter, next and previous page.</summary>
     [Fact]
     public void IntroShowsTheUnitsTutorialPageByPage()
@@ -48,14 +40,20 @@ public class IntroJobTests
         Assert.Equal("_Aussagesätze", Text("txtUnitTitleTrans"));
         Assert.Contains("\"Das Verb „to be“ (sein)\"", AndroidHost.Screen());
 
-        SetOption("chkShowTranslations", false);
-        OpenUnit(1, 1);
-        string screen = AndroidHost.Screen();
-        Assert.DoesNotContain("popupBarTransChapter", screen);
-        Assert.DoesNotContain("txtUnitTitleTrans", screen);
-        Assert.DoesNotContain("Das Verb", screen);
-        Assert.Contains("We use am, is and are", screen);
-        SetOption("chkShowTranslations", true);
+        try
+        {
+            SetOption("chkShowTranslations", false);
+            OpenUnit(1, 1);
+            string screen = AndroidHost.Screen();
+            Assert.DoesNotContain("popupBarTransChapter", screen);
+            Assert.DoesNotContain("txtUnitTitleTrans", screen);
+            Assert.DoesNotContain("Das Verb", screen);
+            Assert.Contains("We use am, is and are", screen);
+        }
+        finally
+        {
+            AppDataViewModel.SetBooleanSetting(AppOptionEnum.IsUseTranslations, true);
+        }
     }
 
     /// <summary>Skip on the optional unit 3 moves the intro on to unit 4.</summary>
@@ -76,148 +74,92 @@ public class IntroJobTests
     [Fact]
     public void ListeningUnitWarnsWhileSpeechIsOff()
     {
-        CompleteEarlierUnits(3);
-        SetOption("chkEnabledTTS", false);
-        OpenUnit(1, 3);
-        AndroidHost.Tap("btnSkipOptionalUnit");
-        Assert.Equal("04. Listen: am, is, are", Text("txtUnitTitle"));
-        Assert.Contains("dialog DialogueWarningTTS", AndroidHost.Screen());
-        AndroidHost.Tap("btnSkip");
-        Assert.DoesNotContain("DialogueWarningTTS", AndroidHost.Screen());
-        Assert.Equal("05. Correct the sentences", Text("txtUnitTitle"));
+        try
+        {
+            CompleteEarlierUnits(3);
+            SetOption("chkEnabledTTS", false);
+            OpenUnit(1, 3);
+            AndroidHost.Tap("btnSkipOptionalUnit");
+            Assert.Equal("04. Listen: am, is, are", Text("txtUnitTitle"));
+            Assert.Contains("dialog DialogueWarningTTS", AndroidHost.Screen());
+            AndroidHost.Tap("btnSkip");
+            Assert.DoesNotContain("DialogueWarningTTS", AndroidHost.Screen());
+            Assert.Equal("05. Correct the sentences", Text("txtUnitTitle"));
 
-        OpenUnit(1, 3);
-        AndroidHost.Tap("btnSkipOptionalUnit");
-        AndroidHost.Tap("btnNextInAudioWarning");
-        Assert.Contains("dialog DialogueWarningTTS", AndroidHost.Screen());
-        AndroidHost.Tap("chkTTS");
-        Assert.True(AppDataViewModel.GetBooleanSetting(AppOptionEnum.IsTextToSpeechEnabled));
-        AndroidHost.Tap("btnNextInAudioWarning");
-        Assert.True(AndroidHost.WaitUntil(() => AndroidHost.Screen().StartsWith("GameActivity") && GameState.CurrentGameLoop != null));
-        Assert.Equal(4, GameState.CurrentGameLoop.UnitData.UnitId);
-        AndroidHost.Back();
-        AndroidHost.Back();
-        Assert.Null(GameState.CurrentGameLoop);
+            OpenUnit(1, 3);
+            AndroidHost.Tap("btnSkipOptionalUnit");
+            AndroidHost.Tap("btnNextInAudioWarning");
+            Assert.Contains("dialog DialogueWarningTTS", AndroidHost.Screen());
+            AndroidHost.Tap("chkTTS");
+            Assert.True(AppDataViewModel.GetBooleanSetting(AppOptionEnum.IsTextToSpeechEnabled));
+            AndroidHost.Tap("btnNextInAudioWarning");
+            Assert.True(AndroidHost.WaitUntil(() => AndroidHost.Screen().StartsWith("GameActivity") && GameState.CurrentGameLoop != null));
+            Assert.Equal(4, GameState.CurrentGameLoop.UnitData.UnitId);
+            AndroidHost.Back();
+            AndroidHost.Back();
+            Assert.Null(GameState.CurrentGameLoop);
+        }
+        finally
+        {
+            AppDataViewModel.SetBooleanSetting(AppOptionEnum.IsTextToSpeechEnabled, true);
+        }
     }
 
     /// <summary>A unit played to its end: the results save the score and any new achievement, show the stars, the sentence history and a share line; Replay goes back to the unit's intro. A chapter's last unit played to its end: the review is requested when the award asks for it, and Next goes to the intro of the next unit (droid-gaps.md §4).</summary>
     [Fact]
     public void ResultsScreenAfterAFinishedGame()
     {
-        var console = Console.Out;
-        var printed = new StringWriter();
-        Console.SetOut(TextWriter.Synchronized(printed));
-        try
-        {
-            OpenUnit(1, 1);
-            PlaySmashToResults();
-            var info = GameState.ProgressCompleteInfo;
-            Assert.Equal(100, info.GameScorePercent);
-            Assert.True(AndroidHost.WaitUntil(() => SavedScores(1).SequenceEqual(new[] { 100 })));
-            Assert.Equal(100, MenuManager.GetUnit(1).Score);
-            string firstRow = AndroidHost.Screen().Split("row 1")[1].Split("row 2")[0];
-            Assert.Contains("\"01. I am, you are\"", firstRow);
-            Assert.Equal(3, firstRow.Split("@drawable/ic_star_full_24dp").Length - 1);
-            Assert.True(info.Achievement.Id == 0 || AndroidHost.WaitUntil(() => Saved<Achievement>("ACHIEVEMENTS").Any(a => a.Id == info.Achievement.Id)));
+        using var printed = new Printed();
+        OpenUnit(1, 1);
+        PlaySmashToResults();
+        var info = GameState.ProgressCompleteInfo;
+        Assert.Equal(100, info.GameScorePercent);
+        Assert.True(AndroidHost.WaitUntil(() => SavedScores(1).SequenceEqual(new[] { 100 })));
+        Assert.Equal(100, MenuManager.GetUnit(1).Score);
+        string firstRow = AndroidHost.Screen().Split("row 1")[1].Split("row 2")[0];
+        Assert.Contains("\"01. I am, you are\"", firstRow);
+        Assert.Equal(3, firstRow.Split("@drawable/ic_star_full_24dp").Length - 1);
+        Assert.True(info.Achievement.Id == 0 || AndroidHost.WaitUntil(() => Saved<Achievement>("ACHIEVEMENTS").Any(a => a.Id == info.Achievement.Id)));
 
-            AndroidHost.Tap("btnSentenceHistory");
-            Assert.Contains("dialog DialoguePause", AndroidHost.Screen());
-            AndroidHost.Back();
-            Assert.DoesNotContain("DialoguePause", AndroidHost.Screen());
-            AndroidHost.Tap("btnShareProgressComplete");
-            Assert.True(AndroidHost.WaitUntil(() => printed.ToString().Contains("share: ")));
-            AndroidHost.Tap("btnReplay");
-            Assert.StartsWith("GameIntroActivity", AndroidHost.Screen());
-            Assert.Equal("01. I am, you are", Text("txtUnitTitle"));
+        AndroidHost.Tap("btnSentenceHistory");
+        Assert.Contains("dialog DialoguePause", AndroidHost.Screen());
+        AndroidHost.Back();
+        Assert.DoesNotContain("DialoguePause", AndroidHost.Screen());
+        AndroidHost.Tap("btnShareProgressComplete");
+        Assert.True(AndroidHost.WaitUntil(() => printed.ToString().Contains("share: ")));
+        AndroidHost.Tap("btnReplay");
+        Assert.StartsWith("GameIntroActivity", AndroidHost.Screen());
+        Assert.Equal("01. I am, you are", Text("txtUnitTitle"));
 
-            CompleteEarlierUnits(8);
-            OpenUnit(2, 3);
-            PlaySmashToResults();
-            info = GameState.ProgressCompleteInfo;
-            Assert.Equal("Starter", Text("txtProgressCompleteHeader"));
-            bool review = info.Achievement.IsShowReviewDialogue && !info.Achievement.IsCourseComplete;
-            Assert.Equal(review, AndroidHost.WaitUntil(() => printed.ToString().Contains("review: "), review ? 5000 : 1000));
-            Assert.Equal("Words and pictures", Text("btnNext"));
-            AndroidHost.Tap("btnNext");
-            Assert.StartsWith("GameIntroActivity", AndroidHost.Screen());
-            Assert.Equal("01. Match the pictures", Text("txtUnitTitle"));
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
+        CompleteEarlierUnits(8);
+        OpenUnit(2, 3);
+        PlaySmashToResults();
+        info = GameState.ProgressCompleteInfo;
+        Assert.Equal("Starter", Text("txtProgressCompleteHeader"));
+        bool review = info.Achievement.IsShowReviewDialogue && !info.Achievement.IsCourseComplete;
+        Assert.Equal(review, AndroidHost.WaitUntil(() => printed.ToString().Contains("review: "), review ? 5000 : 1000));
+        Assert.Equal("Words and pictures", Text("btnNext"));
+        AndroidHost.Tap("btnNext");
+        Assert.StartsWith("GameIntroActivity", AndroidHost.Screen());
+        Assert.Equal("01. Match the pictures", Text("txtUnitTitle"));
     }
 
     /// <summary>From the unit's intro: Start, past the gameplay tutorial, every target word shot up, End, and on
     /// to the results screen's list.</summary>
     static void PlaySmashToResults()
     {
-        AndroidHost.Tap("btnNext");
-        Assert.True(AndroidHost.WaitUntil(() => GameState.CurrentGameLoop != null && AndroidHost.Screen().StartsWith("GameActivity")));
-        if (AndroidHost.Screen().Contains("btn_gameplay_tutorial_ok")) AndroidHost.Tap("btn_gameplay_tutorial_ok");
-        var loop = GameState.CurrentGameLoop;
-        var clock = Stopwatch.StartNew();
-        while (!loop.IsLevelComplete && clock.ElapsedMilliseconds < 30000)
-        {
-            if (loop.ShouldNextButtonBeShowing) AndroidHost.Touch(Canvas, 540, 900);
-            else if (Sprites<CardWordOption>().FirstOrDefault(c => c.IsTargetWord && c.IsTouchable && c.State == CardState.IDLE) is { } card)
-            {
-                SpriteBounds b;
-                lock (LogicFrameController.lockLogicForMultiThreads) b = card.GlobalBounds;
-                AndroidHost.Drag(Canvas, b.MidX, b.MidY, b.MidX, 1);
-            }
-            else AndroidHost.Wait(20);
-        }
-        Assert.True(AndroidHost.WaitUntil(() => loop.ShouldEndGameButtonBeShowing));
-        AndroidHost.Touch(Canvas, 540, 900);
-        Assert.True(AndroidHost.WaitUntil(() => AndroidHost.Screen().StartsWith("ProgressCompleteActivity") && AndroidHost.Screen().Contains("btnNext"), 20000));
-    }
-
-    static List<int> SavedScores(int unitId) => Saved<UnitProgress>("PROGRESS").Where(p => p.UnitId == unitId).Select(p => p.Score).ToList();
-
-    static List<T> Saved<T>(string table) where T : new() => Task.Run(() => DatabaseManager.GetFromOpenDatabaseAsync<T>(DataBaseType.SAVE_DATA, $"SELECT * FROM {table} ORDER BY Id")).Result;
-
-    static string Text(string id) => ((TextView)AndroidHost.FindView(id)).Text;
-
-    /// <summary>From the course list (course 1) to the intro of the unit in that row of that chapter.</summary>
-    static void OpenUnit(int chapterRow, int unitRow)
-    {
-        AndroidHost.Launch(typeof(MainActivity));
-        AndroidHost.Tap("txtCourseTitle", 2);
-        AndroidHost.Tap("txtChapterTitle", chapterRow);
-        AndroidHost.Tap("txtUnit", unitRow);
+        StartGame();
+        Play(() => Choices<CardWordOption>().FirstOrDefault(c => c.IsTargetWord) is { } card ? () => Shoot(card) : null);
+        EndGame();
+        Assert.True(AndroidHost.WaitUntil(() => AndroidHost.Screen().Contains("btnNext"), 20000));
     }
 
     /// <summary>Ticks or unticks a check box of the options screen, opened from the course list.</summary>
     static void SetOption(string checkBox, bool on)
     {
-        AndroidHost.Launch(typeof(MainActivity));
+        CourseList();
         AndroidHost.Tap("btnOptions");
         if (((CheckBox)AndroidHost.FindView(checkBox)).Checked != on) AndroidHost.Tap(checkBox);
         AndroidHost.Back();
-    }
-
-    /// <summary>Earlier units of the chapter not yet done are marked done by the app's own test script, so that the unit is open.</summary>
-    static void CompleteEarlierUnits(int unitId)
-    {
-        var unit = MenuManager.GetUnit(unitId);
-        var earlier = MenuManager.FullUnitList.Where(u => u.ChapterId == unit.ChapterId && u.UnitOrder < unit.UnitOrder && u.Score == 0 && !u.IsOptional).Select(u => u.UnitId).ToList();
-        Task.Run(() => GameState.LogUnitsCompletedAsTestScript(earlier)).Wait();
-        Task.Run(MenuManager.UpdateContentPlayableAndProgress).Wait();
-    }
-
-    static List<T> Sprites<T>()
-    {
-        var stage = (ISprite)typeof(TouchableCanvasWindow).GetField("stage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameState.CurrentGameLoop);
-        var found = new List<T>();
-        lock (LogicFrameController.lockLogicForMultiThreads) Walk(stage, found);
-        return found;
-    }
-
-    static void Walk<T>(ISprite s, List<T> found)
-    {
-        if (!s.IsVisible) return;
-        if (s is T t) found.Add(t);
-        foreach (var c in s.Children.ToList()) Walk(c, found);
     }
 }

@@ -2,11 +2,9 @@ using System.Diagnostics;
 using System.IO.Compression;
 using Android.Runtime;
 using Android.Views;
-using Android.Widget;
 using DraneRex.Droid.Activities;
 using DraneRex.Shared.Config;
 using DraneRex.Shared.GFXGameEngine;
-using DraneRex.Shared.Helpers;
 using DraneRex.Shared.Models;
 using DraneRex.Shared.ViewModels;
 using Xunit;
@@ -18,8 +16,6 @@ namespace DraneRex.Tests;
 [Collection("App")]
 public class MenuJobTests
 {
-    static string Text(string id, int row = 0) => ((TextView)AndroidHost.FindView(id, row)).Text;
-
     static bool Shown(string id, int row = 0)
     {
         try { AndroidHost.FindView(id, row); return true; }
@@ -36,24 +32,12 @@ public class MenuJobTests
 
     static string Top() => AndroidHost.Screen().Split('\n')[0];
 
-    /// <summary>What the action sends out of the app (URLs, speech), one line each.</summary>
-    static string[] Out(Action action)
-    {
-        var console = Console.Out;
-        var lines = new StringWriter();
-        Console.SetOut(lines);
-        try { action(); }
-        finally { Console.SetOut(console); }
-        return lines.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries);
-    }
-
-    static string Setting(AppOptionEnum key) =>
-        DatabaseManager.GetFromOpenDatabaseAsync<AppData>(DataBaseType.SAVE_DATA, "SELECT * FROM APP_DATA").Result.Single(d => d.Key == key.ToString()).Value;
+    static string Setting(AppOptionEnum key) => Saved<AppData>("APP_DATA").Single(d => d.Key == key.ToString()).Value;
 
     [Fact]
     public void StartShowsCoursesUnderTheStatsRow()
     {
-        AndroidHost.Launch(typeof(MainActivity));
+        CourseList();
 
         Assert.False(Shown("layLoading"));
         Assert.Equal(MenuManager.GetCount(CountType.TotalUnitsCompleted).ToString(), Text("txtStatsUnitsCompleted", 1));
@@ -67,7 +51,7 @@ public class MenuJobTests
     [Fact]
     public void CourseRowListsItsChapters()
     {
-        AndroidHost.Launch(typeof(MainActivity));
+        CourseList();
 
         AndroidHost.Tap("txtCourseTitle", 2);
         Assert.Equal("ChapterActivity", Top());
@@ -87,7 +71,7 @@ public class MenuJobTests
     {
         await MenuManager.SetUnitCompleteTests(1);
         int score = MenuManager.GetUnit(1).Score;
-        AndroidHost.Launch(typeof(MainActivity));
+        CourseList();
         AndroidHost.Tap("txtCourseTitle", 2);
 
         AndroidHost.Tap("txtChapterTitle", 1);
@@ -106,7 +90,7 @@ public class MenuJobTests
     public async Task AchievementsOpenFromTheStatsRowAndTheButton()
     {
         await MenuManager.SetUnitCompleteTests(1);
-        AndroidHost.Launch(typeof(MainActivity));
+        CourseList();
         string unitsCompleted = Text("txtStatsUnitsCompleted", 1);
 
         AndroidHost.Tap("txtStatsUnitsCompleted", 1);
@@ -127,27 +111,27 @@ public class MenuJobTests
     [Fact]
     public void HistoryRowSpeaksItsSentence()
     {
-        AndroidHost.Launch(typeof(MainActivity));
+        CourseList();
         AndroidHost.Tap("btnHistory");
         History newest = HistoryViewModel.GetSentenceHistoryList()[0];
         Assert.Equal(newest.Sentence, Text("txtSentence", 1));
 
         var said = Out(() => AndroidHost.Tap("txtSentence", 1));
 
-        Assert.Equal(new[] { "speak: " + newest.SpokenText }, said);
+        Assert.Equal($"speak: {newest.SpokenText}\n", said);
         Assert.DoesNotContain(HistoryViewModel.GetSentenceHistoryList(), h => h.Sentence == "");
     }
 
     [Fact]
     public void AboutShowsTheVersionAndOpensThePrivacyPolicy()
     {
-        AndroidHost.Launch(typeof(MainActivity));
+        CourseList();
         AndroidHost.Tap("btnAbout");
         Assert.Equal("1.0", Text("txtVersion"));
 
         var opened = Out(() => AndroidHost.Tap("txtPrivacyLink"));
 
-        Assert.Equal(new[] { "intent: android.intent.action.VIEW https://www.studio-site.example/privacy-policy-mobile-apps.php" }, opened);
+        Assert.Equal("intent: android.intent.action.VIEW https://www.studio-site.example/privacy-policy-mobile-apps.php\n", opened);
         AndroidHost.Tap("imgBackFromAbout");
         Assert.Equal("MainActivity", Top());
     }
@@ -155,7 +139,7 @@ public class MenuJobTests
     [Fact]
     public void RateYesOpensTheStoreAndNoJustCloses()
     {
-        AndroidHost.Launch(typeof(MainActivity));
+        CourseList();
         AndroidHost.Tap("btnRate");
         Assert.Empty(Out(() => AndroidHost.Tap("btnNo")));
         Assert.Equal("MainActivity", Top());
@@ -172,26 +156,32 @@ public class MenuJobTests
     public void HomeSavesPendingSettingsAndStopsTheClockUntilResumed()
     {
         AppDataViewModel.SetBooleanSetting(AppOptionEnum.IsShowTipHighlightToTranslate, true);
-        AndroidHost.Launch(typeof(MainActivity));
-        AndroidHost.Tap("btnHistory");
-        Assert.True(Shown("dismissibleTip"));
+        try
+        {
+            CourseList();
+            AndroidHost.Tap("btnHistory");
+            Assert.True(Shown("dismissibleTip"));
 
-        AndroidHost.Tap("checkBox");
-        Assert.Equal("True", Setting(AppOptionEnum.IsShowTipHighlightToTranslate));
-        AndroidHost.Home();
-        Assert.Equal("False", Setting(AppOptionEnum.IsShowTipHighlightToTranslate));
-        Assert.False(LogicFrameController.IsRunning);
+            AndroidHost.Tap("checkBox");
+            Assert.Equal("True", Setting(AppOptionEnum.IsShowTipHighlightToTranslate));
+            AndroidHost.Home();
+            Assert.Equal("False", Setting(AppOptionEnum.IsShowTipHighlightToTranslate));
+            Assert.False(LogicFrameController.IsRunning);
 
-        AndroidHost.Resume();
-        Assert.True(LogicFrameController.IsRunning);
-        Assert.False(Shown("dismissibleTip"));
-        AppDataViewModel.SetBooleanSetting(AppOptionEnum.IsShowTipHighlightToTranslate, true);
+            AndroidHost.Resume();
+            Assert.True(LogicFrameController.IsRunning);
+            Assert.False(Shown("dismissibleTip"));
+        }
+        finally
+        {
+            AppDataViewModel.SetBooleanSetting(AppOptionEnum.IsShowTipHighlightToTranslate, true);
+        }
     }
 
     [Fact]
     public void PictureEditingStartedByNameStepsWordsAndExportsSavedChanges()
     {
-        AndroidHost.Launch(typeof(MainActivity));
+        CourseList();
         AndroidHost.Start("PictureEditingActivity");
         Assert.True(AndroidHost.WaitUntil(() => Text("wordTitle") == "cat"));
         AndroidHost.Tap("imageEditorNext");

@@ -1,7 +1,4 @@
-using System.Reflection;
 using Android.Runtime;
-using DraneRex.Droid.Activities;
-using DraneRex.Shared.GameLoops;
 using DraneRex.Shared.GFXGameEngine;
 using DraneRex.Shared.GameObjects;
 using DraneRex.Shared.Helpers;
@@ -16,41 +13,11 @@ namespace DraneRex.Tests;
 [Collection("App")]
 public class OptionsStoreJobTests
 {
-	const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
-
 	static bool Shows(string text) => AndroidHost.Screen().Contains(text);
-
-	static string Text(string id, int row = 0) => ((Android.Widget.TextView)AndroidHost.FindView(id, row)).Text;
 
 	static bool Setting(AppOptionEnum key) => AppDataViewModel.GetBooleanSetting(key);
 
-	/// <summary>What the app says to the world (speech, sounds) while the action runs.</summary>
-	static string Said(Action action)
-	{
-		var old = Console.Out;
-		var said = new StringWriter();
-		Console.SetOut(said);
-		try
-		{
-			action();
-		}
-		finally
-		{
-			Console.SetOut(old);
-		}
-		return said.ToString();
-	}
-
-	/// <summary>The course list with no game under way (one left over would hide clear data, or take the place of the next game).</summary>
-	static void FromTheCourseList()
-	{
-		AndroidHost.Launch(typeof(MainActivity));
-		lock (LogicFrameController.lockLogicForMultiThreads)
-			GameState.DestroyGameLoop();
-	}
-
-	static List<AppData> StoredSettings() =>
-		DatabaseManager.GetFromOpenDatabaseAsync<AppData>(DataBaseType.SAVE_DATA, "SELECT * FROM APP_DATA").Result;
+	static List<AppData> StoredSettings() => Saved<AppData>("APP_DATA");
 
 	/// <summary>Clearing the data empties the stored settings as well, until the app's next first
 	/// start stores them again; they are put back for the tests that follow.</summary>
@@ -71,30 +38,20 @@ public class OptionsStoreJobTests
 
 	static bool Locked => !MenuManager.GetUnit(12).IsPlayable && !MenuManager.GetChapter(5).IsPlayable;
 
-	/// <summary>From the course list into a game of course 1: chapter and unit rows as listed.</summary>
-	static void Play(int chapterRow, int unitRow)
-	{
-		FromTheCourseList();
-		AndroidHost.Tap("txtCourseTitle", 2);
-		AndroidHost.Tap("txtChapterTitle", chapterRow);
-		AndroidHost.Tap("txtUnit", unitRow);
-		AndroidHost.Tap("btnNext");
-		if (Shows("btn_gameplay_tutorial_ok"))
-			AndroidHost.Tap("btn_gameplay_tutorial_ok");
-	}
-
-	static object Field(object owner, Type type, string name) => type.GetField(name, Private).GetValue(owner);
-
 	[Fact]
 	public void SoundOffAndGameSpeedFromTheGameChangeIt()
 	{
-		Play(1, 1);
-		var loop = GameState.CurrentGameLoop;
-		var speed = (GameSpeedManager)Field(loop, typeof(LoopSmash), "speed");
-		float before = (float)Field(speed, typeof(GameSpeedManager), "_baseSpeed");
+		OpenUnit(1, 1);
+		StartGame();
+		var speed = Field<GameSpeedManager>(GameState.CurrentGameLoop, "speed");
+		float before = Field<float>(speed, "_baseSpeed");
 		int setting = AppDataViewModel.GetIntegerSetting(AppOptionEnum.IntGameSpeed);
 		// A word shot up at the sentence makes a sound, right or wrong.
-		Assert.Contains("sound: ", Said(() => AndroidHost.Drag("gameActivityCanvasView", 361, 1553, 361, 300)));
+		using (var heard = new Printed())
+		{
+			Shoot(ChoicesShown<CardWordOption>().First());
+			Assert.True(AndroidHost.WaitUntil(() => heard.ToString().Contains("sound: ")));
+		}
 		try
 		{
 			AndroidHost.Tap("btn_settings");
@@ -103,22 +60,27 @@ public class OptionsStoreJobTests
 			AndroidHost.Back();
 			Assert.False(Setting(AppOptionEnum.IsSoundEffectsEnabled));
 			Assert.Equal(0, AppDataViewModel.GetIntegerSetting(AppOptionEnum.IntGameSpeed));
-			Assert.Equal(before * 0.5f / (1 + (setting - 50) * 0.01f), (float)Field(speed, typeof(GameSpeedManager), "_baseSpeed"), 4);
-			Assert.DoesNotContain("sound: ", Said(() => AndroidHost.Drag("gameActivityCanvasView", 361, 1553, 361, 300)));
+			Assert.Equal(before * 0.5f / (1 + (setting - 50) * 0.01f), Field<float>(speed, "_baseSpeed"), 4);
+			Assert.DoesNotContain("sound: ", Out(() =>
+			{
+				Shoot(ChoicesShown<CardWordOption>().First());
+				AndroidHost.Wait(1000);
+			}));
 		}
 		finally
 		{
 			AppDataViewModel.SetBooleanSetting(AppOptionEnum.IsSoundEffectsEnabled, true);
-			AppDataViewModel.SetIntegerSetting(AppOptionEnum.IntGameSpeed, 50);
-			FromTheCourseList();
+			AppDataViewModel.SetIntegerSetting(AppOptionEnum.IntGameSpeed, setting);
+			CourseList();
 		}
 	}
 
 	[Fact]
 	public void TimerOffFromTheGameHidesTheCountdown()
 	{
-		Play(2, 1);
-		var clock = (CountDownClock)Field(Field(GameState.CurrentGameLoop, typeof(GameLoop), "hud"), typeof(Hud), "countdownClock");
+		OpenUnit(2, 1);
+		StartGame();
+		var clock = Field<CountDownClock>(Field<Hud>(GameState.CurrentGameLoop, "hud"), "countdownClock");
 		Assert.True(clock.IsVisible);
 		try
 		{
@@ -133,25 +95,25 @@ public class OptionsStoreJobTests
 		finally
 		{
 			AppDataViewModel.SetBooleanSetting(AppOptionEnum.IsCountdownTimerEnabled, true);
-			FromTheCourseList();
+			CourseList();
 		}
 	}
 
 	[Fact]
 	public void SpeechSettingsAreStoredAndSpeechFollowsThem()
 	{
-		AndroidHost.Launch(typeof(MainActivity));
+		CourseList();
 		AndroidHost.Tap("btnOptions");
 		try
 		{
-			Assert.Contains("speak: British English", Said(() => AndroidHost.Tap("radioUK")));
-			Assert.Contains("speak: American English", Said(() => AndroidHost.Tap("radioUS")));
-			Assert.Contains("speak: This is a test sentence", Said(() => AndroidHost.Tap("btnTestTTS")));
+			Assert.Contains("speak: British English", Out(() => AndroidHost.Tap("radioUK")));
+			Assert.Contains("speak: American English", Out(() => AndroidHost.Tap("radioUS")));
+			Assert.Contains("speak: This is a test sentence", Out(() => AndroidHost.Tap("btnTestTTS")));
 			AndroidHost.Touch("skbSpeechVolume", 0, 10);
 			AndroidHost.Touch("skbSpeechRate", 0, 10);
 			AndroidHost.Touch("skbSpeechPitch", AndroidHost.FindView("skbSpeechPitch").Width - 1, 10);
 			AndroidHost.Tap("chkEnabledTTS");
-			Assert.DoesNotContain("speak: ", Said(() => AndroidHost.Tap("btnTestTTS")));
+			Assert.DoesNotContain("speak: ", Out(() => AndroidHost.Tap("btnTestTTS")));
 			AndroidHost.Back();
 			var saved = StoredSettings().ToDictionary(d => d.Key, d => d.Value);
 			Assert.Equal("US", saved[nameof(AppOptionEnum.StrSelectedTTSLocale)]);
@@ -172,7 +134,7 @@ public class OptionsStoreJobTests
 	[Fact]
 	public void TranslationsOffHidesThemInTheCourseList()
 	{
-		AndroidHost.Launch(typeof(MainActivity));
+		CourseList();
 		Assert.True(AndroidHost.FindView("txtCourseBody", 2).Visibility == Android.Views.ViewStates.Visible);
 		try
 		{
@@ -197,7 +159,7 @@ public class OptionsStoreJobTests
 			await MenuManager.Init(true);
 			await MenuManager.UpdateContentPlayableAndProgress();
 		}).Wait();
-		FromTheCourseList();
+		CourseList();
 		AndroidHost.Tap("btnOptions");
 		AndroidHost.Tap("btnClearUserData");
 		AndroidHost.Tap("btnNo");
@@ -217,7 +179,7 @@ public class OptionsStoreJobTests
 	[Fact]
 	public void ConsentChangeAsksAgainAndStoresTheAnswer()
 	{
-		FromTheCourseList();
+		CourseList();
 		AndroidHost.Tap("btnOptions");
 		AndroidHost.Tap("btnGDPRChange");
 		AndroidHost.Tap("btnNotUsePersonalData");
@@ -233,7 +195,7 @@ public class OptionsStoreJobTests
 	[Fact]
 	public void StoreListsProductsAndRefusesUnpaidPurchaseAndRestoresNone()
 	{
-		FromTheCourseList();
+		CourseList();
 		AndroidHost.Tap("btnStore");
 		var ids = MenuManager.GetProductContent().Select(p => p.ProductId).ToList();
 		for (int row = 1; row <= ids.Count; row++)
@@ -253,7 +215,7 @@ public class OptionsStoreJobTests
 	[Fact]
 	public void OfferScreenFromLockedUnitsRefusesBuyNow()
 	{
-		FromTheCourseList();
+		CourseList();
 		AndroidHost.Tap("txtCourseTitle", 3);
 		AndroidHost.Tap("txtChapterTitle", 1);
 		AndroidHost.Tap("purchase_button");
@@ -268,7 +230,7 @@ public class OptionsStoreJobTests
 	[Fact]
 	public void PaidPurchaseUnlocksTheCourse()
 	{
-		FromTheCourseList();
+		CourseList();
 		Assert.True(Locked);
 		CrossInAppBilling.PaysForPurchases = true;
 		try

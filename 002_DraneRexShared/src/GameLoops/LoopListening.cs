@@ -59,18 +59,18 @@ namespace DraneRex.Shared.GameLoops
 
         private void _ListenSequence(GroupWordLink currentWordGroupCards)
         {
+            _currentSentence = currentWordGroupCards.SpokenTextValue;
+            // Removing before adding keeps exactly one subscription, even when the sequence runs
+            // again after a timeout. It is in place before speaking, which may end at once.
+            TextToSpeechPlayer.UtteranceComplete -= TextToSpeechPlayer_UtteranceComplete;
+            TextToSpeechPlayer.UtteranceComplete += TextToSpeechPlayer_UtteranceComplete;
+
             // While the opening tutorial is showing, speech is held back until the first resume,
             // which speaks the sentence itself.
             if (_hasResumed || IsShowGamplayTutorialAtStart == false)
             {
                 currentWordGroupCards.SpeakCurrentSentence();
             }
-
-            _currentSentence = currentWordGroupCards.SpokenTextValue;
-            // Removing before adding keeps exactly one subscription, even when the sequence runs
-            // again after a timeout.
-            TextToSpeechPlayer.UtteranceComplete -= TextToSpeechPlayer_UtteranceComplete;
-            TextToSpeechPlayer.UtteranceComplete += TextToSpeechPlayer_UtteranceComplete;
             if (ListenText != null)
             {
                 ListenText.IsVisible = true;

@@ -59,9 +59,10 @@ namespace DraneRex.Shared.ViewModels
                 _achievementContent = await DatabaseManager.GetFromOpenDatabaseAsync<Achievement>(DataBaseType.CONTENT_DATA, "SELECT * FROM " + DatabaseManager.GetDbTableName(DbTable.ACHIEVEMENTS) + " ORDER BY Id");
             }
 
+            // The stats row at slot 0 stays, since RefreshAchievementStats replaces slot 0.
             if (resetAchievements && _achievementRecyclerList.Count() > 0)
             {
-                _achievementRecyclerList.Clear();
+                _achievementRecyclerList.RemoveRange(1, _achievementRecyclerList.Count() - 1);
             }
 
             _currentAchievements = await DatabaseManager.GetFromOpenDatabaseAsync<CurrentAchievement>(DataBaseType.SAVE_DATA, "SELECT * FROM " + DatabaseManager.GetDbTableName(DbTable.ACHIEVEMENTS));
