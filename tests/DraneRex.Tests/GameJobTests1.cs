@@ -18,7 +18,9 @@ public class GameJobTests1
     public void SmashUnitIsPlayedToTheResults()
     {
         int before = StartUnit(1);
-        Shoot(ChoicesShown<CardWordOption>().First(c => !c.IsTargetWord));
+        var choices = ChoicesShown<CardWordOption>();
+        Assert.True(Bounds(Sprites<PassageBoxSmash>().First()).Top >= Bounds(Sprites<Hud>().Single()).Bottom, "the passage starts under the HUD");
+        Shoot(choices.First(c => !c.IsTargetWord));
         Play(() => Choices<CardWordOption>().SingleOrDefault(c => c.IsTargetWord) is { } card ? () => Shoot(card) : null);
         Finish(1, before, 89);
     }

@@ -236,13 +236,13 @@ namespace DraneRex.Droid.Activities
         {
             var gameplayTutorialDimensions = new GameConfig.NativeViewsOnCanvasDimensions
             (
-                ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.btn_bottom_frame_placeholder_width), //hintsBtnAvailableHitBoxWidth
-                ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.screenPadLeft), //hintsBtnX
-                gameplayTutorialTipView.Height, //hintsHeight
-                ResourceHelper.GetDimensionInPixels(Resource.Dimension.btn_bottom_frame_height), //hintsBarHeight
-                ResourceHelper.GetDimensionInPixels(Resource.Dimension.hud_progress_panel_height), //hUD_BarHeight
-                ResourceHelper.GetDimensionInPixels(Resource.Dimension.multiple_choice_spacing_height), //sideMargins
-                ResourceHelper.GetDimensionInPixels(Resource.Dimension.hud_progress_panel_height) //savedStateBarHeight
+                buttonSizeInPanel: ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.btn_bottom_frame_placeholder_width),
+                hudIconAreaHeightWithMargins: ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.screenPadLeft),
+                textHeightInPanel: gameplayTutorialTipView.Height,
+                horizontalPadding: ResourceHelper.GetDimensionInPixels(Resource.Dimension.btn_bottom_frame_height),
+                verticalPadding: ResourceHelper.GetDimensionInPixels(Resource.Dimension.hud_progress_panel_height),
+                horizontalMargin: ResourceHelper.GetDimensionInPixels(Resource.Dimension.multiple_choice_spacing_height),
+                verticalMargin: ResourceHelper.GetDimensionInPixels(Resource.Dimension.hud_progress_panel_height)
             );
             gameViewModel.NativeViewsDimensionsGameplayTut = gameplayTutorialDimensions;
             gameplayTutorialDimensions.StatusBarHeight = Screen.GetStatusBarHeight(this);
@@ -252,25 +252,26 @@ namespace DraneRex.Droid.Activities
         {
             float bottomBannerAdHeightPx = ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.banner_ad_height);
             float borderSizePx = ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.border_size);
+            float hudBoardOffsetX = ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.hud_topbottom_spacing_height) + ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.hud_height) + borderSizePx;
+            float hudBoardOffsetY = ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.navBarHeight) + bottomBannerAdHeightPx;
+            float hudBoardH = ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.hud_board_height);
 
+            // The content starts below the HUD board and its spacing, and its sides line up with
+            // the board's left edge.
             GameConfig.NativeViewsOnCanvasDimensions gameDimensions = new GameConfig.NativeViewsOnCanvasDimensions
             (
-                ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.nav_bar_height), //navBarHeight
-                ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.screenPadLeft) + bottomBannerAdHeightPx, //bottomBannerAdHeightPx
-                0, //instructHeight
-                ResourceHelper.GetDimensionInPixels(Resource.Dimension.btn_bottom_frame_height), //hintsBarHeight
-                ResourceHelper.GetDimensionInPixels(Resource.Dimension.hud_progress_panel_height), //hUD_BarHeight
-                ResourceHelper.GetDimensionInPixels(Resource.Dimension.multiple_choice_side_margin), //sideMargins
-                ResourceHelper.GetDimensionInPixels(Resource.Dimension.ImageFixedWidthOnMedScreensMin) //savedStateBarHeight
+                buttonSizeInPanel: ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.nav_bar_height),
+                hudIconAreaHeightWithMargins: hudBoardOffsetY + hudBoardH + ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.hud_topbottom_spacing_height),
+                textHeightInPanel: 0,
+                horizontalPadding: ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.screenPadLeft),
+                verticalPadding: ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.screenPadLeft),
+                horizontalMargin: hudBoardOffsetX
             )
             { RequiresBackgroundMasks = true };
 
             gameViewModel.NativeViewsDimensionsGame = gameDimensions;
 
-            float hudBoardOffsetX = ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.hud_topbottom_spacing_height) + ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.hud_height) + borderSizePx;
             float hudBoardOffsetRightX = 3 * ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.hud_topbottom_spacing_height) + ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.hud_progress_markings_height) + borderSizePx;
-            float hudBoardOffsetY = ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.navBarHeight) + bottomBannerAdHeightPx;
-            float hudBoardH = ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.hud_board_height);
             // The board width is what remains between the left and right offsets. For example,
             // 1080px minus 150px minus 90px gives 840px.
             float hudBoardW = ThisDevice.Screen.WidthPx - hudBoardOffsetX - hudBoardOffsetRightX;
