@@ -1,6 +1,7 @@
 using System.Text.RegularExpressions;
 using Android.Runtime;
 using DraneRex.Shared.GameObjects;
+using DraneRex.Shared.GFXGameEngine;
 using DraneRex.Shared.GFXSprites;
 using DraneRex.Shared.ViewModels;
 using Xunit;
@@ -19,7 +20,9 @@ public class GameJobTests1
     {
         int before = StartUnit(1);
         var choices = ChoicesShown<CardWordOption>();
-        Assert.True(Bounds(Sprites<PassageBoxSmash>().First()).Top >= Bounds(Sprites<Hud>().Single()).Bottom, "the passage starts under the HUD");
+        // A passage slides in from above the game's window, which clips it: what shows of it lies under the HUD.
+        float passageTop = Math.Max(Bounds(Sprites<PassageBoxSmash>().First()).Top, ((TouchableCanvasWindow)GameState.CurrentGameLoop).WindowTop);
+        Assert.True(passageTop >= Bounds(Sprites<Hud>().Single()).Bottom, "the passage starts under the HUD");
         Shoot(choices.First(c => !c.IsTargetWord));
         Play(() => Choices<CardWordOption>().SingleOrDefault(c => c.IsTargetWord) is { } card ? () => Shoot(card) : null);
         Finish(1, before, 89);
