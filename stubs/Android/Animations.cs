@@ -1,6 +1,6 @@
 // Stand-in for Android.Views.Animations. An animation changes nothing on screen; it keeps Android's
 // timing: its listener hears start on the next main-thread turn after the start offset, and end once
-// the duration has passed on AndroidHost's clock, or at once when the animation is cleared.
+// the duration has passed on AndroidHost's clock, or on the next turn when the animation is cleared.
 using System.Linq;
 using Android.Content;
 using Android.Runtime;

@@ -316,10 +316,15 @@ namespace Android.Views
             animation.Start(this);
         }
 
+        /// <summary>A running animation's end is posted to the main thread, as Android does.</summary>
         public void ClearAnimation()
         {
-            Animation?.End(this);
+            var cleared = Animation;
             Animation = null;
+            if (cleared != null)
+            {
+                AndroidHost.Post(() => cleared.End(this));
+            }
         }
 
         protected virtual void OnAttachedToWindow() { }

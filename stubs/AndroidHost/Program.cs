@@ -16,6 +16,7 @@ namespace DraneRex.Host
         static void Main(string[] args)
         {
             AndroidHost.AppAssembly = Assembly.Load("DraneRex.Droid");
+            AndroidHost.Locales = Environment.GetEnvironmentVariable("ANDROID_LOCALES") ?? AndroidHost.Locales;
             Run(() => AndroidHost.Launch(args.Length > 0 ? args[0] : null));
             string line;
             while ((line = Console.ReadLine()) != null && line.Trim() != "quit")

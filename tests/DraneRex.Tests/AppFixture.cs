@@ -1,4 +1,5 @@
 global using static DraneRex.Tests.App;
+using System.Diagnostics;
 using Android.Runtime;
 using Android.Widget;
 using DraneRex.Droid.Activities;
@@ -119,6 +120,23 @@ public static class App
 		Task.Run(() => DatabaseManager.GetFromOpenDatabaseAsync<T>(DataBaseType.SAVE_DATA, $"SELECT * FROM {table}")).Result;
 
 	public static List<int> SavedScores(int unitId) => Saved<UnitProgress>("PROGRESS").Where(p => p.UnitId == unitId).Select(p => p.Score).ToList();
+
+	/// <summary>The app started afresh in a process of its own (the console host, built beside this
+	/// assembly's project) with this HOME, like `am start` when an activity is named; every screen
+	/// it printed for the commands.</summary>
+	public static string FreshStart(string home, string activity, string commands)
+	{
+		string dir = AppContext.BaseDirectory, config = new DirectoryInfo(dir).Parent.Name;
+		var start = new ProcessStartInfo("dotnet", new[] { Path.GetFullPath($"../../../../../stubs/AndroidHost/bin/{config}/net10.0/AndroidHost.dll", dir), activity })
+		{
+			RedirectStandardInput = true, RedirectStandardOutput = true, Environment = { ["HOME"] = home }
+		};
+		using var host = Process.Start(start);
+		host.StandardInput.Write(commands + "\nquit\n");
+		string screens = host.StandardOutput.ReadToEnd();
+		host.WaitForExit();
+		return screens;
+	}
 
 	/// <summary>What the app sends out of itself (URLs, speech, sounds) while the action runs.</summary>
 	public static string Out(Action action)

@@ -40,6 +40,18 @@ namespace DraneRex.Tests
             speed.SetIncorrect();
             speed.Destroy();
             Assert.True(start > 0 && afterCorrect > start && speed.CurrentGameSpeed < afterCorrect);
+
+            // Vocab grow: the picture starts at half its frame and keeps its scale from picture to
+            // picture; a streak of six right answers, one every 4 s, leaves it under the frame.
+            var grow = new GameSpeedManager(GameSpeedMode.GROW, 300, 6);
+            float scale = 0.5f;
+            for (int answer = 0; answer < 6; answer++)
+            {
+                scale += grow.CurrentGameSpeed * 4000 / 16;
+                grow.SetCorrect();
+            }
+            grow.Destroy();
+            Assert.InRange(scale, 0.6f, 1f);
         }
 
         [Fact]

@@ -39,6 +39,7 @@ public class IntroJobTests
         Assert.Equal("_Das Verb „to be“ (sein)", Text("popupBarTransChapter"));
         Assert.Equal("_Aussagesätze", Text("txtUnitTitleTrans"));
         Assert.Contains("\"Das Verb „to be“ (sein)\"", AndroidHost.Screen());
+        Assert.Equal("Tip: Highlight a word to translate it.", Text("txtTipMessage"));
 
         try
         {
@@ -105,7 +106,7 @@ public class IntroJobTests
         }
     }
 
-    /// <summary>A unit played to its end: the results save the score and any new achievement, show the stars, the sentence history and a share line; Replay goes back to the unit's intro. A chapter's last unit played to its end: the review is requested when the award asks for it, and Next goes to the intro of the next unit (droid-gaps.md §4).</summary>
+    /// <summary>A unit played to its end: the results save the score and any new achievement, show the stars, the sentence history and a share line; Replay goes back to the unit's intro, and Next, tapped as the results fade in, goes on to the next unit's. A chapter's last unit played to its end: the review is requested when the award asks for it, and Next goes to the intro of the next unit (droid-gaps.md §4).</summary>
     [Fact]
     public void ResultsScreenAfterAFinishedGame()
     {
@@ -130,6 +131,9 @@ public class IntroJobTests
         AndroidHost.Tap("btnReplay");
         Assert.StartsWith("GameIntroActivity", AndroidHost.Screen());
         Assert.Equal("01. I am, you are", Text("txtUnitTitle"));
+        PlaySmashToResults();
+        AndroidHost.Tap("btnNext");
+        Assert.Equal("02. Is he at home?", Text("txtUnitTitle"));
 
         CompleteEarlierUnits(8);
         OpenUnit(2, 3);

@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.IO.Compression;
 using Android.Runtime;
 using Android.Views;
@@ -197,23 +196,6 @@ public class MenuJobTests
         string csv = File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "composite_images_from_xamarin.csv"));
         string[] cat = csv.Split('\n').Single(line => line.StartsWith("cat,")).Split(',');
         Assert.True(float.Parse(cat[6]) > 0.6f);
-    }
-
-    /// <summary>The app started afresh in a process of its own (the console host, built beside this
-    /// assembly's project) with this HOME, like `am start` when an activity is named; every screen
-    /// it printed for the commands.</summary>
-    static string FreshStart(string home, string activity, string commands)
-    {
-        string dir = AppContext.BaseDirectory, config = new DirectoryInfo(dir).Parent.Name;
-        var start = new ProcessStartInfo("dotnet", new[] { Path.GetFullPath($"../../../../../stubs/AndroidHost/bin/{config}/net10.0/AndroidHost.dll", dir), activity })
-        {
-            RedirectStandardInput = true, RedirectStandardOutput = true, Environment = { ["HOME"] = home }
-        };
-        using var host = Process.Start(start);
-        host.StandardInput.Write(commands + "\nquit\n");
-        string screens = host.StandardOutput.ReadToEnd();
-        host.WaitForExit();
-        return screens;
     }
 
     /// <summary>A screen started by name before the app has loaded hands over to the launcher,

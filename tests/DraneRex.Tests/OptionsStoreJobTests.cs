@@ -19,23 +19,6 @@ public class OptionsStoreJobTests
 
 	static List<AppData> StoredSettings() => Saved<AppData>("APP_DATA");
 
-	/// <summary>Clearing the data empties the stored settings as well, until the app's next first
-	/// start stores them again; they are put back for the tests that follow.</summary>
-	static void KeepingStoredSettings(Action clear)
-	{
-		var settings = StoredSettings();
-		try
-		{
-			clear();
-		}
-		finally
-		{
-			foreach (var setting in settings)
-				DatabaseManager.AddSingleDatabaseQueryToList(new DatabaseQuery { Query = "INSERT OR REPLACE INTO APP_DATA (Key, Value, Type) VALUES (?, ?, ?)", Args = new[] { setting.Key, setting.Value, setting.Type } });
-			Task.Run(DatabaseManager.ExecuteAsyncDatabaseQueryList).Wait();
-		}
-	}
-
 	static bool Locked => !MenuManager.GetUnit(12).IsPlayable && !MenuManager.GetChapter(5).IsPlayable;
 
 	[Fact]
@@ -164,16 +147,26 @@ public class OptionsStoreJobTests
 		AndroidHost.Tap("btnClearUserData");
 		AndroidHost.Tap("btnNo");
 		Assert.Equal(75, MenuManager.GetUnit(1).Score);
-		KeepingStoredSettings(() =>
-		{
-			AndroidHost.Tap("btnClearUserData");
-			AndroidHost.Tap("btnYes");
-		});
+		AndroidHost.Tap("btnClearUserData");
+		AndroidHost.Tap("btnYes");
 		Assert.True(Shows("MainActivity"));
 		Assert.Equal(0, MenuManager.GetUnit(1).Score);
 		Assert.Equal("0", Text("txtStatsUnitsCompleted", 1));
 		Assert.Equal(1, MenuManager.GetLocalPurchasesCount());
 		Assert.True(MenuManager.GetUnit(1).IsPlayable && Locked);
+		// A setting changed after the wipe is stored, and a restart finds it.
+		try
+		{
+			AndroidHost.Tap("btnOptions");
+			AndroidHost.Tap("chkEnabledSoundEffects");
+			AndroidHost.Back();
+			Assert.True(AndroidHost.WaitUntil(() => StoredSettings().Single(d => d.Key == nameof(AppOptionEnum.IsSoundEffectsEnabled)).Value == "False"));
+			Assert.Contains("chkEnabledSoundEffects CheckBox \"Sound effects\" unchecked", FreshStart(Environment.GetEnvironmentVariable("HOME"), "MainActivity", "tap btnOptions"));
+		}
+		finally
+		{
+			AppDataViewModel.SetBooleanSetting(AppOptionEnum.IsSoundEffectsEnabled, true);
+		}
 	}
 
 	[Fact]
@@ -243,7 +236,7 @@ public class OptionsStoreJobTests
 		finally
 		{
 			CrossInAppBilling.PaysForPurchases = false;
-			KeepingStoredSettings(() => Task.Run(AppDataViewModel.ClearUserProgressData).Wait());
+			Task.Run(AppDataViewModel.ClearUserProgressData).Wait();
 		}
 		Assert.True(Locked);
 	}

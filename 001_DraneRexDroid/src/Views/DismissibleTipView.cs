@@ -169,6 +169,16 @@ namespace DraneRex.Droid.Views
                     txtTipMessage?.SetText(ss, TextView.BufferType.Spannable);
                 }
             }
+            else if (appOption == AppOptionEnum.IsShowTipHighlightToTranslate)
+            {
+                _text = string.Format("{0} {1}", ResourceHelper.GetString(Resource.String.settings_tip_linebreak_header), ResourceHelper.GetString(Resource.String.settings_tip_highlight_to_translate));
+                Text = _text;
+            }
+            else if (appOption == AppOptionEnum.IsShowTipSkipLevel)
+            {
+                _text = string.Format("{0} {1}", ResourceHelper.GetString(Resource.String.settings_tip_linebreak_header), ResourceHelper.GetString(Resource.String.settings_tip_skip_level));
+                Text = _text;
+            }
         }
     }
 }

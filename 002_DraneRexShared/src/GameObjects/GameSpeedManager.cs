@@ -8,7 +8,8 @@ namespace DraneRex.Shared.GameObjects
     /// <summary>
     /// Speed of the Smash lines and of the Vocab grow picture. SMASH speed is px per target logic
     /// frame; GROW speed is picture scale per 16 ms and goes negative while the picture rebounds.
-    /// At the user's default speed and no streak the whole travel takes TRAVEL_TIME_MS; each
+    /// At the user's default speed and no streak the whole travel takes TRAVEL_TIME_MS (a whole
+    /// picture scale takes GROW_TRAVEL_TIME_MS); each
     /// correct answer adds to the speed until the streak is complete, a wrong answer drops it
     /// back. Rebound, last-chance bonus and off-screen speed-up are short timed effects, counted
     /// down on the logic frames while the game runs.
@@ -17,6 +18,11 @@ namespace DraneRex.Shared.GameObjects
     {
         const float TRAVEL_TIME_MS = 20000f;
         const float GROW_FRAME_TIME_MS = 16f;
+        /// <summary>
+        /// The picture keeps its scale from one picture to the next, so six right answers in a
+        /// row, one every 4 s, grow the half-size first picture by 0.34 and leave it in its frame.
+        /// </summary>
+        const float GROW_TRAVEL_TIME_MS = 100000f;
         const float STREAK_COMPLETE_MULTIPLIER = 2f;
 
         /// <summary>
@@ -111,7 +117,7 @@ namespace DraneRex.Shared.GameObjects
             if (mode == GameSpeedMode.SMASH)
                 _baseSpeed = userSpeed * travelDistance * LogicFrameController.TargetFrameTime / TRAVEL_TIME_MS;
             else
-                _baseSpeed = userSpeed * GROW_FRAME_TIME_MS / TRAVEL_TIME_MS;
+                _baseSpeed = userSpeed * GROW_FRAME_TIME_MS / GROW_TRAVEL_TIME_MS;
         }
 
         private void _CountDownEffects(float frameTime)
