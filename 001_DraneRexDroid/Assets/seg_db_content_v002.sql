@@ -214,7 +214,8 @@ INSERT INTO ACHIEVEMENTS (Id, PriorityOrder, Title, ImageFilename, AwardConditio
 (9, 9, 'Next Steps course completed', 'award_scroll_blue', 'course_match', 0, 2, 1, 1, 'course_next_steps'),
 (10, 10, 'All courses completed', 'award_scroll_purple', 'course_match', -1, 0, 1, 1, 'app_complete');
 
--- Defaults of every AppOptionEnum key, copied into the empty user APP_DATA at first start.
+-- Defaults of every AppOptionEnum key; the user database ships the same rows, and a first start
+-- copies them into a user APP_DATA that is empty.
 CREATE TABLE APP_DATA (Key TEXT PRIMARY KEY, Value TEXT, Type TEXT);
 INSERT INTO APP_DATA VALUES
 ('IsCountdownTimerEnabled', 'True', 'BOOL'), ('IntGameSpeed', '50', 'INT'), ('StrSelectedTTSLocale', 'UNKNOWN', 'STRING'),

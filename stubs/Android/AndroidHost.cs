@@ -28,7 +28,8 @@ namespace Android.Runtime
         public const int StatusBarHeightPixels = 63;
 
         static Assembly appAssembly;
-        static string appRoot = AppContext.BaseDirectory;
+        // The app project's folder: Resources/, Assets/ and Properties/AndroidManifest.xml.
+        static readonly string appRoot = AppContext.BaseDirectory;
         static Resources resources;
         static Application application;
         static readonly List<(long Due, long Seq, Action Action)> queue = new List<(long, long, Action)>();
@@ -51,13 +52,6 @@ namespace Android.Runtime
                     application = null;
                 }
             }
-        }
-
-        /// <summary>The app project's folder: Resources/, Assets/ and Properties/AndroidManifest.xml.</summary>
-        public static string AppRoot
-        {
-            get => appRoot;
-            set { appRoot = value; resources = null; }
         }
 
         /// <summary>The phone's locales, as LocaleListCompat.ToLanguageTags gives them.</summary>
@@ -152,13 +146,6 @@ namespace Android.Runtime
                 next.Action();
             }
             Now = end;
-        }
-
-        /// <summary>Starts an activity as the launcher or `am start` would, then runs what is due.</summary>
-        public static void StartActivity(Intent intent)
-        {
-            StartActivity(null, intent, -1);
-            RunPending();
         }
 
         /// <summary>Raises PaintSurface on the view's raster surface and returns the frame.</summary>

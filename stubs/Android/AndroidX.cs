@@ -50,9 +50,6 @@ namespace AndroidX.Fragment.App
 
         internal Activity Activity { get; }
 
-        /// <summary>The dialogs on screen, the top one last.</summary>
-        public IList<DialogFragment> Fragments => Shown.AsReadOnly();
-
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
 
         internal void DismissAll()
@@ -170,9 +167,7 @@ namespace AndroidX.RecyclerView.Widget
         Adapter adapter;
         bool rebuildPosted;
 
-        public RecyclerView(Context context) : base(context) { }
         public RecyclerView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public RecyclerView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
 
         public void SetLayoutManager(LayoutManager layout) { }
 

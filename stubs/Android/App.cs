@@ -15,7 +15,7 @@ namespace Android.App
 {
     public enum Result
     {
-        Canceled = 0, Ok = -1, FirstUser = 1,
+        Canceled = 0, Ok = -1,
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -31,7 +31,6 @@ namespace Android.App
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ApplicationAttribute : Attribute
     {
-        public string Label { get; set; }
     }
 
     public class Application : Context

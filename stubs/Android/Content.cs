@@ -126,7 +126,6 @@ namespace Android.Content.PM
 
     public enum Permission
     {
-        Denied = -1, Granted = 0,
     }
 
     public class PackageInfo : Java.Lang.Object

@@ -25,7 +25,7 @@ namespace Android.Graphics
 
     public enum TypefaceStyle
     {
-        Normal = 0, Bold = 1, Italic = 2, BoldItalic = 3,
+        Bold = 1, Italic = 2,
     }
 
     public class Rect : Java.Lang.Object
@@ -147,11 +147,6 @@ namespace Android.Graphics
 
         public class FontMetricsInt : Java.Lang.Object
         {
-            public int Ascent { get; set; }
-            public int Bottom { get; set; }
-            public int Descent { get; set; }
-            public int Leading { get; set; }
-            public int Top { get; set; }
         }
     }
 
@@ -202,15 +197,12 @@ namespace Android.Graphics
             return sk == null ? null : new Bitmap(sk);
         }
 
-        /// <summary>Scaled, as Android does, from the density of the drawable's folder (mdpi when it
-        /// has none) to the screen's; with InJustDecodeBounds only the sizes are given.</summary>
+        /// <summary>Scaled, as Android does, from the density of drawable/ (mdpi) to the screen's;
+        /// with InJustDecodeBounds only the sizes are given.</summary>
         public static Bitmap DecodeResource(Resources res, int id, Options opts)
         {
             string path = res.Table.FileOf(id);
-            string folder = Path.GetFileName(Path.GetDirectoryName(path));
-            float density = folder.Contains("-nodpi") ? 0 : folder.Contains("-xxxhdpi") ? 640 : folder.Contains("-xxhdpi") ? 480
-                : folder.Contains("-xhdpi") ? 320 : folder.Contains("-hdpi") ? 240 : folder.Contains("-ldpi") ? 120 : 160;
-            float scale = density == 0 ? 1 : AndroidHost.Density * 160 / density;
+            float scale = AndroidHost.Density;
 
             using (var codec = SKCodec.Create(path))
             {

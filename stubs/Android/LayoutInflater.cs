@@ -25,12 +25,6 @@ namespace Android.Views
         public View Inflate(int resource, ViewGroup root, bool attachToRoot)
         {
             var xml = context.Resources.GetXml(resource);
-            if (xml.Name.LocalName == "merge")
-            {
-                InflateChildren(xml, root);
-                return root;
-            }
-
             var view = Create(xml);
             var lp = root?.GenerateLayoutParams(new Attrs(xml));
             InflateChildren(xml, view as ViewGroup);

@@ -5,14 +5,6 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using Android.Runtime;
 
-namespace Android
-{
-    /// <summary>Only here so that `using Android;` resolves.</summary>
-    public static class Manifest
-    {
-    }
-}
-
 namespace Android.OS
 {
     public class Bundle : Java.Lang.Object
@@ -21,14 +13,12 @@ namespace Android.OS
 
         public bool GetBoolean(string key, bool defaultValue) => values.TryGetValue(key, out var v) && v is bool b ? b : defaultValue;
 
-        public float GetFloat(string key, float defaultValue) => values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-
         public void PutFloat(string key, float value) => values[key] = value;
     }
 
     public enum BuildVersionCodes
     {
-        M = 23, N = 24, O = 26, P = 28, Q = 29,
+        M = 23, O = 26, P = 28, Q = 29,
     }
 
     public static class Build
@@ -50,7 +40,7 @@ namespace Android.Runtime
 
     public enum JniHandleOwnership
     {
-        DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2,
+        DoNotTransfer = 0,
     }
 }
 
@@ -72,7 +62,6 @@ namespace Android.Util
 {
     public interface IAttributeSet
     {
-        string GetAttributeValue(string namespaceUri, string attribute);
     }
 
     /// <summary>The attributes of one layout element; values are read resolved (@string/x, @dimen/y).</summary>
@@ -82,8 +71,6 @@ namespace Android.Util
         readonly XElement element;
 
         public Attrs(XElement element) { this.element = element; }
-
-        public string GetAttributeValue(string namespaceUri, string attribute) => (string)element.Attribute(XName.Get(attribute, namespaceUri ?? ""));
 
         /// <summary>An android: attribute, references resolved.</summary>
         public string this[string name] => AndroidHost.Resources.Table.Resolve((string)element.Attribute(Android + name));
@@ -96,7 +83,7 @@ namespace Android.Util
             return v switch
             {
                 null => null,
-                "match_parent" or "fill_parent" => -1,
+                "match_parent" => -1,
                 "wrap_content" => -2,
                 _ => (int)(AndroidHost.Resources.Table.DimensionOf(v) + 0.5f),
             };
@@ -119,7 +106,7 @@ namespace Android.Util
 
     public enum ComplexUnitType
     {
-        Px = 0, Dip = 1, Sp = 2, Pt = 3, In = 4, Mm = 5,
+        Px = 0,
     }
 }
 

@@ -1,5 +1,5 @@
 // Stand-in for Android.Content.Res (Resources, AssetManager, AssetFileDescriptor, Configuration).
-// Resources are read from the app's own files under AndroidHost.AppRoot: Resources/values/*.xml
+// Resources are read from the app's own files under the app project's folder: Resources/values/*.xml
 // (colors, dimens, float items, integers, strings), the file folders (layout, drawable, raw, anim...)
 // and Assets/. Ids come from the app's generated Resource class, found by reflection.
 using System;
@@ -115,8 +115,6 @@ namespace Android.Content.Res
 
         /// <summary>The asset's file name, for the media stand-ins to print.</summary>
         internal string FileName => Path.GetFileName(path);
-
-        public Stream CreateInputStream() => File.OpenRead(path);
     }
 
     /// <summary>The app's resources by id and by (type, name): values from values/*.xml, files from
@@ -160,8 +158,7 @@ namespace Android.Content.Res
             string resDir = Path.Combine(appRoot, "Resources");
             if (Directory.Exists(resDir))
             {
-                // Unqualified folders first, so drawable/ wins over drawable-xxhdpi/.
-                foreach (var dir in Directory.GetDirectories(resDir).OrderBy(d => Path.GetFileName(d).Contains('-')).ThenBy(d => d, StringComparer.Ordinal))
+                foreach (var dir in Directory.GetDirectories(resDir))
                 {
                     string folder = Path.GetFileName(dir);
                     if (folder == "values")
@@ -175,12 +172,12 @@ namespace Android.Content.Res
                             }
                         }
                     }
-                    else if (!folder.StartsWith("values"))
+                    else
                     {
                         foreach (var file in Directory.GetFiles(dir))
                         {
                             string name = Path.GetFileName(file);
-                            files.TryAdd((folder.Split('-')[0], name.Substring(0, name.IndexOf('.') < 0 ? name.Length : name.IndexOf('.'))), file);
+                            files.TryAdd((folder, name.Substring(0, name.IndexOf('.') < 0 ? name.Length : name.IndexOf('.'))), file);
                         }
                     }
                 }
@@ -234,7 +231,7 @@ namespace Android.Content.Res
         {
             for (int depth = 0; raw != null && raw.StartsWith("@") && depth < 10; depth++)
             {
-                var m = Regex.Match(raw, @"^@\+?(?:[\w.]+:)?(\w+)/(\w+)$");
+                var m = Regex.Match(raw, @"^@\+?(\w+)/(\w+)$");
                 var key = (m.Groups[1].Value, m.Groups[2].Value);
                 raw = values.TryGetValue(key, out var e) ? e.Value : files.GetValueOrDefault(key);
             }
@@ -273,30 +270,18 @@ namespace Android.Content.Res
 
         public float DimensionOf(string raw)
         {
-            var m = Regex.Match(raw?.Trim() ?? "", @"^(-?[\d.]+)\s*(px|dp|dip|sp|pt|in|mm)?$");
+            var m = Regex.Match(raw?.Trim() ?? "", @"^(-?[\d.]+)\s*(px|dp|sp)?$");
             if (!m.Success)
             {
                 return 0;
             }
             float v = float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture);
-            float xdpi = AndroidHost.Density * 160;
-            return m.Groups[2].Value switch
-            {
-                "dp" or "dip" or "sp" => v * AndroidHost.Density,
-                "pt" => v * xdpi / 72,
-                "in" => v * xdpi,
-                "mm" => v * xdpi / 25.4f,
-                _ => v,
-            };
+            return m.Groups[2].Value is "dp" or "sp" ? v * AndroidHost.Density : v;
         }
 
         public int ColorOf(string raw)
         {
             string hex = raw?.Trim().TrimStart('#') ?? "";
-            if (hex.Length == 3 || hex.Length == 4)
-            {
-                hex = string.Concat(hex.Select(c => new string(c, 2)));
-            }
             if (!uint.TryParse(hex, NumberStyles.HexNumber, null, out uint argb))
             {
                 return 0;

@@ -31,17 +31,17 @@ namespace Android.Speech.Tts
 {
     public enum OperationResult
     {
-        Error = -1, Success = 0,
+        Success = 0,
     }
 
     public enum QueueMode
     {
-        Flush = 0, Add = 1,
+        Flush = 0,
     }
 
     public enum LanguageAvailableResult
     {
-        NotSupported = -2, MissingData = -1, Available = 0, CountryAvailable = 1,
+        CountryAvailable = 1,
     }
 
     public abstract class UtteranceProgressListener : Java.Lang.Object

@@ -21,7 +21,6 @@ namespace Java.Lang
 
     public interface ICharSequence
     {
-        int Length();
     }
 
     public static class Integer
@@ -40,7 +39,6 @@ namespace Android.Text
 
     public interface ISpannable : ICharSequence
     {
-        void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags);
     }
 
     public class SpannableString : Java.Lang.Object, ISpannable
@@ -51,8 +49,6 @@ namespace Android.Text
         public SpannableString(string source) { text = source ?? ""; }
 
         public SpannableString(ICharSequence source) : this(source?.ToString()) { }
-
-        public int Length() => text.Length;
 
         public override string ToString() => text;
 

@@ -22,22 +22,22 @@ namespace Android.Views
     [Flags]
     public enum GravityFlags
     {
-        NoGravity = 0, CenterHorizontal = 1, Left = 3, Right = 5, CenterVertical = 16, Center = 17, Top = 48, Bottom = 80,
+        CenterVertical = 16, Center = 17,
     }
 
     public enum MotionEventActions
     {
-        Down = 0, Up = 1, Move = 2, Cancel = 3, Outside = 4, PointerDown = 5, PointerUp = 6, Mask = 255,
+        Down = 0, Up = 1, Move = 2, Cancel = 3, Mask = 255,
     }
 
     public enum FocusSearchDirection
     {
-        Up = 33, Down = 130,
+        Up = 33,
     }
 
     public enum ViewFocusability
     {
-        NotFocusable = 0, Focusable = 1, FocusableAuto = 16,
+        NotFocusable = 0, FocusableAuto = 16,
     }
 
     public static class ViewConfiguration
@@ -84,14 +84,9 @@ namespace Android.Views
             {
                 Id = a.Raw("id") is string id && id.Contains('/') ? AndroidHost.Resources.Table.IdOf("id", id.Substring(id.IndexOf('/') + 1)) : -1;
                 Visibility = a["visibility"] switch { "invisible" => ViewStates.Invisible, "gone" => ViewStates.Gone, _ => ViewStates.Visible };
-                Enabled = a.Bool("enabled") ?? true;
-                Clickable = a.Bool("clickable") ?? Clickable;
-                Alpha = a.Number("alpha") ?? 1;
-                MinimumWidth = a.Size("minWidth") ?? 0;
                 MinimumHeight = a.Size("minHeight") ?? 0;
                 int padding = a.Size("padding") ?? 0;
-                SetPadding(a.Size("paddingLeft") ?? a.Size("paddingStart") ?? padding, a.Size("paddingTop") ?? padding,
-                    a.Size("paddingRight") ?? a.Size("paddingEnd") ?? padding, a.Size("paddingBottom") ?? padding);
+                SetPadding(a.Size("paddingStart") ?? padding, a.Size("paddingTop") ?? padding, a.Size("paddingEnd") ?? padding, a.Size("paddingBottom") ?? padding);
                 if (a.Raw("background") is string background && background.StartsWith("@drawable/"))
                 {
                     SetBackgroundResource(AndroidHost.Resources.Table.IdOf("drawable", background.Substring(10)));
@@ -99,9 +94,7 @@ namespace Android.Views
             }
         }
 
-        public View(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
 
-        public View(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context, attrs) { }
 
         protected View(IntPtr javaReference, JniHandleOwnership transfer) : this(AndroidHost.Application) { }
 
@@ -160,8 +153,7 @@ namespace Android.Views
         public int PaddingRight { get; private set; }
         public int PaddingBottom { get; private set; }
 
-        /// <summary>The least size that the content may give the view.</summary>
-        internal int MinimumWidth { get; set; }
+        /// <summary>The least height that the content may give the view.</summary>
         internal int MinimumHeight { get; set; }
 
         /// <summary>How far the content is scrolled up (ScrollView, RecyclerView).</summary>
@@ -361,7 +353,7 @@ namespace Android.Views
             ExactHeight = lh >= 0 || (lh == ViewGroup.LayoutParams.MatchParent && exactHeight && maxHeight < Unbounded / 2);
             int width = lw >= 0 ? lw : maxWidth, height = lh >= 0 ? lh : maxHeight;
             var (cw, ch) = MeasureContent(Math.Max(0, width - PaddingLeft - PaddingRight), Math.Max(0, height - PaddingTop - PaddingBottom));
-            MeasuredWidth = ExactWidth ? width : Math.Min(Math.Max(cw + PaddingLeft + PaddingRight, MinimumWidth), maxWidth);
+            MeasuredWidth = ExactWidth ? width : Math.Min(cw + PaddingLeft + PaddingRight, maxWidth);
             MeasuredHeight = ExactHeight ? height : Math.Min(Math.Max(ch + PaddingTop + PaddingBottom, MinimumHeight), maxHeight);
         }
 
@@ -452,8 +444,6 @@ namespace Android.Views
 
         public ViewGroup(Context context) : base(context) { }
         public ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
-        public ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs) { }
         protected ViewGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public int ChildCount => children.Count;
@@ -712,10 +702,7 @@ namespace Android.Views
 
             internal MarginLayoutParams(Attrs attrs) : base(attrs)
             {
-                int margin = attrs.Size("layout_margin") ?? 0;
-                int horizontal = attrs.Size("layout_marginHorizontal") ?? margin, vertical = attrs.Size("layout_marginVertical") ?? margin;
-                SetMargins(attrs.Size("layout_marginLeft") ?? attrs.Size("layout_marginStart") ?? horizontal, attrs.Size("layout_marginTop") ?? vertical,
-                    attrs.Size("layout_marginRight") ?? attrs.Size("layout_marginEnd") ?? horizontal, attrs.Size("layout_marginBottom") ?? vertical);
+                SetMargins(attrs.Size("layout_marginStart") ?? 0, attrs.Size("layout_marginTop") ?? 0, attrs.Size("layout_marginEnd") ?? 0, attrs.Size("layout_marginBottom") ?? 0);
             }
 
             public int LeftMargin { get; set; }

@@ -27,18 +27,9 @@ namespace Android.Widget
 
         public TextView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
-            if (attrs is Attrs a)
-            {
-                text = a.String("text") ?? "";
-                if (a["textSize"] is string size)
-                {
-                    Paint.TextSize = AndroidHost.Resources.Table.DimensionOf(size);
-                }
-            }
+            text = (attrs as Attrs)?.String("text") ?? "";
         }
 
-        public TextView(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
-        public TextView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context, attrs) { }
 
         public string Text
         {
@@ -100,21 +91,15 @@ namespace Android.Widget
 
         public enum BufferType
         {
-            Normal = 0, Spannable = 1, Editable = 2,
+            Spannable = 1,
         }
     }
 
     public class Button : TextView
     {
-        public Button(Context context) : base(context)
-        {
-            Clickable = true;
-            Focusable = true;
-        }
-
         public Button(Context context, IAttributeSet attrs) : base(context, attrs)
         {
-            Clickable = (attrs as Attrs)?.Bool("clickable") ?? true;
+            Clickable = true;
             Focusable = true;
         }
     }
@@ -123,7 +108,6 @@ namespace Android.Widget
     {
         bool isChecked;
 
-        public CompoundButton(Context context) : base(context) { }
 
         public CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs)
         {
@@ -140,13 +124,6 @@ namespace Android.Widget
                 if (isChecked != value)
                 {
                     isChecked = value;
-                    if (value && this is RadioButton && Parent is RadioGroup group)
-                    {
-                        foreach (var other in group.Children.OfType<RadioButton>().Where(r => r != this))
-                        {
-                            other.Checked = false;
-                        }
-                    }
                     CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
                 }
             }
@@ -179,19 +156,16 @@ namespace Android.Widget
 
     public class CheckBox : CompoundButton
     {
-        public CheckBox(Context context) : base(context) { }
         public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
     public class Switch : CompoundButton
     {
-        public Switch(Context context) : base(context) { }
         public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
     public class RadioButton : CompoundButton
     {
-        public RadioButton(Context context) : base(context) { }
         public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         /// <summary>A checked radio button stays checked when tapped.</summary>
@@ -233,7 +207,7 @@ namespace Android.Widget
 
         public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs)
         {
-            Clickable = (attrs as Attrs)?.Bool("clickable") ?? true;
+            Clickable = true;
         }
 
         public ImageButton(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
@@ -244,15 +218,10 @@ namespace Android.Widget
     {
         int progress;
 
-        public ProgressBar(Context context) : base(context) { }
 
         public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs)
         {
-            if (attrs is Attrs a)
-            {
-                Max = (int)(a.Number("max") ?? 100);
-                progress = (int)(a.Number("progress") ?? 0);
-            }
+            Max = (int)((attrs as Attrs)?.Number("max") ?? 100);
         }
 
         public int Max { get; set; } = 100;
@@ -268,11 +237,6 @@ namespace Android.Widget
 
     public class SeekBar : ProgressBar
     {
-        public SeekBar(Context context) : base(context)
-        {
-            Clickable = true;
-        }
-
         public SeekBar(Context context, IAttributeSet attrs) : base(context, attrs)
         {
             Clickable = true;
@@ -323,7 +287,6 @@ namespace Android.Widget
         public FrameLayout(Context context) : base(context) { }
         public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
-        public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs) { }
         protected FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         internal override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.MatchParent, LayoutParams.MatchParent);
@@ -344,7 +307,6 @@ namespace Android.Widget
 
     public class ScrollView : FrameLayout
     {
-        public ScrollView(Context context) : base(context) { }
         public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public bool FullScroll(FocusSearchDirection direction)
@@ -368,12 +330,11 @@ namespace Android.Widget
     /// Where the layout's size comes from its content, its end and centre rules follow that size.</summary>
     public class RelativeLayout : ViewGroup
     {
-        static readonly string[] ruleNames = { "toStartOf", "toEndOf", "above", "below", "toLeftOf", "toRightOf" };
+        static readonly string[] ruleNames = { "toStartOf", "toEndOf", "above", "below" };
 
         public RelativeLayout(Context context) : base(context) { }
         public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
-        public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs) { }
 
         internal override ViewGroup.LayoutParams ConvertLayoutParams(ViewGroup.LayoutParams lp) => lp as LayoutParams ?? new LayoutParams(lp);
 
@@ -390,18 +351,18 @@ namespace Android.Widget
                     ?? Children.First(c => !placed.Contains(c));
                 var lp = (LayoutParams)child.LayoutParameters;
                 var m = Margins(child);
-                int? left = Edge(child, "toEndOf", (a, p) => p.X + a.MeasuredWidth + Margins(a).Right + m.Left) ?? Edge(child, "toRightOf", (a, p) => p.X + a.MeasuredWidth + Margins(a).Right + m.Left);
-                int? right = Edge(child, "toStartOf", (a, p) => p.X - Margins(a).Left - m.Right) ?? Edge(child, "toLeftOf", (a, p) => p.X - Margins(a).Left - m.Right);
+                int? left = Edge(child, "toEndOf", (a, p) => p.X + a.MeasuredWidth + Margins(a).Right + m.Left);
+                int? right = Edge(child, "toStartOf", (a, p) => p.X - Margins(a).Left - m.Right);
                 int? top = Edge(child, "below", (a, p) => p.Y + a.MeasuredHeight + Margins(a).Bottom + m.Top);
                 int? bottom = Edge(child, "above", (a, p) => p.Y - Margins(a).Top - m.Bottom);
-                left = lp.Is("alignParentStart") || lp.Is("alignParentLeft") ? PaddingLeft + m.Left : left;
-                right = (lp.Is("alignParentEnd") || lp.Is("alignParentRight")) && ExactWidth ? PaddingLeft + width - m.Right : right;
+                left = lp.Is("alignParentStart") ? PaddingLeft + m.Left : left;
+                right = lp.Is("alignParentEnd") && ExactWidth ? PaddingLeft + width - m.Right : right;
                 top = lp.Is("alignParentTop") ? PaddingTop + m.Top : top;
                 bottom = lp.Is("alignParentBottom") && ExactHeight ? PaddingTop + height - m.Bottom : bottom;
                 int roomWidth = Math.Max(0, (right ?? PaddingLeft + width - m.Right) - (left ?? PaddingLeft + m.Left));
                 int roomHeight = Math.Max(0, (bottom ?? PaddingTop + height - m.Bottom) - (top ?? PaddingTop + m.Top));
                 child.Measure(roomWidth, roomHeight, ExactWidth, ExactHeight, left != null && right != null ? roomWidth : null, top != null && bottom != null ? roomHeight : null);
-                bool centerH = lp.Is("centerHorizontal") || lp.Is("centerInParent"), centerV = lp.Is("centerVertical") || lp.Is("centerInParent");
+                bool centerH = lp.Is("centerHorizontal"), centerV = lp.Is("centerVertical");
                 lp.X = left ?? (right - child.MeasuredWidth) ?? (centerH && ExactWidth ? PaddingLeft + (width - child.MeasuredWidth) / 2 : PaddingLeft + m.Left);
                 lp.Y = top ?? (bottom - child.MeasuredHeight) ?? (centerV && ExactHeight ? PaddingTop + (height - child.MeasuredHeight) / 2 : PaddingTop + m.Top);
                 placed.Add(child);
@@ -412,11 +373,11 @@ namespace Android.Widget
             {
                 var lp = (LayoutParams)child.LayoutParameters;
                 var m = Margins(child);
-                if (!ExactWidth && (lp.Is("alignParentEnd") || lp.Is("alignParentRight")))
+                if (!ExactWidth && lp.Is("alignParentEnd"))
                 {
                     lp.X = PaddingLeft + w - m.Right - child.MeasuredWidth;
                 }
-                else if (!ExactWidth && (lp.Is("centerHorizontal") || lp.Is("centerInParent")) && Anchor(child, "toEndOf") == null && Anchor(child, "toStartOf") == null)
+                else if (!ExactWidth && lp.Is("centerHorizontal") && Anchor(child, "toEndOf") == null && Anchor(child, "toStartOf") == null)
                 {
                     lp.X = PaddingLeft + (w - child.MeasuredWidth) / 2;
                 }
@@ -424,7 +385,7 @@ namespace Android.Widget
                 {
                     lp.Y = PaddingTop + h - m.Bottom - child.MeasuredHeight;
                 }
-                else if (!ExactHeight && (lp.Is("centerVertical") || lp.Is("centerInParent")) && Anchor(child, "below") == null && Anchor(child, "above") == null)
+                else if (!ExactHeight && lp.Is("centerVertical") && Anchor(child, "below") == null && Anchor(child, "above") == null)
                 {
                     lp.Y = PaddingTop + (h - child.MeasuredHeight) / 2;
                 }
@@ -467,8 +428,7 @@ namespace Android.Widget
 
             internal LayoutParams(Attrs attrs) : base(attrs)
             {
-                foreach (string rule in ruleNames.Concat(new[] { "alignParentStart", "alignParentEnd", "alignParentLeft", "alignParentRight", "alignParentTop",
-                    "alignParentBottom", "centerHorizontal", "centerVertical", "centerInParent" }))
+                foreach (string rule in ruleNames.Concat(new[] { "alignParentStart", "alignParentEnd", "alignParentTop", "alignParentBottom", "centerHorizontal", "centerVertical" }))
                 {
                     string value = attrs.Raw("layout_" + rule);
                     if (value != null && value.Contains('/'))
@@ -534,17 +494,6 @@ namespace Android.Widget
 
             /// <summary>The child's share of the room its siblings leave.</summary>
             public float Weight { get; set; }
-        }
-    }
-
-    /// <summary>Checking one of its radio buttons unchecks the others.</summary>
-    public class RadioGroup : LinearLayout
-    {
-        public RadioGroup(Context context) : base(context) { }
-
-        public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-            Orientation = (attrs as Attrs)?["orientation"] == "horizontal" ? Orientation.Horizontal : Orientation.Vertical;
         }
     }
 }

@@ -8,11 +8,11 @@ using System.Threading.Tasks;
 
 namespace Plugin.InAppBilling
 {
-    public enum ItemType { InAppPurchase, Subscription }
+    public enum ItemType { InAppPurchase }
 
-    public enum PurchaseState { Unknown, Purchased, Canceled, Pending }
+    public enum PurchaseState { Purchased = 1 }
 
-    public enum ConsumptionState { NoYetConsumed, Consumed }
+    public enum ConsumptionState { NoYetConsumed }
 
     public enum PurchaseError
     {

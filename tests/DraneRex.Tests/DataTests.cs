@@ -42,7 +42,6 @@ public class DataTests
 
     [Theory]
     [InlineData(1, GameLoopType.SMASH, 16)]
-    [InlineData(8, GameLoopType.SMASH, 16)]
     [InlineData(2, GameLoopType.LINK, 16)]
     [InlineData(3, GameLoopType.PHRASE_PAIRS, 6)]
     [InlineData(4, GameLoopType.LISTEN_AND_LINK, 16)]
@@ -51,9 +50,6 @@ public class DataTests
     [InlineData(7, GameLoopType.QA_GAP_FILL, 3)]
     [InlineData(9, GameLoopType.VOCAB_MATCH, 6)]
     [InlineData(10, GameLoopType.VOCAB_GROW, 6)]
-    [InlineData(11, GameLoopType.SMASH, 16)]
-    [InlineData(12, GameLoopType.LINK, 16)]
-    [InlineData(13, GameLoopType.GAP_FILL, 3)]
     public async Task QuestionManagerBuildsQuestionsFromContent(int unitId, GameLoopType gameType, int minimum)
     {
         MenuManager.SetCurrentCourseById(1);

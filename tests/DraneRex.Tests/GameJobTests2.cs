@@ -244,6 +244,8 @@ public class GameJobTests2
         {
             AndroidHost.Tap("btn_settings");
             Assert.StartsWith("AppOptionsActivity", AndroidHost.Screen());
+            // Wiping progress and the consent change are not offered while a game is under way.
+            Assert.False(Shows("btnClearUserData") || Shows("btnGDPRChange"));
             AndroidHost.Tap("chkEnabledTimeCounting");
             AndroidHost.Back();
             Assert.StartsWith("GameActivity", AndroidHost.Screen());

@@ -106,10 +106,12 @@ public class IntroJobTests
         }
     }
 
-    /// <summary>A unit played to its end: the results save the score and any new achievement, show the stars, the sentence history and a share line; Replay goes back to the unit's intro, and Next, tapped as the results fade in, goes on to the next unit's. A chapter's last unit played to its end: the review is requested when the award asks for it, and Next goes to the intro of the next unit (droid-gaps.md §4).</summary>
+    /// <summary>A unit played to its end: the results save the score and any new achievement, show the stars, the sentence history and a share line; Replay goes back to the unit's intro, and Next, tapped as the results fade in, goes on to the next unit's. A chapter's last unit played to its end: the first chapter's award asks for the store review, and Next goes to the intro of the next unit.</summary>
     [Fact]
     public void ResultsScreenAfterAFinishedGame()
     {
+        // A learner with no progress yet, so that the awards are the first ones.
+        Task.Run(AppDataViewModel.ClearUserProgressData).Wait();
         using var printed = new Printed();
         OpenUnit(1, 1);
         PlaySmashToResults();
@@ -120,7 +122,8 @@ public class IntroJobTests
         string firstRow = AndroidHost.Screen().Split("row 1")[1].Split("row 2")[0];
         Assert.Contains("\"01. I am, you are\"", firstRow);
         Assert.Equal(3, firstRow.Split("@drawable/ic_star_full_24dp").Length - 1);
-        Assert.True(info.Achievement.Id == 0 || AndroidHost.WaitUntil(() => Saved<Achievement>("ACHIEVEMENTS").Any(a => a.Id == info.Achievement.Id)));
+        Assert.Equal("Finished in under a minute", info.Achievement.Title);
+        Assert.True(AndroidHost.WaitUntil(() => Saved<Achievement>("ACHIEVEMENTS").Any(a => a.Id == info.Achievement.Id)));
 
         AndroidHost.Tap("btnSentenceHistory");
         Assert.Contains("dialog DialoguePause", AndroidHost.Screen());
@@ -140,8 +143,8 @@ public class IntroJobTests
         PlaySmashToResults();
         info = GameState.ProgressCompleteInfo;
         Assert.Equal("Starter", Text("txtProgressCompleteHeader"));
-        bool review = info.Achievement.IsShowReviewDialogue && !info.Achievement.IsCourseComplete;
-        Assert.Equal(review, AndroidHost.WaitUntil(() => printed.ToString().Contains("review: "), review ? 5000 : 1000));
+        Assert.Equal("First chapter completed", info.Achievement.Title);
+        Assert.True(AndroidHost.WaitUntil(() => printed.ToString().Contains("review: "), 5000));
         Assert.Equal("Words and pictures", Text("btnNext"));
         AndroidHost.Tap("btnNext");
         Assert.StartsWith("GameIntroActivity", AndroidHost.Screen());

@@ -44,7 +44,7 @@ public class MenuJobTests
         Assert.Equal("01. English Grammar: Starter", Text("txtCourseTitle", 2));
         Assert.Equal("02. English Grammar: Next Steps", Text("txtCourseTitle", 3));
         Assert.False(Shown("btnPurchase", 2));
-        Assert.Equal(MenuManager.GetCourse(2).IsTryBeforeBuy, Shown("btnPurchase", 3));
+        Assert.True(Shown("btnPurchase", 3));
     }
 
     [Fact]
@@ -62,26 +62,30 @@ public class MenuJobTests
         AndroidHost.Back();
         AndroidHost.Tap("txtCourseTitle", 3);
         Assert.Equal("01. Can and can't", Text("txtChapterTitle", 1));
-        Assert.Equal(MenuManager.GetCourse(2).IsTryBeforeBuy, Shown("btnPurchaseInChapter") && Shown("txtChapterTrial", 1));
+        Assert.True(Shown("btnPurchaseInChapter") && Shown("txtChapterTrial", 1));
     }
 
+    /// <summary>With no progress only unit 1 is open; a score of 75 for it gives two stars and opens unit 2.</summary>
     [Fact]
-    public async Task ChapterRowListsItsUnitsWithStarsAndLocks()
+    public void ChapterRowListsItsUnitsWithStarsAndLocks()
     {
-        await MenuManager.SetUnitCompleteTests(1);
-        int score = MenuManager.GetUnit(1).Score;
-        CourseList();
-        AndroidHost.Tap("txtCourseTitle", 2);
-
-        AndroidHost.Tap("txtChapterTitle", 1);
+        Task.Run(AppDataViewModel.ClearUserProgressData).Wait();
+        OpenChapter();
         Assert.Equal("UnitActivity", Top());
         Assert.Equal("01. I am, you are", Text("txtUnit", 1));
-        Assert.Equal(score == 100 ? 3 : 2, Row(1).Split("@drawable/icon_star_gold").Length - 1);
+        Assert.True(!Shown("vwOverlay", 1) && Shown("vwOverlay", 2));
+
+        Task.Run(() => MenuManager.SetUnitCompleteTests(1)).Wait();
+        OpenChapter();
+        Assert.Equal(2, Row(1).Split("@drawable/icon_star_gold").Length - 1);
         Assert.True(Shown("imgReplay", 1));
-        Assert.False(Shown("vwOverlay", 2));
-        for (int row = 2; row <= 5; row++)
+        Assert.True(!Shown("vwOverlay", 2) && Shown("vwOverlay", 3));
+
+        static void OpenChapter()
         {
-            Assert.Equal(!MenuManager.GetUnitListForChapter(1)[row - 1].IsPlayable, Shown("vwOverlay", row));
+            CourseList();
+            AndroidHost.Tap("txtCourseTitle", 2);
+            AndroidHost.Tap("txtChapterTitle", 1);
         }
     }
 

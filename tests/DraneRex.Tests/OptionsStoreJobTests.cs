@@ -59,30 +59,6 @@ public class OptionsStoreJobTests
 	}
 
 	[Fact]
-	public void TimerOffFromTheGameHidesTheCountdown()
-	{
-		OpenUnit(2, 1);
-		StartGame();
-		var clock = Field<CountDownClock>(Field<Hud>(GameState.CurrentGameLoop, "hud"), "countdownClock");
-		Assert.True(clock.IsVisible);
-		try
-		{
-			AndroidHost.Tap("btn_settings");
-			// Wiping progress and the consent change are not offered while a game is under way.
-			Assert.False(Shows("btnClearUserData") || Shows("btnGDPRChange"));
-			AndroidHost.Tap("chkEnabledTimeCounting");
-			AndroidHost.Back();
-			Assert.False(Setting(AppOptionEnum.IsCountdownTimerEnabled));
-			Assert.False(clock.IsVisible);
-		}
-		finally
-		{
-			AppDataViewModel.SetBooleanSetting(AppOptionEnum.IsCountdownTimerEnabled, true);
-			CourseList();
-		}
-	}
-
-	[Fact]
 	public void SpeechSettingsAreStoredAndSpeechFollowsThem()
 	{
 		CourseList();

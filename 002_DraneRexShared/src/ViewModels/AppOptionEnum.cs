@@ -110,8 +110,7 @@ namespace DraneRex.Shared.ViewModels
         SelectedVoiceGB,
 
         /// <summary>
-        /// Line-break and word-wrap display options, named for the tips that explain them; no
-        /// setting is stored under these keys.
+        /// Line-break and word-wrap display options, named for the tips that explain them.
         /// </summary>
         IsLineBreakInFullScreenEnabled,
         IsWordWrapEnabled
