@@ -50,8 +50,28 @@ namespace DraneRex.Tests
                 scale += grow.CurrentGameSpeed * 4000 / 16;
                 grow.SetCorrect();
             }
-            grow.Destroy();
             Assert.InRange(scale, 0.6f, 1f);
+
+            // The picture grows on to its frame; as in the loop, each frame at the frame rebounds
+            // it, and after the rebound six right answers at 4 s each again leave it under the frame.
+            bool rebounded = false;
+            while (!rebounded || grow.CurrentGameSpeed < 0)
+            {
+                if (scale >= 1f)
+                {
+                    grow.SetBoundaryRebound();
+                    rebounded = true;
+                }
+                scale = Math.Clamp(scale + grow.CurrentGameSpeed, 0.2f, 1.1f);
+                LogicFrameController.RunLogicFrame(16);
+            }
+            for (int answer = 0; answer < 6; answer++)
+            {
+                scale += grow.CurrentGameSpeed * 4000 / 16;
+                grow.SetCorrect();
+            }
+            grow.Destroy();
+            Assert.InRange(scale, 0.2f, 1f);
         }
 
         [Fact]

@@ -7,7 +7,8 @@ namespace DraneRex.Shared.GameObjects
 {
     /// <summary>
     /// Speed of the Smash lines and of the Vocab grow picture. SMASH speed is px per target logic
-    /// frame; GROW speed is picture scale per 16 ms and goes negative while the picture rebounds.
+    /// frame; GROW speed is picture scale per 16 ms and goes negative while the picture rebounds,
+    /// and a GROW rebound takes the picture back by half a scale.
     /// At the user's default speed and no streak the whole travel takes TRAVEL_TIME_MS (a whole
     /// picture scale takes GROW_TRAVEL_TIME_MS); each
     /// correct answer adds to the speed until the streak is complete, a wrong answer drops it
@@ -32,6 +33,11 @@ namespace DraneRex.Shared.GameObjects
         const float OFF_SCREEN_TIME_MS = 50f;
         const float REBOUND_MULTIPLIER = -8f;
         const float REBOUND_TIME_MS = 500f;
+        /// <summary>
+        /// Back to the half size the picture starts at, so after a hit six right answers in a row,
+        /// one every 4 s, again fit before the frame.
+        /// </summary>
+        const float GROW_REBOUND_MULTIPLIER = -100f;
         const float LAST_CHANCE_MULTIPLIER = -4f;
         const float LAST_CHANCE_TIME_MS = 500f;
 
@@ -62,7 +68,7 @@ namespace DraneRex.Shared.GameObjects
             get
             {
                 if (_reboundTimeLeft > 0)
-                    return _baseSpeed * REBOUND_MULTIPLIER;
+                    return _baseSpeed * (mode == GameSpeedMode.SMASH ? REBOUND_MULTIPLIER : GROW_REBOUND_MULTIPLIER);
                 if (_lastChanceTimeLeft > 0)
                     return _baseSpeed * LAST_CHANCE_MULTIPLIER;
                 if (_offScreenTimeLeft > 0)
