@@ -45,11 +45,15 @@ namespace DraneRex.Tests
             // picture; a streak of six right answers, one every 4 s, leaves it under the frame.
             var grow = new GameSpeedManager(GameSpeedMode.GROW, 300, 6);
             float scale = 0.5f;
-            for (int answer = 0; answer < 6; answer++)
+            void SixRightAnswersAt4s()
             {
-                scale += grow.CurrentGameSpeed * 4000 / 16;
-                grow.SetCorrect();
+                for (int answer = 0; answer < 6; answer++)
+                {
+                    scale += grow.CurrentGameSpeed * 4000 / 16;
+                    grow.SetCorrect();
+                }
             }
+            SixRightAnswersAt4s();
             Assert.InRange(scale, 0.6f, 1f);
 
             // The picture grows on to its frame; as in the loop, each frame at the frame rebounds
@@ -65,11 +69,7 @@ namespace DraneRex.Tests
                 scale = Math.Clamp(scale + grow.CurrentGameSpeed, 0.2f, 1.1f);
                 LogicFrameController.RunLogicFrame(16);
             }
-            for (int answer = 0; answer < 6; answer++)
-            {
-                scale += grow.CurrentGameSpeed * 4000 / 16;
-                grow.SetCorrect();
-            }
+            SixRightAnswersAt4s();
             grow.Destroy();
             Assert.InRange(scale, 0.2f, 1f);
         }

@@ -169,14 +169,10 @@ namespace DraneRex.Droid.Views
                     txtTipMessage?.SetText(ss, TextView.BufferType.Spannable);
                 }
             }
-            else if (appOption == AppOptionEnum.IsShowTipHighlightToTranslate)
+            else if (appOption == AppOptionEnum.IsShowTipHighlightToTranslate || appOption == AppOptionEnum.IsShowTipSkipLevel)
             {
-                _text = string.Format("{0} {1}", ResourceHelper.GetString(Resource.String.settings_tip_linebreak_header), ResourceHelper.GetString(Resource.String.settings_tip_highlight_to_translate));
-                Text = _text;
-            }
-            else if (appOption == AppOptionEnum.IsShowTipSkipLevel)
-            {
-                _text = string.Format("{0} {1}", ResourceHelper.GetString(Resource.String.settings_tip_linebreak_header), ResourceHelper.GetString(Resource.String.settings_tip_skip_level));
+                var tipText = ResourceHelper.GetString(appOption == AppOptionEnum.IsShowTipSkipLevel ? Resource.String.settings_tip_skip_level : Resource.String.settings_tip_highlight_to_translate);
+                _text = string.Format("{0} {1}", ResourceHelper.GetString(Resource.String.settings_tip_linebreak_header), tipText);
                 Text = _text;
             }
         }
