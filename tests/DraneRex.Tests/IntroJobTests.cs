@@ -149,6 +149,8 @@ public class IntroJobTests
         AndroidHost.Tap("btnNext");
         Assert.StartsWith("GameIntroActivity", AndroidHost.Screen());
         Assert.Equal("01. Match the pictures", Text("txtUnitTitle"));
+        // This unit has no tutorial, so the last unit's pages are gone.
+        Assert.DoesNotContain("We use the present simple", AndroidHost.Screen());
     }
 
     /// <summary>From the unit's intro: Start, past the gameplay tutorial, every target word shot up, End, and on

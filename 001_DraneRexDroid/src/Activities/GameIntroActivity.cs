@@ -318,6 +318,10 @@ namespace DraneRex.Droid.Activities
                 SetTutorialPageContent(currentPage);
 
             }
+            else if (tutorialView != null)
+            {
+                tutScrollLinearLayout.RemoveView(tutorialView);
+            }
 
             btnPrevTut.Click -= BtnPrevPage_Click;
             btnNextTut.Click -= BtnNextPage_Click;
