@@ -299,7 +299,7 @@ namespace DraneRex.Droid.Activities
         {
             base.OnResume();
 
-            if (LoadingSetup.FinishedLoading)
+            if (LoadingSetup.FinishedLoading && picEditingViewModel != null)
             {
                 picEditingViewModel?.OnResume();
                 EnablePaintSurface(true);
@@ -325,7 +325,7 @@ namespace DraneRex.Droid.Activities
 
         protected override void OnStop()
         {
-            if (LoadingSetup.FinishedLoading)
+            if (LoadingSetup.FinishedLoading && picEditingViewModel != null)
             {
                 // Painting is detached before the view model stops so no paint callback reaches a
                 // stopped view model.
@@ -366,8 +366,8 @@ namespace DraneRex.Droid.Activities
         protected override void OnDestroy()
         {
             // The views and view model exist only when OnCreate ran with setup finished, so
-            // teardown depends on the same check.
-            if (LoadingSetup.FinishedLoading)
+            // teardown runs only when the view model was created.
+            if (LoadingSetup.FinishedLoading && picEditingViewModel != null)
             {
                 _DestroyPage();
             }
