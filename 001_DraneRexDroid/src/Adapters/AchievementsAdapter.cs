@@ -101,6 +101,7 @@ namespace DraneRex.Droid.Adapters
                         {
                             viewHolderType.imgAward.Alpha = 1.0f;
                             viewHolderType.txtAchievementDate.Text = item.Row.Date;
+                            viewHolderType.txtAchievementDate.Visibility = ViewStates.Visible;
                         }
                         else
                         {
