@@ -164,6 +164,7 @@ namespace DraneRex.Droid.Adapters
             if (item.TitleTrans != null
                 && AppDataViewModel.GetBooleanSetting(AppOptionEnum.IsUseTranslations))
             {
+                holder.txtChapterBody.Visibility = ViewStates.Visible;
                 holder.txtChapterBody.SetText(PseudoHtmlToSpanConverter.StringToSpanWithSymbolsReplaced(item.TitleTrans), TextView.BufferType.Spannable);
             }
             else
