@@ -148,6 +148,7 @@ namespace DraneRex.Droid.Adapters
                             && AppDataViewModel.GetBooleanSetting(AppOptionEnum.IsUseTranslations))
                         {
                             holder.txtCourseBody.Text = course.TitleTrans;
+                            holder.txtCourseBody.Visibility = ViewStates.Visible;
                         }
                         else
                         {
