@@ -14,6 +14,10 @@ namespace Android.OS
         public bool GetBoolean(string key, bool defaultValue) => values.TryGetValue(key, out var v) && v is bool b ? b : defaultValue;
 
         public void PutFloat(string key, float value) => values[key] = value;
+
+        public string GetString(string key) => values.TryGetValue(key, out var v) ? v as string : null;
+
+        public void PutString(string key, string value) => values[key] = value;
     }
 
     public enum BuildVersionCodes

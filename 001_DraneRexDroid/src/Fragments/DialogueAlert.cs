@@ -48,10 +48,19 @@ namespace DraneRex.Droid.Fragments
         readonly string _headingText = "";
         readonly string _messageText = "";
 
+        public DialogueAlert()
+        {
+        }
+
         public DialogueAlert(string heading, string message)
         {
             _headingText = heading;
             _messageText = message;
+
+            var args = new Bundle();
+            args.PutString("heading", heading);
+            args.PutString("message", message);
+            Arguments = args;
         }
 
         public override void OnCreate(Bundle savedInstanceState)
@@ -85,8 +94,8 @@ namespace DraneRex.Droid.Fragments
 
                 btnOK = (Button)view.FindViewById(Resource.Id.btnOK);
 
-                headingText.Text = _headingText;
-                messageText.Text = _messageText;
+                headingText.Text = Arguments?.GetString("heading") ?? _headingText;
+                messageText.Text = Arguments?.GetString("message") ?? _messageText;
 
                 btnOK.Click += BtnOK_Click;
             }
