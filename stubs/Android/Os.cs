@@ -18,6 +18,10 @@ namespace Android.OS
         public string GetString(string key) => values.TryGetValue(key, out var v) ? v as string : null;
 
         public void PutString(string key, string value) => values[key] = value;
+
+        public int GetInt(string key, int defaultValue) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
+
+        public void PutInt(string key, int value) => values[key] = value;
     }
 
     public enum BuildVersionCodes

@@ -32,15 +32,21 @@ namespace DraneRex.Droid.Fragments
 
         private int _layoutId;
 
+        public DialogueConfirmPassLayout()
+        {
+        }
+
         public DialogueConfirmPassLayout(int layoutId)
         {
             _layoutId = layoutId;
+            Arguments = new Bundle();
+            Arguments.PutInt("layoutId", layoutId);
         }
 
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
-
+            _layoutId = Arguments?.GetInt("layoutId", _layoutId) ?? _layoutId;
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
