@@ -192,7 +192,7 @@ namespace DraneRex.Droid.Fragments
         {
             base.OnResume();
 
-            if (LoadingSetup.FinishedLoading)
+            if (LoadingSetup.FinishedLoading && btnSkip != null)
             {
                 int width;
 
@@ -230,9 +230,12 @@ namespace DraneRex.Droid.Fragments
 
         public override void OnDestroy()
         {
-            btnSkip.Click -= BtnSkip_Click;
-            btnOKInAudioWarning.Click -= BtnOK_Click;
-            EnableNextClickListener(false);
+            if (btnSkip != null)
+            {
+                btnSkip.Click -= BtnSkip_Click;
+                btnOKInAudioWarning.Click -= BtnOK_Click;
+                EnableNextClickListener(false);
+            }
             base.OnDetach();
         }
 
