@@ -1,4 +1,4 @@
-// Stand-in for Java.Lang (only Object, ICharSequence and Integer: more would clash with System in
+// Stand-in for Java.Lang (only Object and ICharSequence: more would clash with System in
 // files that use both), Android.Text (spannable strings, Selection, Layout) and Android.Text.Style
 // (the spans the app sets or derives from). Spans are kept on their strings; no text is laid out.
 using System;
@@ -21,12 +21,6 @@ namespace Java.Lang
 
     public interface ICharSequence
     {
-    }
-
-    public static class Integer
-    {
-        /// <summary>Unsigned hex, lower case, without leading zeros.</summary>
-        public static string ToHexString(int i) => ((uint)i).ToString("x");
     }
 }
 

@@ -223,9 +223,9 @@ namespace DraneRex.Droid.Helpers
 
         public static string GetHexColor(int colorId)
         {
-            // The mask drops the alpha byte. ToHexString also omits leading zeros, so 0xFF00FF00
-            // gives "#ff00" rather than "#00ff00".
-            return "#" + Java.Lang.Integer.ToHexString(ContextCompat.GetColor(Android.App.Application.Context, colorId) & 0x00ffffff);
+            // The mask drops the alpha byte. The value is padded to six digits, so 0xFF00FF00
+            // gives "#00ff00".
+            return "#" + (ContextCompat.GetColor(Android.App.Application.Context, colorId) & 0x00ffffff).ToString("x6");
         }
 
         public static int GetInteger(int integerId)
