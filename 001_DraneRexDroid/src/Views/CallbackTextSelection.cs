@@ -47,7 +47,15 @@ namespace DraneRex.Droid.Views
                     {
                         // Items with no intent are recognised by the resource entry name of their
                         // item id.
-                        var resourceName = Android.App.Application.Context.Resources?.GetResourceEntryName(item.ItemId);
+                        string resourceName = null;
+                        try
+                        {
+                            resourceName = Android.App.Application.Context.Resources?.GetResourceEntryName(item.ItemId);
+                        }
+                        catch (Android.Content.Res.Resources.NotFoundException)
+                        {
+                            // Item ids without a resource entry (such as zero) cannot be the share item.
+                        }
 
                         // SHARE button (no Intent hence no component package name to identify it)
                         if (resourceName != null && resourceName == "shareText")
