@@ -29,14 +29,14 @@ namespace DraneRex.Droid.Views
         }
 
         /// <summary>
-        /// When children are overridden they still receive touches first; this layout only sees
-        /// gestures that no child consumed.
+        /// When children are overridden this layout intercepts every gesture, so its own touch
+        /// handler receives the touches instead of the children.
         /// </summary>
         public override bool OnInterceptTouchEvent(MotionEvent ev)
         {
             if (OverrideChildTouchEvents)
             {
-                return false;
+                return true;
             }
 
             return base.OnInterceptTouchEvent(ev);
