@@ -59,8 +59,9 @@ namespace DraneRex.Droid.Views
         {
             if (!TextToSpeechPlayer.IsUsingPreferredVoice)
             {
-                // Calling this again while the voice is still missing adds another subscription,
-                // so one tap would start the download several times.
+                // Any earlier subscription is removed first, so one tap starts the download once
+                // even when this is called again while the voice is still missing.
+                btnDownload.Click -= ButtonDownloadTts_Click;
                 btnDownload.Click += ButtonDownloadTts_Click;
                 Visibility = ViewStates.Visible;
             }
