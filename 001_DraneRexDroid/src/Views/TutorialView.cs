@@ -577,10 +577,9 @@ namespace DraneRex.Droid.Views
             {
                 float calcWidth = ImageHeightMultiplier * textWidth.Value;
                 width = (int)calcWidth;
-                // Here height is worked out as width times bmp.Width over bmp.Height, not times
-                // bmp.Height over bmp.Width as in the letter-based branch. A 200x100 bitmap with a
-                // width of 60 gives a height of 120.
-                height = width * bmp.Width / bmp.Height;
+                // Here height is worked out as width times bmp.Height over bmp.Width, as in the
+                // letter-based branch. A 200x100 bitmap with a width of 60 gives a height of 30.
+                height = width * bmp.Height / bmp.Width;
             }
             else
             {
