@@ -15,6 +15,7 @@ namespace DraneRex.Shared.Animations
         TweenArgs tweenArgs;
         bool _finished;
         bool _delayAffectsNextInSequence;
+        bool _soundPending;
         SoundClip sound;
         /// <summary>
         /// Delay in ms before the sound plays. Zero plays it at once, without a tween.
@@ -82,6 +83,7 @@ namespace DraneRex.Shared.Animations
             }
             else
             {
+                _soundPending = true;
                 sprite.SPRITE_SEQUENCE_COMPLETE += OnComplete;
                 sprite.CreateTween(tweenArgs);
             }
@@ -94,6 +96,7 @@ namespace DraneRex.Shared.Animations
 
         private void OnComplete(GFXSprites.ISprite sender, SpriteSequenceEventEventArgs e)
         {
+            _soundPending = false;
             AudioSFXPlayer.PlayAudio(sound);
             sprite.SPRITE_SEQUENCE_COMPLETE -= OnComplete;
             if (_delayAffectsNextInSequence)
@@ -117,12 +120,13 @@ namespace DraneRex.Shared.Animations
 
         public override void Stop()
         {
+            _soundPending = false;
             sprite.SPRITE_SEQUENCE_COMPLETE -= OnComplete;
         }
 
         /// <summary>
-        /// Pausing only detaches the handler, so a pending delayed sound is dropped; Resume does
-        /// not restore it because _finished is already true.
+        /// Pausing only detaches the handler; Resume reattaches it and starts the delay again
+        /// while a delayed sound is still pending.
         /// </summary>
         public override void Pause()
         {
@@ -134,6 +138,12 @@ namespace DraneRex.Shared.Animations
             if (!_finished)
             {
                 _Animate(sprite, new SpriteSequenceEventEventArgs());
+            }
+            else if (_soundPending)
+            {
+                sprite.SPRITE_SEQUENCE_COMPLETE -= OnComplete;
+                sprite.SPRITE_SEQUENCE_COMPLETE += OnComplete;
+                sprite.CreateTween(tweenArgs);
             }
         }
     }
