@@ -57,10 +57,10 @@ namespace DraneRex.Shared.Animations
             float minScrollBehindHeight = 0.5f;
 
             // Keeps at least half of the content height free below the trophy. If trophyTop is
-            // past the halfway line, the upper bound falls below the lower one and Math.Clamp
-            // throws ArgumentException.
+            // past the halfway line, the upper bound is held at the lower one so the range stays
+            // valid.
             trophyBMMS = Math.Clamp(trophyBMMS, 0.1f * ContentHeight,
-                ContentHeight - (minScrollBehindHeight * ContentHeight) - trophyTop);
+                Math.Max(0.1f * ContentHeight, ContentHeight - (minScrollBehindHeight * ContentHeight) - trophyTop));
 
             IAnimationSequenceItem mortarAnimationOrAward;
             if (animModel.SubPage == CurrentProgressCompleteSubPage.COURSE_COMPLETE)
