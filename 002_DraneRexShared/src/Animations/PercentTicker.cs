@@ -18,9 +18,9 @@ namespace DraneRex.Shared.Animations {
 
         public PercentTicker(CanvasProperties canvasProps, SprArgs args, int percent) : base(args, canvasProps.Font.LevelCompletePercentTicker, "0%") {
             _percent = percent;
-            // For example, 90% gives 22 ticks of 20 ms. Below 4% this gives zero, and the division
-            // in IncrementTicker would then fail.
-            _repeatCount = _percent / 4;
+            // For example, 90% gives 22 ticks of 20 ms. Below 4% this uses a single tick, so the division
+            // in IncrementTicker always has a non-zero divisor.
+            _repeatCount = _percent / 4 > 0 ? _percent / 4 : 1;
             IsVisible = false;
         }
 
