@@ -26,6 +26,7 @@ namespace DraneRex.Shared.Animations
         private float _pad;
         private int _rangeIndex;
         private List<GroupPhrasePairsTutorial> pooledWordGroups = new List<GroupPhrasePairsTutorial>();
+        private Dictionary<GroupPhrasePairsTutorial, int> pooledRangeIndexes = new Dictionary<GroupPhrasePairsTutorial, int>();
 
         public TutPhrasePairs(UnitData unitData, CanvasConfig canvasConfig, NativeViewsOnCanvasDimensions nativeElements, bool isOverlay = false) 
             : base(canvasConfig, nativeElements, isOverlay)
@@ -68,12 +69,15 @@ namespace DraneRex.Shared.Animations
 		{
             // A group is reused only when at least two are pooled, so the group that was just
             // pooled is not taken again at once.
-            if (pooledWordGroups.Count > 1)
+            int reuseIndex = pooledWordGroups.Count > 1
+                ? pooledWordGroups.FindIndex(0, pooledWordGroups.Count - 1, g => pooledRangeIndexes[g] == _rangeIndex)
+                : -1;
+            if (reuseIndex >= 0)
             {
-                // A reused group keeps the cards it was built with, so the new contentData window
-                // applies only to newly built groups.
-                wordGroup = pooledWordGroups[0].ResetCards();
-				pooledWordGroups.RemoveAt(0);
+                // A reused group keeps the cards it was built with, so only a group built for the
+                // current contentData window is reused.
+                wordGroup = pooledWordGroups[reuseIndex].ResetCards();
+				pooledWordGroups.RemoveAt(reuseIndex);
 
 				gameLayer?.AddChild(wordGroup);
 				wordGroup.MakeOptionCardsAppear(true);
@@ -186,6 +190,7 @@ namespace DraneRex.Shared.Animations
 			tile.Deactivate();
 
 			pooledWordGroups.Add(tile);
+			pooledRangeIndexes[tile] = _rangeIndex;
 		}
 
 		public override void PrepareToDestroy()
