@@ -601,6 +601,10 @@ namespace DraneRex.Shared.ContentData
                 string codesToPickFrom = new string(falseOptionCodeList.ToArray());
                 return falseOptionCodeList[shuffleManager.ParallelShuffleOfStringCode(codesToPickFrom)];
             }
+            else if (attempts >= 3)
+            {
+                return '_';
+            }
             else if (attempts == 2 && unitData.IsDataCurrentlyBeingUsedForListening)
             {
                 return DetermineFalseOptionsCode(attempts + 1, shuffleManager, lineData, unitData, phraseCodesOfSentence, standardFalseOptionPhraseCodes, standardFalseOptionPhraseCodes);
