@@ -63,6 +63,7 @@ namespace DraneRex.Shared.ContentData
         {
             //Handle recursive calls
             List<QuestionModelGrammar> GrammarList = grammarList ?? new List<QuestionModelGrammar>(numSentences);
+            int previousCount = GrammarList.Count;
 
             // Every generator shares one shuffleManager, so generation is serialised.
             lock (_generatorLock)
@@ -100,10 +101,9 @@ namespace DraneRex.Shared.ContentData
             // Duplicates are removed outside the lock; a shortfall starts another pass that keeps
             // the list gathered so far.
             GrammarList = RemoveDupicates(GrammarList, numSentences);
-            if (GrammarList.Count < numSentences)
+            if (GrammarList.Count < numSentences && GrammarList.Count > previousCount)
             {
-                // This recursion has no limit if generation can never give enough distinct
-                // sentences.
+                // Recursion continues only while a pass adds new distinct sentences.
                 GrammarList = GetGrammarSentenceList(numSentences, GrammarList);
             }
 
