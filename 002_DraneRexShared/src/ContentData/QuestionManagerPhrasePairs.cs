@@ -46,6 +46,14 @@ namespace DraneRex.Shared.ContentData
             // Blocks on the async load when data was not preloaded.
             blobList = blobList ?? LoadData().Result;
 
+            // No more pairs can be requested than the blobs hold as distinct category/word pairs.
+            var distinctPairs = new HashSet<(string, string)>();
+            foreach (var b in blobList)
+                foreach (var g in b.DataItem.Split('_', System.StringSplitOptions.RemoveEmptyEntries))
+                    foreach (var w in g.Split('|', System.StringSplitOptions.RemoveEmptyEntries))
+                        distinctPairs.Add((b.Category, ContentHelper.CleanWord(w)));
+            requestedNumberOfPairs = System.Math.Min(requestedNumberOfPairs, distinctPairs.Count);
+
             while (pList.Count < requestedNumberOfPairs)
             {
                 var rndBlobIndex = shuffleManager.Shuffle(blobList.Count);
