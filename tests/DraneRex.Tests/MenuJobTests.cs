@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO.Compression;
 using Android.Runtime;
 using Android.Views;
@@ -181,10 +182,24 @@ public class MenuJobTests
         }
     }
 
+    /// <summary>On a German phone, whose numbers have decimal commas, as on any other.</summary>
     [Fact]
     public void PictureEditingStartedByNameStepsWordsAndExportsSavedChanges()
     {
         CourseList();
+        CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            EditAndExportTheCat();
+        }
+        finally
+        {
+            CultureInfo.DefaultThreadCurrentCulture = null;
+        }
+    }
+
+    static void EditAndExportTheCat()
+    {
         AndroidHost.Start("PictureEditingActivity");
         Assert.True(AndroidHost.WaitUntil(() => Text("wordTitle") == "cat"));
         AndroidHost.Tap("imageEditorNext");
@@ -198,8 +213,9 @@ public class MenuJobTests
         AndroidHost.Tap("imageEditorExport");
 
         string csv = File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "composite_images_from_xamarin.csv"));
-        string[] cat = csv.Split('\n').Single(line => line.StartsWith("cat,")).Split(',');
-        Assert.True(float.Parse(cat[6]) > 0.6f);
+        string[] lines = csv.Split('\n'), cat = lines.Single(line => line.StartsWith("cat,")).Split(',');
+        Assert.Equal(lines[0].Split(',').Length, cat.Length);
+        Assert.True(float.Parse(cat[6], CultureInfo.InvariantCulture) > 0.6f);
     }
 
     /// <summary>A screen started by name before the app has loaded hands over to the launcher,

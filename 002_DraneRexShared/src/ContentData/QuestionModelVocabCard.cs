@@ -1,6 +1,7 @@
 using DraneRex.Shared.Helpers;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 
 namespace DraneRex.Shared.ContentData
@@ -55,7 +56,7 @@ namespace DraneRex.Shared.ContentData
                 for (int o = 0; o < list[c].Count; o++)
                 {
                     // Rounded to 3 decimals, e.g. 0.33333 is written as 0.333.
-                    line += Math.Round(list[c][o],3).ToString();
+                    line += Math.Round(list[c][o],3).ToString(CultureInfo.InvariantCulture);
                     line += (o < list[c].Count - 1 ? Convert.ToChar(10).ToString() : string.Empty); ;
                 }
                 if (list[c].Count > 1) { line += "\""; }
@@ -84,7 +85,7 @@ namespace DraneRex.Shared.ContentData
             var outList = new List<float>(strList.Length);
             for (int i = 0; i < strList.Length; i++)
             {
-                outList.Add(float.Parse(strList[i]));
+                outList.Add(float.Parse(strList[i], CultureInfo.InvariantCulture));
             }
             return outList;
         }
