@@ -12,6 +12,9 @@ namespace DraneRex.Shared.ContentData
         private List<int> RemainingChoices;
         private int? lastIndex;
         private int totalObjects;
+
+        public int Count => totalObjects;
+
         public IndexShuffler(int count)
         {
             totalObjects = count;
@@ -184,7 +187,7 @@ namespace DraneRex.Shared.ContentData
                     }
                     else
                     {
-                        if (numericalOptionIndexShuffler == null)
+                        if (numericalOptionIndexShuffler == null || numericalOptionIndexShuffler.Count != _optionCount)
                         {
                             numericalOptionIndexShuffler = new IndexShuffler(_optionCount);
                         }
@@ -297,7 +300,7 @@ namespace DraneRex.Shared.ContentData
                     if (lastChildShuffleBranch != null && lastChildShuffleBranch.CheckIsAtEndOfWind())
                     {
                         lastChildShuffleBranch = null;
-                        _lastSelectionIndex = MathHelper.LoopIterator(_lastSelectionIndex + 1, 0, count - 1);
+                        _lastSelectionIndex = specifiedIndex != null ? (int)specifiedIndex : MathHelper.LoopIterator(_lastSelectionIndex + 1, 0, count - 1);
                         lastChildShuffleBranch = new ShuffleBranch(_lastSelectionIndex);
                     }
                 }
