@@ -126,7 +126,7 @@ namespace DraneRex.Shared.ContentData
                             // to 4.
                             stringBuilder.Append('\n');
                             // Also move any span data
-                            foreach (var s in cellList[j].Spans)
+                            foreach (var s in cellList[j].Spans ?? new List<TextSpan>())
                             {
                                 s.Start += stringBuilder.Length;
                                 s.CellId = cellList[0].CellId;
