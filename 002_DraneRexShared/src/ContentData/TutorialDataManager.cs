@@ -35,11 +35,11 @@ namespace DraneRex.Shared.ContentData
 		static StringBuilder spanQueryBuilder = new StringBuilder(128);
 		/// <summary>
 		/// Both fragments close the per-id group opened by pageKey or orPageKey: the first excludes
-		/// hints boxes from main tutorials, the second keeps only hints boxes for the hints
-		/// tutorial.
+		/// hints boxes from main tutorials, the second keeps only hints and summary boxes for the
+		/// hints tutorial.
 		/// </summary>
 		static string withoutHints = "' And BoxType <> '" + ((int)TutorialBoxType.HINTS_BOX).ToString() + "')";
-		static string withHints = "' And (BoxType = '" + ((int)TutorialBoxType.HINTS_BOX).ToString() + "' ))";
+		static string withHints = "' And (BoxType = '" + ((int)TutorialBoxType.HINTS_BOX).ToString() + "' Or BoxType = '" + ((int)TutorialBoxType.SUMMARY_BOX).ToString() + "' ))";
 
 		private const string grammarTutDataQuery = "Select * From [GRAMMAR_TUTORIAL_DATA] Where (";
 		private const string grammarTutSpanQuery = "Select * From [GRAMMAR_TUTORIAL_SPANS] Where (TutId = '";
@@ -181,7 +181,8 @@ namespace DraneRex.Shared.ContentData
 				singleMainTutId = unitData.TutorialMain;
                 // Main ids are split on ';' and quotes are doubled. For example, "12;15" with
                 // hints 40 gives ((TutId = '12' And BoxType <> 'h') Or (TutId = '15' And BoxType
-                // <> 'h') Or (TutId = '40' And (BoxType = 'h'))), where h is the hints box value.
+                // <> 'h') Or (TutId = '40' And (BoxType = 'h' Or BoxType = 's'))), where h is the
+                // hints box value and s the summary box value.
                 if (unitData.TutorialHints.HasValue) hintsTutId = unitData.TutorialHints;
 
                 if (singleMainTutId != null)
@@ -301,8 +302,9 @@ namespace DraneRex.Shared.ContentData
 		}
 
 		/// <summary>
-		/// With no type given, hints boxes are excluded except in dump mode, which returns
-		/// everything. Summary and hints requests only return items from the unit's hints tutorial.
+		/// With no type given, hints boxes and the hints tutorial's summary boxes are excluded
+		/// except in dump mode, which returns everything. Summary and hints requests only return
+		/// items from the unit's hints tutorial.
 		/// </summary>
 		public List<TutorialDataItem> GetTutorialData(TutorialBoxType? contentType = null)
 		{
@@ -310,7 +312,7 @@ namespace DraneRex.Shared.ContentData
 			{
 				if ((contentType == null) && (DumpTutorialData != null)) return TutorialContentList;
 
-				if (contentType == null) return TutorialContentList.FindAll(x => x.BoxType != TutorialBoxType.HINTS_BOX);
+				if (contentType == null) return TutorialContentList.FindAll(x => x.BoxType != TutorialBoxType.HINTS_BOX && !(x.BoxType == TutorialBoxType.SUMMARY_BOX && x.TutId == unitData.TutorialHints));
 				if (contentType == TutorialBoxType.SUMMARY_BOX) return TutorialContentList.FindAll(x => x.BoxType == TutorialBoxType.SUMMARY_BOX && x.TutId == unitData.TutorialHints);
 				if (contentType == TutorialBoxType.HINTS_BOX) return TutorialContentList.FindAll(x => x.BoxType == TutorialBoxType.HINTS_BOX && x.TutId == unitData.TutorialHints);
 				return TutorialContentList;
