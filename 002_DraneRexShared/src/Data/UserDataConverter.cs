@@ -233,7 +233,8 @@ namespace DraneRex.Shared.Data
 
                         if (k.Equals("GDPRConsent"))
                         {
-                            AppDataViewModel.SetBooleanSetting(AppOptionEnum.IsGDPRConsentGiven, GetBooleanValueFromString(v));
+                            // A JSON true reads as "True".
+                            AppDataViewModel.SetBooleanSetting(AppOptionEnum.IsGDPRConsentGiven, v.Equals("true", StringComparison.OrdinalIgnoreCase) || GetBooleanValueFromString(v));
                         }
                         if (k.Equals("analytics"))
                         {
