@@ -53,6 +53,8 @@ namespace DraneRex.Shared.GFXSprites
 
         public void Reset()
         {
+            base.Reset();
+
             _prevBrightness = 1f;
             _brightness = 1f;
             _alpha = 1f;
@@ -63,8 +65,6 @@ namespace DraneRex.Shared.GFXSprites
             base.Color = FilterColor.HasValue ? SKColors.Black : SKColors.White; //SKColors mix with ColorFilters --> results in wrong Colors for Colorfilter
             base.IsAntialias = true;
             base.FilterQuality = SKFilterQuality.High;
-
-            base.Reset();
         }
 
         public void SetDimSwitchOn(bool on, float brightness)
@@ -102,6 +102,10 @@ namespace DraneRex.Shared.GFXSprites
                 else
                     Reset();
             }                
+            else
+            {
+                base.ColorFilter = FilterColor.HasValue ? SKColorFilter.CreateLighting(SKColors.Black, FilterColor.Value) : null;
+            }
         }
 
         private void SetAlpha(float alphaValue)
@@ -111,7 +115,7 @@ namespace DraneRex.Shared.GFXSprites
             // stays.
             byte alpha = (byte)(255f * alphaValue);
 
-            if (alphaValue != 1f)
+            if (alphaValue != 1f || Brightness != 1f)
             {
                 base.Color = base.Color.WithAlpha(alpha);
             }
