@@ -23,6 +23,7 @@ namespace DraneRex.Shared.GFXSprites
 
         public RoundRectangleClip(SprArgs clipArgs)
         {
+            _radius = clipArgs.Radius;
             this.destRect = new SKRect(clipArgs.X, clipArgs.Y, clipArgs.X + clipArgs.W, clipArgs.Y + clipArgs.H);
             this.roundRect = new SKRoundRect(destRect,_radius, _radius);
             // The path must be rebuilt after every round rect change, since the clip command holds
@@ -37,6 +38,7 @@ namespace DraneRex.Shared.GFXSprites
             this.destRect.Top = clipArgs.Y;
             this.destRect.Right = clipArgs.X + clipArgs.W;
             this.destRect.Bottom = clipArgs.Y + clipArgs.H;
+            _radius = clipArgs.Radius;
             this.roundRect = new SKRoundRect(destRect, _radius, _radius);
             this._SetPath();
         }
