@@ -36,7 +36,7 @@ namespace DraneRex.Shared.GFXSprites
             this.createImage(args);
         }
 
-        public RoundedBitmapImage(SprArgs args, SKBitmap bitmap)
+        public RoundedBitmapImage(SprArgs args, SKBitmap bitmap) : base(args)
         {
             this.bitmap = bitmap;
             this.createImage(args);
