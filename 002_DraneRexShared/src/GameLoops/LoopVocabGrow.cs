@@ -272,6 +272,7 @@ namespace DraneRex.Shared.GameLoops
 				card.AddTouchEventListener(DragAndDrop, false);
 				card.AddTouchEventListener(DragAndDrop, true);
 			}
+			_SetIdleChoicesTouchable(true);
 		}
 
 		public void _CalculateMovement(float frameTime)
