@@ -282,12 +282,12 @@ namespace DraneRex.Shared.GameObjects
         public virtual Tween SetCorrectAndDarken(int batchIndex = 0)
         {
             // Clears any handler left by an earlier animation so only darkening follows;
-            // SetCorrect clears listeners again, so ReadyToDarkenCard has to stay subscribed
-            // through it.
+            // SetCorrect clears listeners again, so ReadyToDarkenCard is added after it.
             this._RemoveTweenListeners();
-            SPRITE_SEQUENCE_COMPLETE += ReadyToDarkenCard;
             // batchIndex is passed on but SetCorrect does not read it.
-            return this.SetCorrect(batchIndex);
+            var tween = this.SetCorrect(batchIndex);
+            SPRITE_SEQUENCE_COMPLETE += ReadyToDarkenCard;
+            return tween;
         }
 
         public virtual Tween SetThrobTween(float scale, float duration)
