@@ -156,6 +156,7 @@ namespace DraneRex.Shared.GameObjects
             if (!_isActive && AppDataViewModel.GetBooleanSetting(AppOptionEnum.IsCountdownTimerEnabled))
             {
                 _isActive = true;
+                IsVisible = true;
                 _EnableLogicFrame(true);
             }
         }
