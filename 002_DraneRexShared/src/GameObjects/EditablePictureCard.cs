@@ -132,9 +132,8 @@ namespace DraneRex.Shared.GameObjects
                                             break;
                                         case PictureEditingMode.ROTATION:
                                             // Dragging one card height turns the image 360°; the
-                                            // result wraps into 0–360 and is rounded to whole
-                                            // degrees.
-                                            child.Rotation = (float)Math.Round(MathHelper.LoopIterator(child.Rotation + (startSwipeY - currentSwipeY) * 360f / _h, 0f, 360f));
+                                            // result wraps into 0–360.
+                                            child.Rotation = (float)MathHelper.LoopIterator(child.Rotation + (startSwipeY - currentSwipeY) * 360f / _h, 0f, 360f);
                                             break;
                                     }
                                 }
@@ -149,7 +148,7 @@ namespace DraneRex.Shared.GameObjects
                                 sprite.Scale = MathHelper.Clamp(sprite.Scale + (startSwipeY - currentSwipeY) / _h, 0f, 100f);
                                 break;
                             case PictureEditingMode.ROTATION:
-                                sprite.Rotation = (float)Math.Round(MathHelper.LoopIterator(sprite.Rotation + (startSwipeY - currentSwipeY) * 360f / _h, 0f, 360f));
+                                sprite.Rotation = (float)MathHelper.LoopIterator(sprite.Rotation + (startSwipeY - currentSwipeY) * 360f / _h, 0f, 360f);
                                 break;
                         }
                     }
