@@ -123,7 +123,7 @@ namespace DraneRex.Shared.GameObjects
         
         /// <summary>
         /// The card is tweened in group-local space to the wrong word's local CenterX and Bottom,
-        /// and no box offset is added.
+        /// with the sentence box offset added.
         /// </summary>
         public void MoveOptionCardToTargetCard(float duration, float delay) {
             // The card is brought to the front first so it is drawn over the sentence while it
@@ -132,8 +132,8 @@ namespace DraneRex.Shared.GameObjects
 
             TweenValues TweenValues = new TweenValues()
             {
-                CenterX = mainFalseWord.CenterX,
-                Bottom = mainFalseWord.Bottom,
+                CenterX = SentenceInBox.Left + mainFalseWord.CenterX,
+                Bottom = SentenceInBox.Top + mainFalseWord.Bottom,
             };
             TweenArgs tweenArgs = new TweenArgs()
             {
