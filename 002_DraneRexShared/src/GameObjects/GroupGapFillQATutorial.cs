@@ -108,8 +108,8 @@ namespace DraneRex.Shared.GameObjects
         }
 
         /// <summary>
-        /// Runs the correct-answer path without a drag. When gaps remain, mainOption and
-        /// cardListTut are not refreshed.
+        /// Runs the correct-answer path without a drag. When gaps remain, mainOption is
+        /// refreshed and cardListTut is not.
         /// </summary>
         public void SetCorrect()
         {
@@ -122,6 +122,7 @@ namespace DraneRex.Shared.GameObjects
             else{
                 mainFalseWord = this.SentenceInBox.GetCurrentMask();
                 CreateOptionCards(ObjectUseMode.TUTORIAL);
+                mainOption = GetCorrectCurrentOption();
             }
         }
     }
