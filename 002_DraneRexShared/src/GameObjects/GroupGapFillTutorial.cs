@@ -111,6 +111,10 @@ namespace DraneRex.Shared.GameObjects
             /// 4. If passage not complete, ready next word and create option cards for next word
             mainFalseWord = SentenceInBox.GetCurrentMask();
             CreateOptionCards(ObjectUseMode.TUTORIAL, true);
+            cardListTut.Clear();
+            mainOption = GetCorrectCurrentOption();
+            cardListTut.Add(mainOption);
+            cardListTut.Add(mainFalseWord);
         }
     }
 }
