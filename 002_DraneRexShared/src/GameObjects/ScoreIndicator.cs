@@ -90,9 +90,9 @@ namespace DraneRex.Shared.GameObjects
            
             else if (_currentScore < _lastScore)
             {
-                // Every block that was filled flashes the incorrect colour and goes back to the
-                // background after 200 ms, whatever the new score.
-                for (int i = 0; i < _lastScore; i++)
+                // Every block that was filled above the new score flashes the incorrect colour and
+                // goes back to the background after 200 ms.
+                for (int i = _currentScore; i < _lastScore; i++)
                 {
                     Rectangles[i].TIMER_FIRED -= ResetColors;
 
