@@ -55,7 +55,7 @@ namespace DraneRex.Shared.Helpers
             Int32 indexStart = 0, indexEnd = s.Length, indexCountDown = 0;
             Int32 indexOf = 0, completedIndexOf = 0;
 
-            while ((indexOf = s.IndexOf(delimiter, completedIndexOf)) != -1 && indexCountDown < (index + 1))
+            while ((indexOf = s.IndexOf(delimiter, completedIndexOf, StringComparison.Ordinal)) != -1 && indexCountDown < (index + 1))
             {
                 indexCountDown++;
                 if (indexCountDown == index)
@@ -340,7 +340,7 @@ namespace DraneRex.Shared.Helpers
             Int32 indexCount = 1;
             Int32 indexOf = 0, completedIndexOf = 0;
 
-            while ((indexOf = s.IndexOf(delimiter, completedIndexOf)) != -1)
+            while ((indexOf = s.IndexOf(delimiter, completedIndexOf, StringComparison.Ordinal)) != -1)
             {
                 indexCount++;
                 completedIndexOf = indexOf + delimiter.Length;
