@@ -29,9 +29,12 @@ namespace DraneRex.Shared.Models
                 int progress = 0;
                 float a = TotalMandatoryUnitsCompleted;
                 int b = TotalMandatoryUnitsInCourse;
-                // With zero mandatory units the float division yields NaN or infinity, which
-                // converts to an undefined int value.
-                progress = (int)((a / b) * 100);
+                // With zero mandatory units the float division would yield NaN or infinity, which
+                // converts to an undefined int value, so progress stays 0 then.
+                if (b != 0)
+                {
+                    progress = (int)((a / b) * 100);
+                }
 
                 // A started course shows at least 2, e.g. 3 of 400 gives 0 which becomes 2.
                 if (a > 0 && progress == 0)
