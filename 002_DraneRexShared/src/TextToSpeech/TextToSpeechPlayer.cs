@@ -41,6 +41,7 @@ namespace DraneRex.Shared.TextToSpeech
         private static object _queueLock = new object();
         private static float questionIntonationPitchShiftAmount = 0.1f;
         private static bool _stopped = false;
+        private static bool _queueRunning = false;
         private static CancellationTokenSource cancellationSource;
 
         /// <summary>
@@ -110,10 +111,11 @@ namespace DraneRex.Shared.TextToSpeech
             {
                 utteranceQueue.Add((utterance, ttsLocale, questionIntonationPitchShift));
 
-                // Only the call that makes the queue non-empty starts the loop; later calls just
+                // Only a call made while no loop is running starts one; later calls just
                 // append, and the running loop drains them in order.
-                if (utteranceQueue.Count <= 1) // Have just added the first item
+                if (!_queueRunning)
                 {
+                    _queueRunning = true;
                     needsQueueLaunch = true;
                 }
             }
@@ -157,6 +159,7 @@ namespace DraneRex.Shared.TextToSpeech
             lock (_queueLock)
             {
                 hasUtterances = utteranceQueue.Count > 0;
+                _queueRunning = hasUtterances;
             }
 
             // Clears a previous Stop so a new queue can play after it.
@@ -179,8 +182,8 @@ namespace DraneRex.Shared.TextToSpeech
                 CrossLocale? ttsLocale = utteranceSet.ttsLocale;
                 var localePitchShift = utteranceSet.questionIntonationPitchShift ? questionIntonationPitchShiftAmount : 0;
 
-                // The entry is removed before speaking, so a Speak call during playback sees a
-                // non-empty queue and does not start a second loop.
+                // The entry is removed before speaking; a Speak call during playback sees the
+                // loop still running and does not start a second loop.
                 lock (_queueLock)
                 {
                     utteranceQueue.RemoveAt(0);
@@ -195,6 +198,7 @@ namespace DraneRex.Shared.TextToSpeech
 
                 // A fresh token per sentence lets Stop cancel only the one being spoken.
                 cancellationSource = new CancellationTokenSource();
+                var token = cancellationSource.Token;
 
                 await nativeTextToSpeechInstance.Speak(
                     utterance,
@@ -202,7 +206,13 @@ namespace DraneRex.Shared.TextToSpeech
                     pitch,
                     rate,
                     volume,
-                    cancellationSource.Token);
+                    token);
+
+                // Stop ended this loop and let the next Speak start a new one.
+                if (token.IsCancellationRequested)
+                {
+                    return;
+                }
 
                 // No completion event is raised for a sentence cut off by Stop.
                 if (_stopped == false)
@@ -213,9 +223,18 @@ namespace DraneRex.Shared.TextToSpeech
                 lock (_queueLock)
                 {
                     hasUtterances = utteranceQueue.Count > 0;
+                    _queueRunning = hasUtterances;
                 }
 
                 await Task.FromResult(hasUtterances);
+            }
+
+            if (hasUtterances)
+            {
+                lock (_queueLock)
+                {
+                    _queueRunning = false;
+                }
             }
 
             await Task.FromResult(hasUtterances);
@@ -253,6 +272,7 @@ namespace DraneRex.Shared.TextToSpeech
             lock (_queueLock)
             {
                 utteranceQueue.Clear();
+                _queueRunning = false;
             }
 
             cancellationSource?.Cancel();
