@@ -254,4 +254,25 @@ public class MenuJobTests
         Assert.Equal("7", settings[nameof(AppOptionEnum.IntAnalyticsSessionCount)]);
         Assert.Equal("True", settings[nameof(AppOptionEnum.IsGDPRConsentGiven)]);
     }
+
+    /// <summary>A later start whose saved settings lack one that the app has (as after an update):
+    /// the app starts, and the setting is stored with its default.</summary>
+    [Fact]
+    public void LaterStartAddsASettingThatTheSavedDataLacks()
+    {
+        string home = Directory.CreateTempSubdirectory("dranerex-update").FullName;
+        string database = Path.Combine(home, "Documents", MainConfig.CurrentUserDataDatabaseFilename);
+        FreshStart(home, "MainActivity", "");
+        using (var saved = new SQLite.SQLiteConnection(database))
+        {
+            saved.Execute("DELETE FROM APP_DATA WHERE Key = ?", nameof(AppOptionEnum.IsCountdownTimerEnabled));
+        }
+
+        string screens = FreshStart(home, "MainActivity", "tap btnOptions");
+
+        Assert.DoesNotContain("KeyNotFoundException", screens);
+        Assert.Contains("AppOptionsActivity", screens);
+        using var updated = new SQLite.SQLiteConnection(database);
+        Assert.Equal("True", updated.ExecuteScalar<string>("SELECT Value FROM APP_DATA WHERE Key = ?", nameof(AppOptionEnum.IsCountdownTimerEnabled)));
+    }
 }

@@ -116,9 +116,9 @@ namespace DraneRex.Shared.ViewModels
         _defaultAppDataDb = await DatabaseManager.GetFromOpenDatabaseAsync<AppData>(DataBaseType.CONTENT_DATA, $"SELECT * FROM {DatabaseManager.GetDbTableName(DbTable.APP_DATA)}");
         List<AppData> newAppDataInNewInstall = new List<AppData>();
 
-        // On later runs only keys that exist in both the save data and the defaults are loaded. A
-        // key found only in the save data is not loaded, and reading it later throws
-        // KeyNotFoundException.
+        // On later runs every default key is loaded, using the saved value when one exists; a
+        // default key missing from the save data is stored with its default. A key found only in
+        // the save data is not loaded, and reading it later throws KeyNotFoundException.
         for (var i = 0; i < _defaultAppDataDb.Count; i++)
         {
           AppData data = _defaultAppDataDb[i];
@@ -127,12 +127,21 @@ namespace DraneRex.Shared.ViewModels
           if (existingData == null)
           {
             newAppDataInNewInstall.Add(data);
+            AddToCurrenAppDatatDictionary(data.Key, data.Value);
+            DatabaseManager.AddSingleDatabaseQueryToList(new DatabaseQuery
+            {
+              Query = $"INSERT INTO {DatabaseManager.GetDbTableName(DbTable.APP_DATA)} ( Key, Value, Type ) VALUES (?, ?, ?)",
+              Args = new string[] { data.Key, data.Value, data.Type }
+            });
           }
           else
           {
             AddToCurrenAppDatatDictionary(existingData.Key, existingData.Value);
           }
         }
+
+        if (newAppDataInNewInstall.Count > 0)
+          await DatabaseManager.ExecuteAsyncDatabaseQueryList();
 
         // Fills the typed caches up front. Every listed key must already be in the dictionary, and
         // bool and int values must parse, or Init throws. This happens only on this branch; on
