@@ -91,11 +91,11 @@ namespace DraneRex.Shared.ViewModels
                             PreloadedQuestionManager.Destroy();
                             PreloadedQuestionManager = null;
                         }
-                        // This preload is fire-and-forget and is not awaited. The switch below
-                        // reads PreloadedQuestionManager straight away, so if it was just cleared,
-                        // every type check fails and the new loop is null. PreloadGameAsync also
-                        // does nothing while CurrentGameLoop is non-null.
-                        _=Task.Run(async()=>await PreloadGameAsync(unitData));
+                        // The preload is waited for on a pool thread, so the switch below reads
+                        // the new PreloadedQuestionManager. CurrentGameLoop is cleared first,
+                        // because PreloadGameAsync does nothing while it is non-null.
+                        CurrentGameLoop = null;
+                        Task.Run(() => PreloadGameAsync(unitData)).GetAwaiter().GetResult();
                     }
                     // Each arm needs the manager type that its preload produces. VOCAB_MATCH and
                     // VOCAB_GROW need QuestionManagerVocabCards. SMASH, CORRECT, LINK and
