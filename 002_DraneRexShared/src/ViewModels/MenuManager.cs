@@ -1238,13 +1238,20 @@ namespace DraneRex.Shared.ViewModels
             if (type == TitleType.NextUnitTitle)
             {
                 Unit nextUnit = GetNextUnit();
-                // GetNextUnit can return null after the last course, and then this throws.
-                title = ContentHelper.CleanEnglishDialectMarkers(nextUnit.UnitTitle);
+                // GetNextUnit can return null after the last course, and then the title stays empty.
+                if (nextUnit != null)
+                {
+                    title = ContentHelper.CleanEnglishDialectMarkers(nextUnit.UnitTitle);
+                }
                 return title;
             } else if (type == TitleType.NextChapterTitle)
             {
                 Unit nextUnit = GetNextUnit();
                 string titleTemp = String.Empty;
+                if (nextUnit == null)
+                {
+                    return titleTemp;
+                }
                 // SelectedChapter must be set here.
                 if(nextUnit.ChapterId != SelectedChapter.ChapterId)
                 {
