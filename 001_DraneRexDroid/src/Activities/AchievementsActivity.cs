@@ -33,7 +33,6 @@ namespace DraneRex.Droid.Activities
             {
                 SetContentView(Resource.Layout.achievements);
                 imgBackFromAchievements = (FocusableImageViewButton)FindViewById(Resource.Id.imgBackFromAchievements);
-                imgBackFromAchievements.Click += ImgBackFromAchievements_Click;
                 txtPageTitle = FindViewById<TextView>(Resource.Id.txtPageTitle);
                 txtPageTitle.Text = "Achievements";
 
@@ -88,7 +87,6 @@ namespace DraneRex.Droid.Activities
             if (Droid.SetupScripts.LoadingSetup.FinishedLoading)
             {
                 bannerAdView?.Resume();
-                // On the first resume this adds a second subscription to the one made in OnCreate.
                 imgBackFromAchievements.Click += ImgBackFromAchievements_Click;
                 Shared.Helpers.ServiceContainer.Resolve<IFirebaseAnalyticsService>().LogScreenView("achievements");
             }

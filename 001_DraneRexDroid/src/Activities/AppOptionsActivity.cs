@@ -115,21 +115,10 @@ namespace DraneRex.Droid.Activities
 				bannerAdView = (BannerAdViewContainer)FindViewById (Resource.Id.BannerAdViewContainerAppOptions);
 				bannerAdView.RefreshAdView (AdMobConstants.AdUnitBannerAppOptions);
 
-				// This must run before the change handlers below are attached. Otherwise, setting
+				// This must run before OnResume attaches the change handlers. Otherwise, setting
 				// Checked and Progress from stored values would fire them and write each value
 				// straight back.
 				GetPreferencesFromDatabase ();
-
-				btnTestTTS.Click += TestTTSButton_Click;
-				skbSpeechVolume.ProgressChanged += SpeechVolumeSeek_ProgressChanged;
-				skbGameSpeed.ProgressChanged += GameSpeedSeek_ProgressChanged;
-				skbSpeechPitch.ProgressChanged += SpeechPitch_ProgressChanged;
-				skbSpeechRate.ProgressChanged += SpeechRateSeek_ProgressChanged;
-				chkSoundEffects.CheckedChange += SoundEffectsCheckBox_CheckedChange;
-				chkTTS.CheckedChange += TtsCheckBox_CheckedChange;
-				chkCountdownTimerEnabled.CheckedChange += ChkTCountdownimerEnabled_CheckedChange;
-
-				chkUseTranslations.CheckedChange += ChkUseTranslations_CheckedChange;
 
 				if (TranslationsManager.SupportsGrammarTranslations) {
 					string sEnableTranslations = ResourceHelper.GetString (Resource.String.EnableLanguageTranslations);

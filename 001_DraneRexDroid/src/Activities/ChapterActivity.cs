@@ -53,7 +53,6 @@ namespace DraneRex.Droid.Activities
                 txtPageTitle.Text = MenuManager.GetTitle(MenuManager.TitleType.CurrentCourseTitleShort);
 
                 imgBackFromChapter = (FocusableImageViewButton)FindViewById(Resource.Id.imgBackFromChapter);
-                imgBackFromChapter.Click += ImgBackFromChapter_Click;
 
                 bannerAdView = (BannerAdViewContainer)FindViewById(Resource.Id.bannerAdChapter);
                 bannerAdView.RefreshAdView(AdMobConstants.AdUnitBannerChapter);
@@ -82,8 +81,6 @@ namespace DraneRex.Droid.Activities
             // Create your application adapter
             chapterAdapter = new ChapterAdapter(chapterList);
             chapterRecyclerView.SetAdapter(chapterAdapter);
-            chapterAdapter.ItemClick += ChapterAdapter_ItemClick;
-            chapterAdapter.PurchaseClick += PurchaseButton_Click;
         }
 
         private void ShowPurchaseButton()
@@ -182,8 +179,7 @@ namespace DraneRex.Droid.Activities
                 bannerAdView?.Pause();
                 debugText.Pause();
                 // Handlers are removed here and added again in OnResume so each is attached
-                // exactly once per resume; OnCreate also adds them, so the first OnResume attaches
-                // a second copy until the next pause.
+                // exactly once per resume.
                 imgBackFromChapter.Click -= ImgBackFromChapter_Click;
                 chapterAdapter.ItemClick -= ChapterAdapter_ItemClick;
                 chapterAdapter.PurchaseClick -= PurchaseButton_Click;

@@ -80,7 +80,6 @@ namespace DraneRex.Droid.Activities
                 chapterHeaderTitle = FindViewById<TextView>(Resource.Id.chapter_header_title);
 
                 imgBackFromUnit = FindViewById<FocusableImageViewButton>(Resource.Id.img_back_from_unit);
-                imgBackFromUnit.Click += ImgBackFromUnit_Click;
 
                 bannerAdView = FindViewById<BannerAdViewContainer>(Resource.Id.bannerAdView);
                 bannerAdView.RefreshAdView(AdMobConstants.AdUnitBannerUnit);
