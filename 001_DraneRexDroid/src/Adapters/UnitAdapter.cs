@@ -94,7 +94,10 @@ namespace DraneRex.Droid.Adapters
 
             // Text
             if (item.TitleTrans != null && AppDataViewModel.GetBooleanSetting(AppOptionEnum.IsUseTranslations))
+            {
+                holder.txtUnitBody.Visibility = ViewStates.Visible;
                 holder.txtUnitBody.SetText(PseudoHtmlToSpanConverter.StringToSpanWithSymbolsReplaced(item.TitleTrans), TextView.BufferType.Spannable);
+            }
             else
                 holder.txtUnitBody.Visibility = ViewStates.Gone;
 
