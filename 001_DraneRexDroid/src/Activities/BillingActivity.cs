@@ -264,7 +264,7 @@ namespace DraneRex.Droid.Activities
         }
         protected override void OnDestroy()
         {
-            if (LoadingSetup.FinishedLoading)
+            if (LoadingSetup.FinishedLoading && billingViewModel != null)
             {
                 // The view model may outlive the activity while an await is pending; detaching
                 // stops messages from opening dialogs on a destroyed activity.

@@ -265,7 +265,7 @@ namespace DraneRex.Droid.Activities
 
         protected override void OnDestroy()
         {
-            if (LoadingSetup.FinishedLoading)
+            if (LoadingSetup.FinishedLoading && billingViewModel != null)
             {
                 // billingViewModel is created only after FinishedLoading was true in OnCreate, so
                 // this guard keeps Dispose off a null field.

@@ -862,7 +862,7 @@ namespace DraneRex.Droid.Activities
         /// </summary>
         protected override void OnDestroy()
         {
-            if (SetupScripts.LoadingSetup.FinishedLoading)
+            if (SetupScripts.LoadingSetup.FinishedLoading && pageLayout != null)
             {
                 if (tweenBtnGameplayTutorialOK != null)
                 {

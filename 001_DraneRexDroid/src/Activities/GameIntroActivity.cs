@@ -774,7 +774,7 @@ namespace DraneRex.Droid.Activities
         protected override void OnDestroy()
         {
 
-            if (LoadingSetup.FinishedLoading)
+            if (LoadingSetup.FinishedLoading && btnNext != null)
             {
 
                 // The model is destroyed before the listeners are dropped, so any late load event

@@ -581,7 +581,7 @@ namespace DraneRex.Droid.Activities
 
 		protected override void OnStop()
 		{
-			if (LoadingSetup.FinishedLoading)
+			if (LoadingSetup.FinishedLoading && btnNext != null)
 			{
 				// Cleanup runs before base.OnStop, while the views are still usable.
 				EnablePaintSurface(false);
@@ -596,7 +596,7 @@ namespace DraneRex.Droid.Activities
 
 		protected override void OnDestroy()
 		{
-			if (LoadingSetup.FinishedLoading)
+			if (LoadingSetup.FinishedLoading && btnNext != null)
 			{
 				EnablePaintSurface(false);
 				RemoveAllListeners();
