@@ -36,6 +36,10 @@ namespace DraneRex.Droid.Fragments
 
         public event EventHandler<OnDialoguePauseArgs> OnDialogueComplete;
 
+        public DialoguePause() : this("", new List<History>())
+        {
+        }
+
         /// <summary>
         /// The list is held only in a field and never written to Arguments or saved state. The
         /// adapter gets this same list, and the click handler indexes it by adapter position, so
@@ -244,6 +248,10 @@ namespace DraneRex.Droid.Fragments
         private bool _showOKButton = true;
 
         public event EventHandler<OnDialogueConfirmArgs> OnDialogueComplete;
+
+        public DialogueConfirm() : this("")
+        {
+        }
 
         public DialogueConfirm(string message)
         {
@@ -623,6 +631,10 @@ namespace DraneRex.Droid.Fragments
     public class ProgressDialogueFragment : AppCompatDialogFragment
     {
         private string _progressStatus = string.Empty;
+
+        public ProgressDialogueFragment()
+        {
+        }
 
         public ProgressDialogueFragment(string progressStatus)
         {

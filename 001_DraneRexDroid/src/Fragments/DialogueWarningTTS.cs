@@ -54,6 +54,10 @@ namespace DraneRex.Droid.Fragments
 
         CurrentActivity currentActivity;
 
+        public DialogueWarningTTS()
+        {
+        }
+
         public DialogueWarningTTS(CurrentActivity currentActivity, bool isGameStarted = false)
         {
             _isGameStarted = isGameStarted;
