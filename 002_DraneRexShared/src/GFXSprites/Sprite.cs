@@ -38,7 +38,7 @@ namespace DraneRex.Shared.GFXSprites
         protected bool _isTouchable = false;
         protected bool _isVisible = true;
 
-        protected Tween aag = null;
+        protected Tween tween = null;
         protected FrameTimer timer = null;
 
         /// <summary>
@@ -608,17 +608,17 @@ namespace DraneRex.Shared.GFXSprites
         /// </summary>
         protected void MoveToEndAndDestroyTween()
         {
-            aag?.Pause();
-            aag?.ToFinalPosition();
+            tween?.Pause();
+            tween?.ToFinalPosition();
 
-            if (aag != null)
+            if (tween != null)
             {
-                aag.TweenComplete -= new Tween.TweenEventHandler(_OnTweenComplete);
-                aag.TweenChanged -= new Tween.TweenEventHandler(_OnTweenChanged);
+                tween.TweenComplete -= new Tween.TweenEventHandler(_OnTweenComplete);
+                tween.TweenChanged -= new Tween.TweenEventHandler(_OnTweenChanged);
             }
 
-            aag?.Destroy();
-            aag = null;
+            tween?.Destroy();
+            tween = null;
         }
 
 
@@ -708,12 +708,12 @@ namespace DraneRex.Shared.GFXSprites
 
         protected virtual void _OnTweenComplete(TweenEventArgs tweenArgs)
         {
-            if (aag != null)
+            if (tween != null)
             {
-                aag.TweenComplete -= new Tween.TweenEventHandler(_OnTweenComplete);
-                aag.TweenChanged -= new Tween.TweenEventHandler(_OnTweenChanged);
-                aag.Destroy();
-                aag = null;
+                tween.TweenComplete -= new Tween.TweenEventHandler(_OnTweenComplete);
+                tween.TweenChanged -= new Tween.TweenEventHandler(_OnTweenChanged);
+                tween.Destroy();
+                tween = null;
             }
 
             SPRITE_SEQUENCE_COMPLETE?.Invoke(this, new SpriteSequenceEventEventArgs { ID = tweenArgs.ID });
@@ -736,14 +736,14 @@ namespace DraneRex.Shared.GFXSprites
             if (tweenArgs.Target == null) //you can also specify a target yourself using another sprite for example 
                 tweenArgs.Target = this;
 
-            if (aag != null)
+            if (tween != null)
                 CancelTweens();
-            aag = new Tween(tweenArgs);
-            aag.TweenComplete += new Tween.TweenEventHandler(_OnTweenComplete);
-            aag.TweenChanged += new Tween.TweenEventHandler(_OnTweenChanged);
-            aag.Start();
+            tween = new Tween(tweenArgs);
+            tween.TweenComplete += new Tween.TweenEventHandler(_OnTweenComplete);
+            tween.TweenChanged += new Tween.TweenEventHandler(_OnTweenChanged);
+            tween.Start();
 
-            return aag;
+            return tween;
         }
 
 
@@ -787,21 +787,21 @@ namespace DraneRex.Shared.GFXSprites
                     child.CancelTweens();
             }
 
-            if (aag != null)
+            if (tween != null)
             {
                 _ClearTweenSubscribers();
-                aag.Destroy();
-                aag = null;
+                tween.Destroy();
+                tween = null;
             }
         }
 
 
         protected virtual void _ClearTweenSubscribers()
         {
-            if (aag != null)
+            if (tween != null)
             {
-                aag.TweenComplete -= new Tween.TweenEventHandler(_OnTweenComplete);
-                aag.TweenChanged -= new Tween.TweenEventHandler(_OnTweenChanged);
+                tween.TweenComplete -= new Tween.TweenEventHandler(_OnTweenComplete);
+                tween.TweenChanged -= new Tween.TweenEventHandler(_OnTweenChanged);
             }
         }
 
@@ -810,11 +810,11 @@ namespace DraneRex.Shared.GFXSprites
         {
             if (yn == true)
             {
-                aag?.Pause();
+                tween?.Pause();
             }
             else
             {
-                aag?.Resume();
+                tween?.Resume();
             }
         }
 
@@ -851,7 +851,7 @@ namespace DraneRex.Shared.GFXSprites
 
         public void SkipThroughTweens()
         {
-            if (aag != null)
+            if (tween != null)
             {
                 MoveToEndAndDestroyTween();
             }
