@@ -50,7 +50,7 @@ namespace DraneRex.Shared.Animations
             // Trophy height is the space left below trophyTop, kept between 10% of the content
             // height and the COURSE_COMPLETE_MAX_TROPHY_FRACTION share of it. For example, with a
             // content height of 1000 the lower bound is 100.
-            float trophyBMMS = Math.Clamp(ContentBottom - trophyTop - CanvasProps.Dims.LARGE_GAP_VERTICAL_LEVEL_COMPLETE,
+            float trophyHeight = Math.Clamp(ContentBottom - trophyTop - CanvasProps.Dims.LARGE_GAP_VERTICAL_LEVEL_COMPLETE,
                 0.1f * ContentHeight, 
                 dims.COURSE_COMPLETE_MAX_TROPHY_FRACTION * ContentHeight);
 
@@ -59,13 +59,13 @@ namespace DraneRex.Shared.Animations
             // Keeps at least half of the content height free below the trophy. If trophyTop is
             // past the halfway line, the upper bound is held at the lower one so the range stays
             // valid.
-            trophyBMMS = Math.Clamp(trophyBMMS, 0.1f * ContentHeight,
+            trophyHeight = Math.Clamp(trophyHeight, 0.1f * ContentHeight,
                 Math.Max(0.1f * ContentHeight, ContentHeight - (minScrollBehindHeight * ContentHeight) - trophyTop));
 
             IAnimationSequenceItem mortarAnimationOrAward;
             if (animModel.SubPage == CurrentProgressCompleteSubPage.COURSE_COMPLETE)
             {
-                mortarAnimationOrAward = LevelCompleteComponentFactory.GetMortarAndScroll(CanvasProps, this.stage, animModel, trophyTop, trophyBMMS);
+                mortarAnimationOrAward = LevelCompleteComponentFactory.GetMortarAndScroll(CanvasProps, this.stage, animModel, trophyTop, trophyHeight);
             }
             else
             {
@@ -74,7 +74,7 @@ namespace DraneRex.Shared.Animations
                     this.stage,
                     "award_cup",
                     trophyTop,
-                    trophyBMMS
+                    trophyHeight
                 );
             }
 
