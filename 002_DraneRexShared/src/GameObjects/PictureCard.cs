@@ -59,12 +59,12 @@ namespace DraneRex.Shared.GameObjects
             float __h = _h;
 
             float leftminusTranslation = 0;
-            float imageContainerWidth = __w;
-            float rightplusTranslation = 0;
+            float minImageLeft = __w;
+            float maxImageRight = 0;
 
             float topminusTranslation = 0;
-            float imageContainerHeight = __h;
-            float bottomplusTranslation = 0;
+            float minImageTop = __h;
+            float maxImageBottom = 0;
 
 
             for (int i = 0; i < vocabInfo.ImageList.Count; i++)
@@ -81,19 +81,18 @@ namespace DraneRex.Shared.GameObjects
                 float imageTop = vocabInfo.YList[i] - 0.5f * vocabInfo.ScaleList[i] * imageRatio;
                 float imageBottom = vocabInfo.YList[i] + 0.5f * vocabInfo.ScaleList[i] * imageRatio;
                                 
-                // Despite their names, imageContainerWidth and imageContainerHeight track the
-                // smallest left and top edges, starting from the card size.
-                imageContainerWidth = imageContainerWidth > imageLeft ? imageLeft : imageContainerWidth; 
-                rightplusTranslation = rightplusTranslation < imageRight ? imageRight : rightplusTranslation;
+                // The smallest left and top edges start from the card size.
+                minImageLeft = minImageLeft > imageLeft ? imageLeft : minImageLeft; 
+                maxImageRight = maxImageRight < imageRight ? imageRight : maxImageRight;
   
-                imageContainerHeight = imageContainerHeight > imageTop ? imageTop : imageContainerHeight;
-                bottomplusTranslation = bottomplusTranslation < imageBottom ? imageBottom : bottomplusTranslation;
+                minImageTop = minImageTop > imageTop ? imageTop : minImageTop;
+                maxImageBottom = maxImageBottom < imageBottom ? imageBottom : maxImageBottom;
                 
            }
 
             // Bounding box of all images. For example, edges from 0.1 to 0.9 give a width of 0.8.
-            float containerWidth = rightplusTranslation - imageContainerWidth;
-            float containerHeight = bottomplusTranslation - imageContainerHeight;
+            float containerWidth = maxImageRight - minImageLeft;
+            float containerHeight = maxImageBottom - minImageTop;
 
 
             float potentialRatio = __w / __h;
