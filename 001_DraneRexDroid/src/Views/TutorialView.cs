@@ -224,18 +224,17 @@ namespace DraneRex.Droid.Views
                     if (colIterator < columnCount - 1)
                     {
                         TutorialDataCell nextCell = tutItem.GetCell(rowIterator, colIterator + 1);
-                        // This counts spans that are not masks, despite the name hasMask. A
-                        // mask-only cell therefore gives false here.
-                        bool hasMask = nextCell.Spans.Where(x => x.SpanType != SpanType.MASK).Count() > 0;
+                        // A mask-only cell gives false here.
+                        bool nextCellHasNonMaskSpan = nextCell.Spans.Where(x => x.SpanType != SpanType.MASK).Count() > 0;
                         hasBackgroundColor = TutorialViewConfig.IsBackgroundDivider(
-                            nextCell.ContentData, hasMask, tutItem.BoxType, rowElement);
+                            nextCell.ContentData, nextCellHasNonMaskSpan, tutItem.BoxType, rowElement);
                     }
 
 
-                    bool hasMaskStyle = cell.Spans.Where(x => x.SpanType != SpanType.MASK).Count() > 0;
+                    bool cellHasNonMaskSpan = cell.Spans.Where(x => x.SpanType != SpanType.MASK).Count() > 0;
 
                     bool processedBackground = TutorialViewConfig.SetBackgroundAsThickDividerIfNecessary(
-                        textView, cell.ContentData, hasMaskStyle, tutItem.BoxType, rowElement);
+                        textView, cell.ContentData, cellHasNonMaskSpan, tutItem.BoxType, rowElement);
 
                     (linearLayout ?? boxContainer).AddView(textView);
 
