@@ -279,8 +279,8 @@ namespace DraneRex.Shared.GameLoops
 		{
 			// Movement is scaled against a 16 ms frame, so a 32 ms frame moves everything twice as
 			// far and the growth rate stays steady at lower frame rates.
-			float failMargin = (float)frameTime / 16.0f;
-			var change = speed.CurrentGameSpeed * failMargin;
+			float frameMod = frameTime / 16.0f;
+			var change = speed.CurrentGameSpeed * frameMod;
 			// The upper clamp sits 0.1 above _maxScaleThreshold, so the scale can reach the
 			// threshold check further down even after a large step; the lower clamp stops a
 			// negative speed from shrinking the picture below 0.2.
@@ -294,8 +294,8 @@ namespace DraneRex.Shared.GameLoops
 				{
 					if (card.State == CardState.SHOOT)
 					{
-						float new_y = card.Y + (card.VY * failMargin);
-						float new_x = card.X + (card.VX * failMargin);
+						float new_y = card.Y + (card.VY * frameMod);
+						float new_x = card.X + (card.VX * frameMod);
 
 						card.SetPositionLimited(new_x, new_y, WindowLeft, WindowRight, 0, WindowBottom);
 
