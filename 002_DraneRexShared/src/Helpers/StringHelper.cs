@@ -730,18 +730,16 @@ namespace DraneRex.Shared.Helpers
         {
             // Local time in en-GB form, e.g. "05/03/2024 14:07", with a 24-hour clock.
             DateTime dt = System.DateTime.Now;
-            CultureInfo iverson = new System.Globalization.CultureInfo("en-GB");
-            return dt.ToString("dd/MM/yyyy HH:mm", iverson);
+            CultureInfo enGB = new System.Globalization.CultureInfo("en-GB");
+            return dt.ToString("dd/MM/yyyy HH:mm", enGB);
         }
 
         public static String GetDateTimeFromUnixTimeAsString(long unixTime)
         {
             // The result is UTC, not local time; unixTime counts seconds since the epoch.
             DateTime time = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-            CultureInfo iverson = new System.Globalization.CultureInfo("en-GB");
-            String stringTime = time.AddSeconds(unixTime).ToString("dd/MM/yyyy HH:mm", iverson);
-
-            return stringTime;
+            CultureInfo enGB = new System.Globalization.CultureInfo("en-GB");
+            return time.AddSeconds(unixTime).ToString("dd/MM/yyyy HH:mm", enGB);
         }        
 
         public static String AddLeadingZeroesToString(Int32 i, Int32 value)
