@@ -337,13 +337,13 @@ namespace DraneRex.Shared.ContentData
 
 				if (DumpTutorialData != null)
 				{
-					Dictionary<int, bool> stag = new Dictionary<int, bool>();
+					Dictionary<int, bool> seenTutIds = new Dictionary<int, bool>();
 
 					foreach (TutorialDataItem item in sourceList)
 					{
-						if (!stag.ContainsKey(item.TutId))
+						if (!seenTutIds.ContainsKey(item.TutId))
 						{
-							stag.Add(item.TutId, true);
+							seenTutIds.Add(item.TutId, true);
 							// In dump mode each tutorial id becomes one page; otherwise each
 							// (TutId, PageId) pair does, with items sorted by ItemId.
 							tutPagesList.Add(sourceList.FindAll(x => x.TutId == item.TutId));
@@ -352,13 +352,13 @@ namespace DraneRex.Shared.ContentData
 				}
 				else
 				{
-					Dictionary<(int tutId, int pageId), bool> stag = new Dictionary<(int tutId, int pageId), bool>();
+					Dictionary<(int tutId, int pageId), bool> seenPages = new Dictionary<(int tutId, int pageId), bool>();
 
 					foreach (TutorialDataItem item in sourceList)
 					{
-						if (!stag.ContainsKey((item.TutId, item.PageId)))
+						if (!seenPages.ContainsKey((item.TutId, item.PageId)))
 						{
-							stag.Add((item.TutId, item.PageId), true);
+							seenPages.Add((item.TutId, item.PageId), true);
 							tutPagesList.Add(sourceList.FindAll(x => x.TutId == item.TutId && x.PageId == item.PageId));
 						}
 					}
