@@ -150,7 +150,7 @@ namespace DraneRex.Droid.Activities
             BackButtonPressed();
         }
         
-        private void ChkTCountdownimerEnabled_CheckedChange (object? sender, CompoundButton.CheckedChangeEventArgs e)
+        private void ChkCountdownTimerEnabled_CheckedChange (object? sender, CompoundButton.CheckedChangeEventArgs e)
 		{
 			AppDataViewModel.SetBooleanSetting (AppOptionEnum.IsCountdownTimerEnabled, chkCountdownTimerEnabled.Checked);
 		}
@@ -333,7 +333,7 @@ namespace DraneRex.Droid.Activities
 				btnTestTTS.Click -= TestTTSButton_Click;
 				chkSoundEffects.CheckedChange -= SoundEffectsCheckBox_CheckedChange;
 				chkTTS.CheckedChange -= TtsCheckBox_CheckedChange;
-				chkCountdownTimerEnabled.CheckedChange -= ChkTCountdownimerEnabled_CheckedChange;
+				chkCountdownTimerEnabled.CheckedChange -= ChkCountdownTimerEnabled_CheckedChange;
 				skbSpeechVolume.ProgressChanged -= SpeechVolumeSeek_ProgressChanged;
 				skbGameSpeed.ProgressChanged -= GameSpeedSeek_ProgressChanged;
 				skbSpeechPitch.ProgressChanged -= SpeechPitch_ProgressChanged;
@@ -354,7 +354,7 @@ namespace DraneRex.Droid.Activities
 				btnTestTTS.Click += TestTTSButton_Click;
 				chkSoundEffects.CheckedChange += SoundEffectsCheckBox_CheckedChange;
 				chkTTS.CheckedChange += TtsCheckBox_CheckedChange;
-				chkCountdownTimerEnabled.CheckedChange += ChkTCountdownimerEnabled_CheckedChange;
+				chkCountdownTimerEnabled.CheckedChange += ChkCountdownTimerEnabled_CheckedChange;
 				skbSpeechVolume.ProgressChanged += SpeechVolumeSeek_ProgressChanged;
 				skbGameSpeed.ProgressChanged += GameSpeedSeek_ProgressChanged;
 				skbSpeechPitch.ProgressChanged += SpeechPitch_ProgressChanged;
