@@ -19,7 +19,7 @@ namespace DraneRex.Shared.GFXSprites
         private SKMatrix matrix;
         private SKRoundRect? roundRect = null;
         private SKShader? shaderImage = null;
-        private float _aspectRatio = 1f;
+        private float _bitmapScale = 1f;
 
         private SKRect destRect;
 
@@ -27,8 +27,7 @@ namespace DraneRex.Shared.GFXSprites
         public RoundedBitmapImage(SprArgs args, String image) : base(args)
         {
             // The image string is used as the manifest resource name in this type's own assembly.
-            string mfrStr = image;
-            using (Stream resourceStream = GetType().GetTypeInfo().Assembly.GetManifestResourceStream(mfrStr))
+            using (Stream resourceStream = GetType().GetTypeInfo().Assembly.GetManifestResourceStream(image))
             {
                 this.bitmap = SKBitmap.Decode(resourceStream);
             }
@@ -46,10 +45,10 @@ namespace DraneRex.Shared.GFXSprites
         {
             // The scale is width-based only; for example, a 200-wide sprite over a 400-pixel
             // bitmap gives 0.5, and the height is not fitted separately.
-            _aspectRatio = _w / bitmap!.Width;
+            _bitmapScale = _w / bitmap!.Width;
             matrix = SKMatrix.CreateIdentity();
-            matrix.ScaleX = (float)_aspectRatio;
-            matrix.ScaleY = (float)_aspectRatio;
+            matrix.ScaleX = _bitmapScale;
+            matrix.ScaleY = _bitmapScale;
 
             // Clamp tiling repeats the edge pixels when the scaled bitmap is smaller than the
             // sprite.
