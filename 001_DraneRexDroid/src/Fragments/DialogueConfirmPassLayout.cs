@@ -113,11 +113,11 @@ namespace DraneRex.Droid.Fragments
                 // ones it fills the screen minus a MiscGap on each side.
                 if ((int)ThisDevice.Screen.WidthDp > 540)
                 {
-                    width = (int)ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.CoreDialogMaxWidth);
+                    width = ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.CoreDialogMaxWidth);
                 }
                 else
                 {
-                    width = (int)ThisDevice.Screen.WidthPx - 2 * (int)ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.MiscGap);
+                    width = (int)ThisDevice.Screen.WidthPx - 2 * ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.MiscGap);
                 }
 
                 if (this.Dialog != null)

@@ -202,11 +202,11 @@ namespace DraneRex.Droid.Fragments
 
                 if ((int)ThisDevice.Screen.WidthDp > 540)
                 {
-                    width = (int)ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.CoreDialogMaxWidth);
+                    width = ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.CoreDialogMaxWidth);
                 }
                 else
                 {
-                    width = (int)ThisDevice.Screen.WidthPx - 2 * (int)ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.MiscGap);
+                    width = (int)ThisDevice.Screen.WidthPx - 2 * ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.MiscGap);
                 }
 
                 if (this.Dialog != null)

@@ -251,7 +251,7 @@ namespace DraneRex.Droid.Helpers
         {
             if (!cachedDimensionInPixelsDict.ContainsKey(dimensionId))
             {
-                cachedDimensionInPixelsDict.Add(dimensionId, (int)Android.App.Application.Context.Resources.GetDimensionPixelSize(dimensionId));
+                cachedDimensionInPixelsDict.Add(dimensionId, Android.App.Application.Context.Resources.GetDimensionPixelSize(dimensionId));
             }
 
             return cachedDimensionInPixelsDict[dimensionId];

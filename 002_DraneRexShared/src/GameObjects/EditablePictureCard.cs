@@ -133,7 +133,7 @@ namespace DraneRex.Shared.GameObjects
                                         case PictureEditingMode.ROTATION:
                                             // Dragging one card height turns the image 360°; the
                                             // result wraps into 0–360.
-                                            child.Rotation = (float)MathHelper.LoopIterator(child.Rotation + (startSwipeY - currentSwipeY) * 360f / _h, 0f, 360f);
+                                            child.Rotation = MathHelper.LoopIterator(child.Rotation + (startSwipeY - currentSwipeY) * 360f / _h, 0f, 360f);
                                             break;
                                     }
                                 }
@@ -148,7 +148,7 @@ namespace DraneRex.Shared.GameObjects
                                 sprite.Scale = MathHelper.Clamp(sprite.Scale + (startSwipeY - currentSwipeY) / _h, 0f, 100f);
                                 break;
                             case PictureEditingMode.ROTATION:
-                                sprite.Rotation = (float)MathHelper.LoopIterator(sprite.Rotation + (startSwipeY - currentSwipeY) * 360f / _h, 0f, 360f);
+                                sprite.Rotation = MathHelper.LoopIterator(sprite.Rotation + (startSwipeY - currentSwipeY) * 360f / _h, 0f, 360f);
                                 break;
                         }
                     }
