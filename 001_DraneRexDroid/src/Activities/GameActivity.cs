@@ -181,7 +181,7 @@ namespace DraneRex.Droid.Activities
 
                 // On narrow screens the OK button spans the width minus spacing on each side. For
                 // example, 1080px with 48px spacing gives 984px.
-                if (ThisDevice.Screen.WidthDp <= 540)
+                if (ThisDevice.Screen.WidthDp <= MainConfig.TabletWidthDpThreshold)
                 {
                     var lpBtn = btnGameplayTutorialOK.LayoutParameters;
                     if (lpBtn != null)

@@ -72,7 +72,7 @@ namespace DraneRex.Droid.Activities
                     // On screens wider than 540dp the panel is capped at 540dp; otherwise it fills
                     // the screen less a 10sdp margin on each side. On a 1080px-wide screen with
                     // 10sdp at 30px, that gives 1080 - 60 = 1020px.
-                    if (ThisDevice.Screen.WidthDp > 540)
+                    if (ThisDevice.Screen.WidthDp > MainConfig.TabletWidthDpThreshold)
                     {
                         params0.Width = ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.dp540);
                     }

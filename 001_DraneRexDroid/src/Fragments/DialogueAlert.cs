@@ -118,7 +118,7 @@ namespace DraneRex.Droid.Fragments
 
                 // Same width rule as the other dialogs: a fixed width above 540dp, otherwise the
                 // screen width minus a MiscGap on each side.
-                if ((int)ThisDevice.Screen.WidthDp > 540)
+                if ((int)ThisDevice.Screen.WidthDp > MainConfig.TabletWidthDpThreshold)
                 {
                     width = ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.CoreDialogMaxWidth);
                 }

@@ -111,7 +111,7 @@ namespace DraneRex.Droid.Fragments
 
                 // On screens wider than 540dp the dialog takes a fixed maximum width. On narrower
                 // ones it fills the screen minus a MiscGap on each side.
-                if ((int)ThisDevice.Screen.WidthDp > 540)
+                if ((int)ThisDevice.Screen.WidthDp > MainConfig.TabletWidthDpThreshold)
                 {
                     width = ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.CoreDialogMaxWidth);
                 }

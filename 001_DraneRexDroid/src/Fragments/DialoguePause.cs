@@ -400,7 +400,7 @@ namespace DraneRex.Droid.Fragments
                 int width;
                 // Screens wider than 540 dp use the fixed width resource. Narrower ones use screen
                 // width less both margins. Height always wraps content.
-                if ((int)ThisDevice.Screen.WidthDp > 540)
+                if ((int)ThisDevice.Screen.WidthDp > MainConfig.TabletWidthDpThreshold)
                 {
                     width = ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.dialogue_confirm_fixed_width);
                 }

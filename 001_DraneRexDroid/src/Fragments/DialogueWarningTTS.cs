@@ -200,7 +200,7 @@ namespace DraneRex.Droid.Fragments
             {
                 int width;
 
-                if ((int)ThisDevice.Screen.WidthDp > 540)
+                if ((int)ThisDevice.Screen.WidthDp > MainConfig.TabletWidthDpThreshold)
                 {
                     width = ResourceHelper.GetDimensionInPrecisePixels(Resource.Dimension.CoreDialogMaxWidth);
                 }
