@@ -72,7 +72,7 @@ namespace DraneRex.Shared.Animations {
             if (phase == 2) {
                 // The gap is shortened by 158 ms, the same length as the delay before the stamp
                 // sound in phase 3. This keeps the overall timing the same.
-                mortar.CreateTimer(new FrameTimerArgs() { Duration = Durations.TIMER_MORTAR_EXIT_TIME_GAP-158 });
+                mortar.CreateTimer(new FrameTimerArgs() { Duration = Durations.TIMER_MORTAR_EXIT_TIME_GAP - Durations.TIMER_SCROLL_STAMP_AUDIO_DELAY });
                 phase++;
                 return;
             }
@@ -101,7 +101,7 @@ namespace DraneRex.Shared.Animations {
                 scroll.SPRITE_SEQUENCE_COMPLETE += OnSequenceComplete;
 
                 // The stamp sound waits 158 ms into the scroll's shrink.
-                CreateTimer(new FrameTimerArgs() { Repeat = 1, Duration = 158 });
+                CreateTimer(new FrameTimerArgs() { Repeat = 1, Duration = Durations.TIMER_SCROLL_STAMP_AUDIO_DELAY });
                 TIMER_FIRED += PlayAudioSound;
 
                 phase++;

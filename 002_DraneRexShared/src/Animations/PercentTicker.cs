@@ -44,7 +44,7 @@ namespace DraneRex.Shared.Animations {
 
         public void Start() {
             IsVisible = true;
-            CreateTimer(new FrameTimerArgs() { Repeat = _repeatCount, Duration = 20 });
+            CreateTimer(new FrameTimerArgs() { Repeat = _repeatCount, Duration = Durations.TIMER_PERCENT_TICKER });
             TIMER_FIRED += IncrementTicker;
         }
 

@@ -169,7 +169,7 @@ namespace DraneRex.Shared.Animations
                 // The first star follows sooner than the rest.
                 gap = _stampIndex == 0 ? Durations.TIMER_STARS_TIME_GAP_SHORT : Durations.TIMER_STARS_TIME_GAP;
                 // Short timer so the sound lines up with the bounce landing.
-                s.CreateTimer(new FrameTimerArgs { Repeat = 1, Duration = 60, ID = TweenType.STAMP_AUDIO.ToString() });
+                s.CreateTimer(new FrameTimerArgs { Repeat = 1, Duration = Durations.TIMER_STARS_STAMP_AUDIO_DELAY, ID = TweenType.STAMP_AUDIO.ToString() });
                 s.TIMER_FIRED += PlayStampSound;
 
                 this.CreateTimer (new FrameTimerArgs() { Duration = gap });

@@ -81,7 +81,7 @@ namespace DraneRex.Shared.Animations {
 			
 			this.CreateTimer(new FrameTimerArgs() {
 				Repeat = 1,
-				Duration = 248f,
+				Duration = Durations.TIMER_TROPHY_AUDIO_DELAY,
 			});
 			this.TIMER_FIRED += PlayAudioSound;
 		}

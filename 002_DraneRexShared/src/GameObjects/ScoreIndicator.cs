@@ -176,7 +176,7 @@ namespace DraneRex.Shared.GameObjects
             twinkleRect.IsVisible = true;
             // One tick per block; each tick moves the highlight along one block and hides it after
             // the last.
-            twinkleRect.CreateTimer(new FrameTimerArgs { Duration = 20, Repeat = Rectangles.Count });
+            twinkleRect.CreateTimer(new FrameTimerArgs { Duration = Durations.TIMER_SCORE_INDICATOR_SEQUENCE_GAP, Repeat = Rectangles.Count });
             twinkleRect.TIMER_FIRED += NextTwinklePosition; 
 
         }
