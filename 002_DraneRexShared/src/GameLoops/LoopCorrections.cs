@@ -48,7 +48,7 @@ namespace DraneRex.Shared.GameLoops
 
         public static async Task<IQuestionManager> PreloadStaticDataAsync(UnitData unitData)
         {
-            return await QuestionManagerGrammar.PreloadStaticDataAsync(unitData, 16, 5, 3);
+            return await QuestionManagerGrammar.PreloadStaticDataAsync(unitData, preloadDataCount, bufferLoadDataCount, bufferMinSpareDataCount);
         }
 
         public override List<History> GetInGameHistory()
@@ -155,7 +155,7 @@ namespace DraneRex.Shared.GameLoops
             {
                 // The unpaired path keeps the solved sentence on screen for half a second before
                 // the next sentence appears beneath it.
-                await Task.Delay(TimeSpan.FromMilliseconds(500));
+                await Task.Delay(TimeSpan.FromMilliseconds(Durations.NEXT_QUESTION_WAIT_TIME));
                 // The current group can be cleared while the delay runs, so the stacking step is
                 // skipped in that case.
                 if (currentWordGroupCards != null)

@@ -145,7 +145,7 @@ namespace DraneRex.Shared.GameLoops
                 stage.CancelTimers();
                 // 2500 ms fallback in case the speech engine never raises UtteranceComplete after
                 // resuming.
-                stage.CreateTimer(new FrameTimerArgs { Duration = 2500 });
+                stage.CreateTimer(new FrameTimerArgs { Duration = Durations.TIMER_LISTENING_TTS_ERROR_FALLBACK });
                 stage.TIMER_FIRED -= OnResumeTimerFallbackForTtsFailure;
                 stage.TIMER_FIRED += OnResumeTimerFallbackForTtsFailure;
             }

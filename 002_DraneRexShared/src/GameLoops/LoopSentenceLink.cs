@@ -76,7 +76,7 @@ namespace DraneRex.Shared.GameLoops
         public static async Task<IQuestionManager> PreloadStaticDataAsync(UnitData unitData)
         {
             // The three numbers are passed straight to the grammar question manager's preload.
-            return await QuestionManagerGrammar.PreloadStaticDataAsync(unitData, 16, 5, 3); 
+            return await QuestionManagerGrammar.PreloadStaticDataAsync(unitData, preloadDataCount, bufferLoadDataCount, bufferMinSpareDataCount); 
         }
 
         public override List<History> GetInGameHistory()
@@ -222,7 +222,7 @@ namespace DraneRex.Shared.GameLoops
                 // Async void runs on the caller's context. The delay lets the correct-answer
                 // feedback play, and the null check afterwards covers the case where OnNextButton
                 // or cleanup cleared the current group during the wait.
-                await Task.Delay(TimeSpan.FromMilliseconds(500));
+                await Task.Delay(TimeSpan.FromMilliseconds(Durations.NEXT_QUESTION_WAIT_TIME));
                 if (currentWordGroupCards != null)
                 {
                     // The solved group becomes the one above, so the next CreateWordGroup places

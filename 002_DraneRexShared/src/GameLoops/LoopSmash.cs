@@ -133,7 +133,7 @@ namespace DraneRex.Shared.GameLoops {
         #endregion
         
         public static async Task<IQuestionManager> PreloadStaticDataAsync(UnitData unitData) {
-            return await QuestionManagerGrammar.PreloadStaticDataAsync(unitData, 16, 5, 3);
+            return await QuestionManagerGrammar.PreloadStaticDataAsync(unitData, preloadDataCount, bufferLoadDataCount, bufferMinSpareDataCount);
         }
 
         #region Private Functions
@@ -226,7 +226,7 @@ namespace DraneRex.Shared.GameLoops {
                 // _RemoveCorrectLines runs once for the whole group.
                 for (int i = correctLinesInTransition.Count - 1; i >= 0; i--) {
                     var line = correctLinesInTransition[i];
-                    line.FadeOutAndDestroyWithDelay(1500);
+                    line.FadeOutAndDestroyWithDelay(Durations.TIMER_HOLD_CORRECT_CARD_BEFORE_FADE_OUT_SMASH);
                     if (i == 0) {
                         line.SPRITE_READY_TO_BE_DESTROYED += _RemoveCorrectLines;
                     }
@@ -327,7 +327,7 @@ namespace DraneRex.Shared.GameLoops {
                 // Scrolls the whole layer so the oldest correct line comes to rest at the content
                 // top for the ending.
                 lineLayer.CreateTween(new TweenArgs {
-                    Duration = 300,
+                    Duration = Durations.TWEEN_TIME_SMASH_LINE_TO_TOP_ON_COMPLETE,
                     TweenValues = new TweenValues { Y = ContentTop - correctLinesInTransition[0].Top },
                     TweenProperties = new TweenProperties { Ease = EaseType.OUT_BACK }
                 });

@@ -54,7 +54,7 @@ namespace DraneRex.Shared.GameLoops
 
 		public static async Task<IQuestionManager> PreloadStaticDataAsync(UnitData unitData)
 		{
-			return await QuestionManagerVocabCards.PreloadStaticDataAsync(unitData, 16);
+			return await QuestionManagerVocabCards.PreloadStaticDataAsync(unitData, preloadDataCount);
 		}
 
 		RoundRectangleFrame _CreateTargetBoundary()

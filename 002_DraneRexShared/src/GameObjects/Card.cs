@@ -341,11 +341,11 @@ namespace DraneRex.Shared.GameObjects
                    {
                        TweenValues = new TweenValues()
                        {
-                           Scale = 1.4f,
+                           Scale = GameDims.SCALE_CORRECT_THROB,
                            FillColor = ColorConfig.GetCardFillColor(CardColorMode.CORRECT_HIGHLIGHTED)
 
                        },
-                       Duration = 180,
+                       Duration = Durations.TWEEN_TIME_CORRECT_THROB,
                        TweenProperties = new TweenProperties()
                        {
                            Reflect = true,
@@ -385,10 +385,10 @@ namespace DraneRex.Shared.GameObjects
                    {
                        TweenValues = new TweenValues()
                        {
-                           Scale = 0.7f,
+                           Scale = GameDims.SCALE_INCORRECT_THROB,
 
                        },
-                       Duration = 180,
+                       Duration = Durations.TWEEN_TIME_INCORRECT_THROB,
                        TweenProperties = new TweenProperties()
                        {
                            Reflect = true,
@@ -448,7 +448,7 @@ namespace DraneRex.Shared.GameObjects
                         TweenProperties = new TweenProperties()
                         {
                             Ease = EaseType.OUT_SINE,
-                            Delay = delayTime == null ? 1500 : delayTime.GetValueOrDefault()
+                            Delay = delayTime == null ? Durations.TIMER_HOLD_CORRECT_CARD_BEFORE_FADE_OUT : delayTime.GetValueOrDefault()
                         }
                     }
                 );
@@ -482,7 +482,7 @@ namespace DraneRex.Shared.GameObjects
                                     TweenProperties = new TweenProperties()
                                     {
                                         Ease = EaseType.OUT_SINE,
-                                        Delay = delayTime == null ? 1500 : delayTime.GetValueOrDefault()
+                                        Delay = delayTime == null ? Durations.TIMER_HOLD_CORRECT_CARD_BEFORE_FADE_OUT : delayTime.GetValueOrDefault()
                                     }
                                 }
             );
@@ -565,11 +565,11 @@ namespace DraneRex.Shared.GameObjects
                         {
                             Scale = orig
                         },
-                        Duration = 300,
+                        Duration = Durations.TWEEN_TIME_GROW_IN,
                         TweenProperties = new TweenProperties()
                         {
                             Ease = EaseType.OUT_BACK,
-                            Delay = 100
+                            Delay = Durations.DELAY_TIME_GROW_IN
 
                         }
                     }
@@ -590,7 +590,7 @@ namespace DraneRex.Shared.GameObjects
                         {
                             Scale = 1f
                         },
-                        Duration = 300,
+                        Duration = Durations.TWEEN_TIME_GROW_IN,
                         TweenProperties = new TweenProperties()
                         {
                             Ease = EaseType.OUT_BACK
@@ -660,7 +660,7 @@ namespace DraneRex.Shared.GameObjects
             SPRITE_SEQUENCE_COMPLETE += ReadyToResetColors;
             return CreateTimer(new FrameTimerArgs()
             {
-                Duration = 200f
+                Duration = Durations.TIMER_TIME_INCORRECT
             });
         }
 

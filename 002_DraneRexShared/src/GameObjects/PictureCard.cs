@@ -138,7 +138,7 @@ namespace DraneRex.Shared.GameObjects
             {
                 AddChild(new BitmapImage(new SprArgs { X = _w * 0.5f, Y = _h*0.5f, W = __w, H = __h, AnchorX = 0.5f, AnchorY = 0.5f, ScaleAnchorX = 0.5f, ScaleAnchorY = 0.5f, Rotation = vocabInfo.RotationList[i], IsVisible = i > 0 ? false : true }, vocabInfo.ImageList[i]));
             }
-            CreateTimer(new FrameTimerArgs { Duration = 1000, Repeat = -1 });
+            CreateTimer(new FrameTimerArgs { Duration = Durations.TIMER_CYCLED_PICTURE_CARD_CYCLE_TIME, Repeat = -1 });
             TIMER_FIRED += PictureCard_TIMER_FIRED;
         }
 
