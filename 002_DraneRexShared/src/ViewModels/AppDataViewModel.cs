@@ -85,13 +85,13 @@ namespace DraneRex.Shared.ViewModels
         return await Task.FromResult(true);
 
       _currentAppDataDb = await DatabaseManager.GetFromOpenDatabaseAsync<AppData>(DataBaseType.SAVE_DATA, $"SELECT * FROM {DatabaseManager.GetDbTableName(DbTable.APP_DATA)}");
+      var insertAppDataQuery = $"INSERT INTO {DatabaseManager.GetDbTableName(DbTable.APP_DATA)} ( Key, Value, Type ) VALUES (?, ?, ?)";
 
       // An empty APP_DATA table in the save database means first run. Every bundled default is
       // queued as an INSERT and loaded into the current dictionary.
       if (_currentAppDataDb.Count == 0)
       {
         _defaultAppDataDb = await DatabaseManager.GetFromOpenDatabaseAsync<AppData>(DataBaseType.CONTENT_DATA, $"SELECT * FROM {DatabaseManager.GetDbTableName(DbTable.APP_DATA)}");
-        var insertAppDataQuery = $"INSERT INTO {DatabaseManager.GetDbTableName(DbTable.APP_DATA)} ( Key, Value, Type ) VALUES (?, ?, ?)";
 
         for (var i = 0; i < _defaultAppDataDb.Count; i++)
         {
@@ -130,7 +130,7 @@ namespace DraneRex.Shared.ViewModels
             AddToCurrenAppDatatDictionary(data.Key, data.Value);
             DatabaseManager.AddSingleDatabaseQueryToList(new DatabaseQuery
             {
-              Query = $"INSERT INTO {DatabaseManager.GetDbTableName(DbTable.APP_DATA)} ( Key, Value, Type ) VALUES (?, ?, ?)",
+              Query = insertAppDataQuery,
               Args = new string[] { data.Key, data.Value, data.Type }
             });
           }
