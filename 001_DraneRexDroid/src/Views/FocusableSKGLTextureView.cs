@@ -62,10 +62,10 @@ namespace DraneRex.Droid.Views
 
                         break;
                 }
-
-                // The event stays unhandled so the base view's touch handling still receives it.
-                e.Handled = false;
             }
+
+            // The event stays unhandled so the base view's touch handling still receives it.
+            e.Handled = false;
         }
     }
 }
