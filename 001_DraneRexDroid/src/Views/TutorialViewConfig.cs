@@ -144,7 +144,7 @@ public static class TutorialViewConfig
         var stemText = ResourceHelper.GetDimensionInPrecisePixels(use == TutorialUse.TUTORIAL ? Resource.Dimension.td_primary_header_text_size : Resource.Dimension.td_emphasized_text_size);
 
         if (stemText * maxScale > capSize)
-            return capSize / stemText;
+            return (float)capSize / stemText;
 
         return maxScale;
     }
