@@ -6,7 +6,8 @@ namespace DraneRex.Shared.GFXGameEngine
     /// <summary>
     /// The fill and stroke paints a sprite draws with; either may be null. Colours are kept as set,
     /// and the paints get them with the sprite's alpha and brightness applied. The colours a paint
-    /// is given first, or at SetCurrentColorsAsDefault, are what SetAsDefaultValues returns to.
+    /// is given first, or at SetCurrentColorsAsDefault, are what SetAsDefaultValues returns to, with
+    /// the fill's first text size.
     /// </summary>
     public class PaintAttributes
     {
@@ -22,6 +23,7 @@ namespace DraneRex.Shared.GFXGameEngine
         private SKColor _strokeColor;
         private SKColor _defaultFillColor;
         private SKColor _defaultStrokeColor;
+        private float _defaultTextSize;
         private float _alpha = 1f;
         private float _brightness = 1f;
         private float _prevBrightness = 1f;
@@ -36,6 +38,7 @@ namespace DraneRex.Shared.GFXGameEngine
                 {
                     _fillColor = value.Color;
                     _defaultFillColor = value.Color;
+                    _defaultTextSize = value.TextSize;
                     _ApplyColors();
                 }
             }
@@ -118,10 +121,13 @@ namespace DraneRex.Shared.GFXGameEngine
         }
 
         /// <summary>
-        /// Back to the default colours; alpha and brightness stay as the sprite set them.
+        /// Back to the default colours and text size; alpha and brightness stay as the sprite set
+        /// them.
         /// </summary>
         public PaintAttributes SetAsDefaultValues()
         {
+            if (_fill != null)
+                _fill.TextSize = _defaultTextSize;
             _fillColor = _defaultFillColor;
             _strokeColor = _defaultStrokeColor;
             _ApplyColors();
