@@ -16,5 +16,14 @@ namespace DraneRex.Tests
 
 			Assert.Equal(items, shuffled.OrderBy(i => i));
 		}
+
+		[Fact]
+		public void SplitDropsEmptyPartsOnlyWhenAsked()
+		{
+			var phrase = "am#is##are#".AsMemory();
+
+			Assert.Equal(new[] { "am", "is", "are" }, phrase.TokenSplit('#', StringSplitOptions.RemoveEmptyEntries).Select(m => m.ToString()));
+			Assert.Equal(5, phrase.TokenSplit('#', StringSplitOptions.None).Length);
+		}
 	}
 }

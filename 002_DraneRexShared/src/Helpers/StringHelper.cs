@@ -442,18 +442,20 @@ namespace DraneRex.Shared.Helpers
 
         public static ReadOnlyMemory<char>[] TokenSplit(this ReadOnlyMemory<char> s, char delimiter, StringSplitOptions stringSplitOptions)
         {
-            // The array length always equals the token count; skipped empty tokens stay as default
-            // (empty) slots instead of being removed, which differs from string.Split.
+            // With RemoveEmptyEntries the empty tokens are left out and the array is cut to the
+            // tokens kept, as string.Split does.
             Int32 numTokens = s.Span.TokenCount(delimiter);
             ReadOnlyMemory<char>[] tokens = new ReadOnlyMemory<char>[numTokens];
+            int kept = 0;
 
             for (int i = 0; i < numTokens; i++)
             {
                 ReadOnlyMemory<char> m = s.TokenAt(delimiter, i);
                 if (m.Length > 0 || stringSplitOptions == StringSplitOptions.None)
-                    tokens[i] = m;
+                    tokens[kept++] = m;
             }
 
+            Array.Resize(ref tokens, kept);
             return tokens;
         }
 
