@@ -121,10 +121,9 @@ namespace DraneRex.Shared.Animations
                     Ease = EaseType.OUT_SINE
                 }
             });
-            // The completion handler is attached after the tween is made. Completion is also
-            // signalled at once, so listeners may hear it twice: now and when the fade ends.
+            // The completion handler is attached after the tween is made; completion is signalled
+            // when the fade ends.
             stage.SPRITE_SEQUENCE_COMPLETE += OnFadeOutComplete;
-            OnSequenceFinished();
 
         }
 
