@@ -33,6 +33,13 @@ namespace DraneRex.Tests
                 LogicFrameController.RunLogicFrame(50);
                 Assert.Equal(100, sprite.X);
                 Assert.Equal("move", completedId);
+
+                // A tween given another sprite as its target moves that sprite.
+                var target = new Sprite(new SprArgs { W = 10, H = 10 });
+                sprite.CreateTween(new TweenArgs { Target = target, Duration = 100, TweenValues = new TweenValues { Y = 40 } });
+                LogicFrameController.RunLogicFrame(100);
+                Assert.Equal(40, target.Y);
+                Assert.Equal(0, sprite.Y);
             }
         }
 

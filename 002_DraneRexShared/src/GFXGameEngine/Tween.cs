@@ -7,8 +7,8 @@ namespace DraneRex.Shared.GFXGameEngine
     public class TweenArgs
     {
         /// <summary>
-        /// The sprite whose values the tween starts from; Sprite.CreateTween fills in itself when
-        /// this is null.
+        /// The sprite whose values the tween starts from and changes; Sprite.CreateTween fills in
+        /// itself when this is null.
         /// </summary>
         public ISprite Target { get; set; }
         public TweenValues TweenValues { get; set; }
@@ -99,7 +99,7 @@ namespace DraneRex.Shared.GFXGameEngine
     /// <summary>
     /// Moves the set TweenValues of its target from where they are when the delay ends to their end
     /// values, on the logic frames. Each frame raises TweenChanged with the current values, which
-    /// the owning sprite applies; the last frame is followed by TweenComplete.
+    /// the owning sprite applies to the target; the last frame is followed by TweenComplete.
     /// </summary>
     public class Tween
     {
@@ -120,6 +120,8 @@ namespace DraneRex.Shared.GFXGameEngine
         private bool _hasStartValues;
         private bool _isRunning;
         private bool _isPaused;
+
+        public ISprite Target => _args.Target;
 
         public Tween(TweenArgs args)
         {

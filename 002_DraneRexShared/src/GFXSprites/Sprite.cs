@@ -702,7 +702,7 @@ namespace DraneRex.Shared.GFXSprites
         protected void _OnTweenChanged(TweenEventArgs tweenArgs)
         {
             if (tweenArgs.tweenValues != null)
-                tweenArgs.tweenValues.ApplyChanges(this);
+                tweenArgs.tweenValues.ApplyChanges(tween?.Target ?? this);
         }
 
 
