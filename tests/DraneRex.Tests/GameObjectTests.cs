@@ -1,3 +1,4 @@
+using DraneRex.Shared.Animations;
 using DraneRex.Shared.Audio;
 using DraneRex.Shared.Config;
 using DraneRex.Shared.ContentData;
@@ -100,6 +101,52 @@ namespace DraneRex.Tests
             card.IsFocus = true;
             card.SetPositionGlobal(mask.MidX - card.W / 2, mask.MidY - card.H / 2);
             group.DragAndDrop(card, new SpriteTouchedEventArgs { EventType = SpriteTouchedEventType.TOUCH_UP });
+        }
+
+        [Fact]
+        public void ReusedWordCardShowsItsNextWordAtFullSize()
+        {
+            var props = Props();
+            var args = new SprArgs { W = 80, H = 48 };
+            float fullHeight = new CardWordOption(props, args, "am", "am", new CardConfiguration(CardColorMode.CHOICE), GrammarWordBoxType.FIXED_WIDTH, true)
+                .Children.OfType<TextRenderedAsBitmap>().Single().H;
+            var card = new CardWordOption(props, args, "unfortunately", "unfortunately", new CardConfiguration(CardColorMode.CHOICE), GrammarWordBoxType.FIXED_WIDTH, true);
+            Assert.True(card.Children.OfType<TextRenderedAsBitmap>().Single().H < fullHeight);
+
+            card.Reset(props, args, "am", "am", GrammarWordBoxType.FIXED_WIDTH, false);
+
+            Assert.Equal(fullHeight, card.Children.OfType<TextRenderedAsBitmap>().Single().H);
+        }
+
+        [Fact]
+        public void DimmedSingleColourPaintKeepsItsColour()
+        {
+            var paint = new BitmapMaskPaint(new SKColor(200, 100, 0)) { Brightness = 0.5f };
+            using var white = new SKBitmap(1, 1);
+            white.Erase(SKColors.White);
+            using var drawn = new SKBitmap(1, 1);
+            using (var canvas = new SKCanvas(drawn))
+                canvas.DrawBitmap(white, 0, 0, paint);
+
+            Assert.Equal(new SKColor(100, 50, 0), drawn.GetPixel(0, 0));
+        }
+
+        [Fact]
+        public void GameplayTutorialSignalsItsEndOnceTheFadeHasRun()
+        {
+            lock (LogicFrameController.lockLogicForMultiThreads)
+            {
+                var size = new Size2D(344, 600);
+                var tutorial = new AnimationCanvas(new CanvasConfig(size, size, new MinMax(1f, 2f), new Margin2D(), new Margin2D()));
+                int completions = 0;
+                tutorial.ON_ANIMATION_COMPLETE += (s, e) => completions++;
+
+                tutorial.FadeOut();
+                Assert.Equal(0, completions);
+                LogicFrameController.RunLogicFrame(Durations.TWEEN_TIME_FADE_OUT_MS);
+                Assert.Equal(1, completions);
+                tutorial.Destroy();
+            }
         }
 
         [Fact]

@@ -87,8 +87,11 @@ namespace DraneRex.Shared.GFXSprites
 
             if (brightness != 1f)
             {
-                // multiply the src color with a new color
-                base.ColorFilter = SKColorFilter.CreateLighting(new SKColor(bri, bri, bri), SKColors.Black);
+                // multiply the src color with a new color; a single-colour paint dims its filter
+                // colour instead
+                base.ColorFilter = FilterColor.HasValue
+                    ? SKColorFilter.CreateLighting(SKColors.Black, new SKColor((byte)(FilterColor.Value.Red * brightness), (byte)(FilterColor.Value.Green * brightness), (byte)(FilterColor.Value.Blue * brightness)))
+                    : SKColorFilter.CreateLighting(new SKColor(bri, bri, bri), SKColors.Black);
             }
             else if(Alpha == 1f)
             {
