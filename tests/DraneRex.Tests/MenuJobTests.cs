@@ -93,7 +93,15 @@ public class MenuJobTests
     [Fact]
     public async Task AchievementsOpenFromTheStatsRowAndTheButton()
     {
-        await MenuManager.SetUnitCompleteTests(1);
+        // Study time has gone past the hour award's value since the last unit.
+        int studied = AppDataViewModel.GetIntegerSetting(AppOptionEnum.IntGameplayDurationTotal);
+        AppDataViewModel.SetIntegerSetting(AppOptionEnum.IntGameplayDurationTotal, 2 * 3600);
+        try { await MenuManager.SetUnitCompleteTests(1); }
+        finally { AppDataViewModel.SetIntegerSetting(AppOptionEnum.IntGameplayDurationTotal, studied); }
+        // Loading again keeps one row for each achievement.
+        int rows = AchievementsViewModel.GetAchievementRecyclerDataList().Count;
+        await AchievementsViewModel.Init(false);
+        Assert.Equal(rows, AchievementsViewModel.GetAchievementRecyclerDataList().Count);
         CourseList();
         string unitsCompleted = Text("txtStatsUnitsCompleted", 1);
 
@@ -103,6 +111,8 @@ public class MenuJobTests
         Assert.Equal("First unit completed", Text("txtAchievement", 2));
         Assert.True(Shown("txtAchievementDate", 2));
         Assert.Equal(1.0f, AndroidHost.FindView("imgAward", 2).Alpha);
+        Assert.Equal("One hour of study", Text("txtAchievement", 8));
+        Assert.True(Shown("txtAchievementDate", 8));
         Assert.Equal("All courses completed", Text("txtAchievement", 11));
         Assert.False(Shown("txtAchievementDate", 11));
         Assert.Equal(0.2f, AndroidHost.FindView("imgAward", 11).Alpha);

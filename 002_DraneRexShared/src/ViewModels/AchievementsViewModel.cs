@@ -59,16 +59,15 @@ namespace DraneRex.Shared.ViewModels
                 _achievementContent = await DatabaseManager.GetFromOpenDatabaseAsync<Achievement>(DataBaseType.CONTENT_DATA, "SELECT * FROM " + DatabaseManager.GetDbTableName(DbTable.ACHIEVEMENTS) + " ORDER BY Id");
             }
 
-            // The stats row at slot 0 stays, since RefreshAchievementStats replaces slot 0.
-            if (resetAchievements && _achievementRecyclerList.Count() > 0)
+            // The stats row at slot 0 stays, since RefreshAchievementStats replaces slot 0; the
+            // achievement rows are built again below.
+            if (_achievementRecyclerList.Count() > 0)
             {
                 _achievementRecyclerList.RemoveRange(1, _achievementRecyclerList.Count() - 1);
             }
 
             _currentAchievements = await DatabaseManager.GetFromOpenDatabaseAsync<CurrentAchievement>(DataBaseType.SAVE_DATA, "SELECT * FROM " + DatabaseManager.GetDbTableName(DbTable.ACHIEVEMENTS));
 
-            // Without a reset the recycler list keeps its earlier entries, so repeated calls add
-            // each shown achievement again.
             for (int i = 0; i < _achievementContent.Count(); i++)
             {
                 Achievement achievement = _achievementContent[i];
@@ -218,7 +217,7 @@ namespace DraneRex.Shared.ViewModels
                 if (newAchievement.AwardCondition == AchievementConditionDict[AchievementCondition.hour_total]
                     )
                 {
-                    if (newAchievement.AwardValue == AppDataViewModel.GetTotalAppTimeInHours()
+                    if (newAchievement.AwardValue <= AppDataViewModel.GetTotalAppTimeInHours()
                         || MainConfig.Debug.IsForceAppComplete
                         )
                     {
