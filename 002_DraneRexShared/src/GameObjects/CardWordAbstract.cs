@@ -188,7 +188,8 @@ namespace DraneRex.Shared.GameObjects
             else
             {
                 // Text wider than the room is shrunk by reducing the font size in the card's text
-                // paint, which SetAsDefaultValues restores on reuse; the card keeps its width. The early return skips the minimum-width step.
+                // paint, which SetAsDefaultValues restores on reuse; the card keeps its width. The
+                // early return skips the minimum-width step.
                 if (_boxType == GrammarWordBoxType.FIXED_WIDTH || _boxType == GrammarWordBoxType.BOUNDED_WIDTH)
                 {
                     if (_textWidth > effectiveWidthWithInnerTextBounds)
